@@ -1,0 +1,9 @@
+namespace SelsaRen.DataGenerator.Enums
+{
+	public enum XmlGenType
+	{
+		All,
+		Elements,
+		Content
+	}
+}

@@ -1,0 +1,25 @@
+using System;
+using System.Data.SqlTypes;
+using SelsaRen.DataGenerator.Generators.Predefined;
+using SelsaRen.DataGenerator.Logging;
+
+namespace SelsaRen.DataGenerator.Generators
+{
+    [Serializable]
+    public class DecimalPredefinedGenerator : BasePredefinedGenerator<SqlDecimal>
+    {
+        protected override SqlDecimal GetValue(String item)
+        {
+            String n = item.Trim();
+            try
+            {
+                return SqlDecimal.Parse(n);
+            }
+            catch
+            {
+                Log.d(String.Format("Error parsing to \"SqlDecimal\" from \"{0}\"", n), LogLevel.Info);
+            }
+            return SqlDecimal.Null;
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using System.Data.SqlTypes;
+
+namespace SelsaRen.DataGenerator.Generators.IronPython.String
+{
+    /// <summary>
+    /// Class for spport of Python script used in Decimal generators 
+    /// Delivers the generators with flexibility of scripting and ability to generate
+    /// other data sources in form of strings according to the scirpt.
+    /// </summary>
+    [Serializable()]
+    public class DecimalIronPythonGenerator : BaseIronPythonGenerator<System.Data.SqlTypes.SqlDecimal>
+    {
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+
+namespace SelsaRen.DataGenerator.Generators.IronPython.String
+{
+    /// <summary>
+    /// Class for spport of Python script used in UniqueIdentifier  generators 
+    /// Delivers the generators with flexibility of scripting and ability to generate
+    /// other data sources in form of strings according to the scirpt.
+    /// </summary>
+    [Serializable()]
+    public class UniqueIdentifierIronPythonGenerator : BaseIronPythonGenerator<Guid>
+    {
+        public UniqueIdentifierIronPythonGenerator()
+        {
+            
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+using System.Globalization;
+using SelsaRen.DataGenerator.Logging;
+
+namespace SelsaRen.DataGenerator.Generators
+{
+    [Serializable]
+    public class MoneyXmlGenerator : BaseXmlFileGenerator<Double>
+    {
+        protected override double GetValue(String item)
+        {
+            String n = item.Trim();
+            try
+            {
+                return Double.Parse(n, CultureInfo.InvariantCulture);
+            }
+            catch
+            {
+                Log.d(String.Format("Error parsing to \"double(money)\" from \"{0}\"", n), LogLevel.Info);
+            }
+            return 0;
+        }
+    }
+}

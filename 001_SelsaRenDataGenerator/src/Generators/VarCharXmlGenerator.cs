@@ -1,0 +1,16 @@
+using System;
+
+namespace SelsaRen.DataGenerator.Generators
+{
+    [Serializable]
+    public class VarCharXmlGenerator : BaseXmlFileGenerator<String>
+    {
+        #region IGenerator
+
+        protected override String GetValue(String item)
+        {
+            return item;
+        }
+        #endregion
+    }
+}

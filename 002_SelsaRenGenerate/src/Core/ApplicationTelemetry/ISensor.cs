@@ -1,0 +1,7 @@
+namespace SelsaRen.Generate.Core.ApplicationTelemetry
+{
+    internal interface ISensor
+    {
+        void SendMetric();
+    }
+}

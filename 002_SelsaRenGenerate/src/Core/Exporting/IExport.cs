@@ -1,0 +1,7 @@
+namespace SelsaRen.Generate.Core.Exporting
+{
+    internal interface IExport
+    {
+        void Export(string path);
+    }
+}

@@ -1,0 +1,9 @@
+namespace SelsaRen.Generate.Core
+{
+    public class PastApplicationOptions
+    {
+        public PastApplicationOptions()
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace SelsaRen.Generate.Core
+{
+    internal class TableException : Exception
+    {
+        public TableException()
+        {
+        }
+    }
+}

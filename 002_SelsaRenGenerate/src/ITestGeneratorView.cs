@@ -1,0 +1,9 @@
+namespace SelsaRen.Generate
+{
+    public interface ITestGeneratorView
+    {
+        void UpdateView();
+
+        bool UpdateModel();
+    }
+}

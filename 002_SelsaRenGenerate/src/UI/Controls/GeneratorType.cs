@@ -1,0 +1,13 @@
+namespace SelsaRen.Generate.UI.Controls
+{
+    internal enum GeneratorType
+    {
+        Geography = 0,
+        Geometry = 1,
+        DateTime = 2,
+        DateTimeOffset = 3,
+        Time = 4,
+        Boolean = 5,
+        Other = 6
+    }
+}

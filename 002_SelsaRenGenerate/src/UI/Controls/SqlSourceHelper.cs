@@ -1,0 +1,6 @@
+namespace SelsaRen.Generate.UI.Controls
+{
+    public class SqlSourceHelper
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace SelsaRen.Generate.UI.Controls.StandardGenerators.RegularExpression
+{
+    public class SnippetHelper
+    {
+    }
+}
