@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace SelsaRen.Common.Scripting
+{
+    /// <summary>
+    /// What a loaded database structure offers
+    /// </summary>
+    public interface IScripting
+    {
+        List<SqlTable> Tables { get; }
+
+        List<SqlView> Views { get; }
+    }
+
+    /// <summary>
+    /// SQL script files to read a database structure from
+    /// </summary>
+    public class MetadataSource
+    {
+        public MetadataSource(string[] files)
+        {
+            Files = files;
+        }
+
+        public string[] Files { get; private set; }
+
+        /// <summary>
+        /// Raised for each statement of the scripts that cannot be read
+        /// </summary>
+        public event Action<string> OnParseError;
+
+        internal void RaiseParseError(string error)
+        {
+            OnParseError?.Invoke(error);
+        }
+    }
+
+    /// <summary>
+    /// Loads a database structure (tables, columns, keys, checks, triggers, views) as the Load options ask
+    /// </summary>
+    public class Scripting : IScripting
+    {
+        private MetadataSource m_source;
+
+        public Scripting()
+        {
+            FormatProvider = new FormatProvider();
+            Tables = new List<SqlTable>();
+            Views = new List<SqlView>();
+            Databases = new List<SqlDatabase>();
+        }
+
+        public FormatProvider FormatProvider { get; private set; }
+
+        public List<SqlTable> Tables { get; private set; }
+
+        public List<SqlView> Views { get; private set; }
+
+        public List<SqlDatabase> Databases { get; private set; }
+
+        /// <summary>
+        /// The database loaded
+        /// </summary>
+        public SqlDatabase Description
+        {
+            get { return Databases.FirstOrDefault(); }
+        }
+
+        /// <summary>
+        /// Progress text while Reload runs
+        /// </summary>
+        public event Action<string> OnIncrementProgress;
+
+        /// <summary>
+        /// Reads the structure from script files: the first USE names the database, else the first file's name
+        /// </summary>
+        public void Init(MetadataSource source)
+        {
+            m_source = source;
+        }
+
+        public void Reload()
+        {
+            var load = FormatProvider.Options.Load;
+            var db = new SqlDatabase
+            {
+                Name = Path.GetFileNameWithoutExtension(m_source.Files.FirstOrDefault() ?? string.Empty),
+                ServerName = "(script)"
+            };
+            var reader = new ScriptReader(db, FormatProvider, m_source.RaiseParseError);
+            foreach (string file in m_source.Files)
+            {
+                OnIncrementProgress?.Invoke(file);
+                reader.Read(File.ReadAllText(file));
+            }
+            Databases.Clear();
+            Databases.Add(db);
+            Tables = load[SqlObjClass.Table] || load[SqlObjClass.Tables] ? reader.Tables : new List<SqlTable>();
+            Views = load[SqlObjClass.View] ? reader.Views : new List<SqlView>();
+        }
+    }
+}
