@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 using SelsaRen.Common.Dependency;
 using SelsaRen.Common.Scripting;
-using SelsaRen.Common.ScriptMetadata;
 using SelsaRen.DataGenerator.CustomTypes;
 using SelsaRen.DataGenerator.Exceptions;
 using SelsaRen.DataGenerator.Generators;
@@ -749,7 +748,7 @@ namespace SelsaRen.DataGenerator
                                     if (column.Generator != null && column.BaseColumn != null && column.Generator.Unique && table.Generator.CountRows > maxUniquecount)
                                         Warnings.Add(new DataGeneratorWarning(WarningType.WRN_RANDOM_UNIQUE_ISNT_UNIQUE,
                                                                               string.Format(Resources.WARNING_8, table.BaseTable.QualifiedName, column.BaseColumn.Name),
-                                                                              tableName: column.BaseColumn.QualifiedName, mainTableName: table.BaseTable.QualifiedName, table: table, column: column));
+                                                                              columnName: column.BaseColumn.QualifiedName, item: table.BaseTable.QualifiedName, table: table, column: column));
                                 }
                             }
 

@@ -1,34 +1,37 @@
-public enum Actions
+namespace SelsaRen.DataGenerator
 {
-    Deleting = 0,
-    Inserting,
-    Exporting,
-    ExecutingPreProcessingScript,
-    ExecutingPostProcessingScript
-}
+    public enum Actions
+    {
+        Deleting = 0,
+        Inserting,
+        Exporting,
+        ExecutingPreProcessingScript,
+        ExecutingPostProcessingScript
+    }
 
-public enum ConnectionType
-{
-    Standard = 0,
-    Alias,
-    ScriptFile
-}
+    public enum ConnectionType
+    {
+        Standard = 0,
+        Alias,
+        ScriptFile
+    }
 
-public enum SourceType
-{
-    Table = 0,
-    View
-}
+    public enum SourceType
+    {
+        Table = 0,
+        View
+    }
 
-public enum ScriptHierarchy
-{
-    PreProcessing = 0,
-    PostProcessing
-}
+    public enum ScriptHierarchy
+    {
+        PreProcessing = 0,
+        PostProcessing
+    }
 
-public enum ScriptType
-{
-    External = 0,
-    Internal,
-    None
+    public enum ScriptType
+    {
+        External = 0,
+        Internal,
+        None
+    }
 }

@@ -66,10 +66,10 @@ namespace SelsaRen.DataGenerator.ActionPlan
 
         public string ConstraintName { get; set; }
 
-        public OperationDisablingInsertTriggers(Table t, bool isDisabling, string triggerName)
+        public OperationDisablingInsertTriggers(Table t, bool isDisabling, string name)
         {
             this.Type = OperationType.DISABLING_INSERT_TRIGGERS;
-            this.ConstraintName = triggerName;
+            this.ConstraintName = name;
             this.IsDisabling = isDisabling;
             this.Object = t;
         }
@@ -81,10 +81,10 @@ namespace SelsaRen.DataGenerator.ActionPlan
 
         public string ConstraintName { get; set; }
 
-        public OperationDisablingDeleteTriggers(Table t, bool isDisabling, string triggerName)
+        public OperationDisablingDeleteTriggers(Table t, bool isDisabling, string name)
         {
             this.Type = OperationType.DISABLING_DELETE_TRIGGERS;
-            this.ConstraintName = triggerName;
+            this.ConstraintName = name;
             this.IsDisabling = isDisabling;
             this.Object = t;
         }

@@ -59,6 +59,14 @@ namespace SelsaRen.DataGenerator.Exceptions
             this.IsInfo = isInfo;
         }
 
+        /// <summary>
+        /// A warning about tables (their qualified names in ErrorItems)
+        /// </summary>
+        public DataGeneratorWarning(int code, string text, string[] tableNames, Table table, Column column = null, bool isInfo = false)
+            : this(code, text, null, tableNames, table, column, isInfo)
+        {
+        }
+
         public string Text { get; set; }
         public string TargetColumn { get; set; }
         public List<string> ErrorItems { get; set; }

@@ -1,6 +1,4 @@
 using SelsaRen.DataGenerator.Extensions;
-using SelsaRen.DataGenerator.Generators.DataGenerators;
-using SelsaRen.DataGenerator.Generators.Forms;
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;

@@ -8,8 +8,6 @@ using SelsaRen.Common.Scripting;
 using SelsaRen.DataGenerator.CustomTypes;
 using SelsaRen.DataGenerator.Generators.Predefined;
 using SelsaRen.DataGenerator.Objects;
-using SelsaRen.DataGenerator.Types;
-using SelsaRen.DataGenerator.Generators.DataGenerationResolvers;
 
 namespace SelsaRen.DataGenerator.Generators
 {

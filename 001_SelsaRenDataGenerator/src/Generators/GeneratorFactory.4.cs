@@ -1,10 +1,6 @@
 using SelsaRen.Common.Scripting;
-using SelsaRen.Common.Shared.Resources;
-using SelsaRen.Common.Shared.Enums;
 using SelsaRen.Common.Dependency;
-using SelsaRen.Common.Dependency.ServerParser;
-using SelsaRen.Common.Scripting.Enums;
-using SelsaRen.DataGenerator.Constants;
+using static SelsaRen.Common.Dependency.ServerParser;
 using IronPython.Hosting;
 using Microsoft.Scripting.Hosting;
 using System;
@@ -13,18 +9,10 @@ using System.Dynamic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Microsoft.SqlServer.Types;
-using SelsaRen.Common.UI.Controls;
 using SelsaRen.Common.UI;
 using SelsaRen.DataGenerator.Objects;
-using SelsaRen.DataGenerator.BIN.XMLHandler;
 using SelsaRen.DataGenerator.Extensions;
-using SelsaRen.DataGenerator.BIN;
-using SelsaRen.DataGenerator.BIN.ADO;
 using System.Web.UI;
-using SelsaRen.DataGenerator.BIN.CLRService;
-using SelsaRen.Common.Shared.Objects;
-using SelsaRen.DataGenerator.UISuppoter;
-using SelsaRen.DataGenerator.CLRGenerator;
 
 namespace SelsaRen.DataGenerator.Generators
 {

@@ -28,7 +28,7 @@ namespace SelsaRen.DataGenerator.Objects
         /// </summary>
         public override string ToString()
         {
-            return (m_type == EdgeColumnType.FROM ? "$from_id" : "$to_id");
+            return (m_type == EdgeColumnType.From ? "$from_id" : "$to_id");
         }
 
         public override bool Checked

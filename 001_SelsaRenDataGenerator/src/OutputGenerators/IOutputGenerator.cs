@@ -1,6 +1,6 @@
 using SelsaRen.DataGenerator.Generators;
 using SelsaRen.DataGenerator.OutputGenerators.DataWriter;
-using DataGeneratorProject;
+using static SelsaRen.DataGenerator.DataGeneratorProject;
 using System;
 
 namespace SelsaRen.DataGenerator.OutputGenerators

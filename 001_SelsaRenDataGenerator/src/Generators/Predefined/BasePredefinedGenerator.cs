@@ -4,7 +4,6 @@ using System.Linq;
 using SelsaRen.DataGenerator.Generators.Predefined;
 using SelsaRen.DataGenerator.Helpers;
 using SelsaRen.DataGenerator.Objects;
-using SelsaRen.DataGenerator.Objects.Data_Generators;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Xml.Serialization;

@@ -4,8 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Xml;
-using SelsaRen.Common.ScriptMetadata;
-using SelsaRen.Common.ScriptMetadata.Object.Database.Table;
 using SelsaRen.DataGenerator.Generators;
 using SelsaRen.DataGenerator.OutputGenerators.DataWriter;
 using SelsaRen.DataGenerator.Properties;

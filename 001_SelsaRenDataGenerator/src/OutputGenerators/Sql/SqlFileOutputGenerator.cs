@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using SelsaRen.Common.Scripting;
-using SelsaRen.DataGenerator.DataGeneratorProject;
+using static SelsaRen.DataGenerator.DataGeneratorProject;
 using SelsaRen.DataGenerator.Exceptions;
 using SelsaRen.DataGenerator.Generators;
 using SelsaRen.DataGenerator.OutputGenerators.DataWriter;
