@@ -13,6 +13,10 @@ namespace SelsaRen.DataGenerator.Enums
 		/// Current imported row would be skipped in generation if invalid data is
 		/// received in some column
 		/// </summary>
-		SkipRow
+		SkipRow,
+		/// <summary>
+		/// No choice made: the writer keeps its batch size
+		/// </summary>
+		Off
 	}
 }

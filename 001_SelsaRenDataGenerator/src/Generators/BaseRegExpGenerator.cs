@@ -7,7 +7,7 @@ using SelsaRen.DataGenerator.Generators.Predefined;
 using SelsaRen.DataGenerator.Helpers;
 using SelsaRen.DataGenerator.Logging;
 using SelsaRen.DataGenerator.Objects;
-using Fare;
+using SelsaRen.DataGenerator.Fare;
 using System;
 using System.Collections;
 using System.Collections.Generic;

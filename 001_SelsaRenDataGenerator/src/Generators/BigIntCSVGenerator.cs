@@ -99,6 +99,11 @@ namespace SelsaRen.DataGenerator.Generators
     {
         protected override byte[] GetValue(string item)
         {
+            return Convert(item);
+        }
+
+        internal byte[] Convert(string item)
+        {
             List<byte> bytes = new List<byte>();
             for (int i = 0; i < item.Length; i += 2)
             {

@@ -19,7 +19,7 @@ namespace SelsaRen.DataGenerator.Helpers
 				return null;
             }
 
-			if (generator.Area != PredefinedArea.None && !generator.Type.IsNull() && !generator.Type.Equals(string.Empty))
+			if (generator.Area != Areas.None && !generator.Type.IsNull() && !generator.Type.Equals(string.Empty))
 			{
 				column.Generator = generator;
 				generator.PredefinedColumnLength = generator.GetPrecision(column);
