@@ -600,7 +600,7 @@ namespace SelsaRen.DataGenerator
                                         }
                                     }
                                 }
-                                catch (InvalidOperationException)
+                                catch (System.InvalidOperationException)
                                 {
                                     MetroMessages.Warning("Please close all connections and then try again", MessageBoxButtons.OK);
                                     return 0;

@@ -2,6 +2,7 @@
 // this program calls. Well-known text is read and written by NetTopologySuite; Read takes well-known
 // binary for the spatial types and the path text for hierarchyid.
 using System;
+using System.Data.SqlTypes;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -55,10 +56,10 @@ namespace Microsoft.SqlServer.Types
         /// <summary>
         /// Reads well-known text, e.g. POINT(longitude latitude)
         /// </summary>
-        public static SqlGeography Parse(string wkt)
+        public static SqlGeography Parse(SqlString wkt)
         {
             var value = new SqlGeography();
-            value.ReadText(wkt);
+            value.ReadText(wkt.Value);
             if (value.Shape.Coordinates.Any(c => Math.Abs(c.Y) > 90))
                 throw new FormatException("Latitude values must be between -90 and 90 degrees.");
             return value;
@@ -67,10 +68,10 @@ namespace Microsoft.SqlServer.Types
 
     public class SqlGeometry : SpatialValue
     {
-        public static SqlGeometry Parse(string wkt)
+        public static SqlGeometry Parse(SqlString wkt)
         {
             var value = new SqlGeometry();
-            value.ReadText(wkt);
+            value.ReadText(wkt.Value);
             return value;
         }
     }
@@ -87,8 +88,9 @@ namespace Microsoft.SqlServer.Types
             get { return m_path == null; }
         }
 
-        public static SqlHierarchyId Parse(string path)
+        public static SqlHierarchyId Parse(SqlString input)
         {
+            string path = input.IsNull ? null : input.Value;
             if (path == null || !path.StartsWith("/") || !path.EndsWith("/"))
                 throw new FormatException(string.Format("'{0}' is not a hierarchyid: it must start and end with /", path));
             return new SqlHierarchyId

@@ -41,7 +41,7 @@ namespace SelsaRen.DataGenerator.Generators
         {
             List<string> result = new List<string>();
 
-            if (Method == JsonFileSearchMethod.Value)
+            if (Method == JsonFileSearchMethod.Wildcard)
             {                
                 result = getAllJsonValues();
             }

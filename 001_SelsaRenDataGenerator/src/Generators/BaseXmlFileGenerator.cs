@@ -34,7 +34,7 @@ namespace SelsaRen.DataGenerator.Generators
         {
             var list = new List<string>();
 
-            if (Method == XmlFileSearchMethod.Value)
+            if (Method == XmlFileSearchMethod.Wildcard)
             {
                 list = getAllXmlValues();
             }

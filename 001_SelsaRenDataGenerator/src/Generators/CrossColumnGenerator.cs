@@ -1114,7 +1114,7 @@ namespace SelsaRen.DataGenerator.Generators
 
                 if (refColumn.Generator == null)
                 {
-                    refColumn.Generator = SelsaRen.DataGenerator.Helpers.GeneratorFactory.Instance.GetGenerator(refColumn, SelsaRen.DataGenerator.Helpers.DataGeneratorProject.GeneratorType.GT_RANDOM);
+                    refColumn.Generator = GeneratorFactory.Instance.GetGenerator(refColumn, DataGeneratorProject.GeneratorType.GT_RANDOM);
                 }
 
 

@@ -18,10 +18,10 @@ namespace SelsaRen.DataGenerator.Generators
 
             try
             {
-                dynamic maxVal = colGeneratorMinVal * incrementVal;
+                dynamic maxVal = (dynamic)colGeneratorMinVal * incrementVal;
                 if (typeof(T) == typeof(DateTime) || typeof(T) == typeof(TimeSpan))
                 {
-                    maxVal = colGeneratorMinVal + incrementVal;
+                    maxVal = (dynamic)colGeneratorMinVal + incrementVal;
                 }
                 if (typeof(T) == typeof(byte))
                 {

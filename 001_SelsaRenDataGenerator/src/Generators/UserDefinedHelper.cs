@@ -8,6 +8,7 @@ using System.Xml;
 using System.Xml.Serialization;
 using SelsaRen.DataGenerator.Generators.WeightedRegexList;
 using SelsaRen.DataGenerator.Helpers;
+using SelsaRen.Common.UI;
 
 namespace SelsaRen.DataGenerator.Generators
 {

@@ -42,11 +42,6 @@ namespace SelsaRen.DataGenerator.OutputGenerators
 
         public EventHandler<DataGeneratorProject.OutputProgressEventArgs> ProgresssListener { get; set; }
 
-        protected IEnumerable<IGenerator> Generators
-        {
-            get { return m_generators; }
-        }
-
         protected IDataWriter DataWriter
         {
             get { return m_dataWriter; }

@@ -282,7 +282,7 @@ namespace SelsaRen.DataGenerator.Generators.IronPython
             {
                 foreach (var item in executionResult)
                 {
-                    if (item is List)
+                    if (item is PythonList)
                     {
                         Results.AddRange(AddToResults(item));
                     } 

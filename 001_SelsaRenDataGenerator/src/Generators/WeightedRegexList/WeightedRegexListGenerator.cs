@@ -146,7 +146,7 @@ namespace SelsaRen.DataGenerator.Generators.WeightedRegexList
             var k = guidInt.Length - 1;
             var n = int.Parse(guidInt.Remove(2, k - 2));
 
-            var time = DateTime.Now.Ticks.ToString();
+            var time = System.DateTime.Now.Ticks.ToString();
             var o = time.Length - 2;
             var timePart = int.Parse(time.Remove(2, o));
                 

@@ -66,7 +66,7 @@ namespace SelsaRen.DataGenerator.OutputGenerators.LiveDB
                 {
                     cmd.CommandText = string.Format("DELETE FROM {0}WHERE {1}", m_table, UpdateCondition);
                     int affectedRows = cmd.ExecuteNonQuery();
-                    foreach (Generators.IGenerator gen in Generators)
+                    foreach (Generators.IGenerator gen in m_generators)
                     {
                         gen.Count = affectedRows;
                     }
