@@ -7,24 +7,8 @@ using SelsaRen.DataGenerator.Generators.Incremental;
 namespace SelsaRen.DataGenerator.Generators
 {
     [Serializable]
-    public class DateTimeIncrementalGenerator : BaseIncrementalGenerator<DateTime, TimeSpan, DateTime>
+    public class DateTimeIncrementalGenerator : DateTime2IncrementalGenerator
     {
-        public DateTimeIncrementalGenerator()
-        {
-            StartValue = new DateTime(1957, 1, 1);
-            MaxValue = DateTime.Now;
-            Increment = new TimeSpan(0, 1, 0, 0);
-        }
-
-        protected override DateTime Add(DateTime a, TimeSpan b)
-        {
-            return a + b;
-        }
-
-        protected override int CompareTo(DateTime a, DateTime b)
-        {
-            return a.CompareTo(b);
-        }
     }
 
     /// <summary>
