@@ -12,7 +12,7 @@ namespace SelsaRen.DataGenerator.Generators
     /// Root of all generators: count, seed, uniqueness and the share of NULLs a column's values get
     /// </summary>
     [Serializable]
-    public abstract class BaseGenerator : IGenerator
+    public abstract partial class BaseGenerator : IGenerator
     {
         protected int count = 100;
         protected int seed;
@@ -131,11 +131,20 @@ namespace SelsaRen.DataGenerator.Generators
         /// <summary>
         /// Values generated since the generation started
         /// </summary>
-        [XmlIgnore]
         public int ActualCount { get; set; }
 
+        [NonSerialized]
+        private Column m_selectedColumn;
+
+        /// <summary>
+        /// The column the values go to (not part of a copy of the generator)
+        /// </summary>
         [XmlIgnore]
-        public Column SelectedColumn { get; set; }
+        public Column SelectedColumn
+        {
+            get { return m_selectedColumn; }
+            set { m_selectedColumn = value; }
+        }
 
         /// <summary>
         /// Length of the column the values go to

@@ -633,7 +633,7 @@ namespace SelsaRen.DataGenerator.Generators
                 }
                 else
                 {
-                    result = Math.Round(((System.Data.SqlTypes.SqlDecimal)left).Value * Convert.ToDecimal(right), 2);
+                    result = Math.Round((left is decimal ? (decimal)left : ((System.Data.SqlTypes.SqlDecimal)left).Value) * Convert.ToDecimal(right), 2);
                 }
             }
             return result;

@@ -28,12 +28,14 @@ namespace SelsaRen.DataGenerator.Generators
         [XmlIgnore]
         public ITableGenerator TableGenerator { get; set; }
 
+        [XmlIgnore]
         public bool Loop
         {
             get { return TableGenerator.Loop; }
             set { TableGenerator.Loop = value; }
         }
 
+        [XmlIgnore]
         public bool Shuffle
         {
             get { return TableGenerator.Shuffle; }

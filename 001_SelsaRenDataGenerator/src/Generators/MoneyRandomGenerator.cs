@@ -87,13 +87,11 @@ namespace SelsaRen.DataGenerator.Generators
 
                 if (values[i] > MaxValue)
                 {
-                    var i_test = 2;
-                    values[i] = i_test;
+                    values[i] = MaxValue;
                 }
                 if (values[i] < MinValue)
                 {
-                    var i_test = 2;
-                    values[i] = i_test;
+                    values[i] = MinValue;
                 }
             }
             return cnt;

@@ -250,8 +250,8 @@ namespace SelsaRen.DataGenerator.Generators
 		/// <param name="isPastTense">Defines whether past tense action should be used</param>
 		private void AddAction(System.Text.StringBuilder sb, bool isPastTense)
 		{
-			int index = randomGenerator.Next(s_actions[isPastTense ? 0 : 1].Length);
-			sb.Append(s_actions[isPastTense ? 0 : 1][index]);
+			int index = randomGenerator.Next(s_actions[isPastTense ? 1 : 0].Length);
+			sb.Append(s_actions[isPastTense ? 1 : 0][index]);
 		}
 		/// <summary>
 		/// Generates and tags the value that depends on the current type of the text generator.
@@ -432,7 +432,7 @@ namespace SelsaRen.DataGenerator.Generators
 					if(retryCount > 20)
 					{
 						//texts are too small to generate all unique values or no variability is available.
-						return i - 1;
+						return i;
 					}
 				}
 				while(unique && check.Contains(values[i]));

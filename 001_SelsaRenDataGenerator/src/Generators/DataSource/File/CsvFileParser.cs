@@ -58,7 +58,7 @@ namespace SelsaRen.DataGenerator.Generators.DataSource.File
                             }
                             rows.Add(list.ToArray());
                         }
-                        if(maxCount != -1 && maxCount < rows.Count)
+                        if(maxCount != -1 && maxCount <= rows.Count)
                             break;
                     }
                 }

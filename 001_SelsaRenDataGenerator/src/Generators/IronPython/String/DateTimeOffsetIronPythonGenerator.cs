@@ -8,7 +8,7 @@ namespace SelsaRen.DataGenerator.Generators.IronPython.String
     /// other data sources in form of strings according to the scirpt.
     /// </summary>
     [Serializable()]
-    public class DateTimeOffsetIronPythonGenerator : BaseIronPythonGenerator<TimeSpan>
+    public class DateTimeOffsetIronPythonGenerator : BaseIronPythonGenerator<DateTimeOffset>
     {
     }
 }
