@@ -1358,7 +1358,7 @@ namespace SelsaRen.DataGenerator
                     contents = ".csv";
                     break;
                 case BaseOutputGenerator.OutputGeneratorType.GT_OUTPUT_EXCEL:
-                    contents = ".xml";
+                    contents = ".xlsx";
                     break;
                 case BaseOutputGenerator.OutputGeneratorType.GT_OUTPUT_JSON:
                     contents = ".json";

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using DevExpress.Spreadsheet;
+using SpreadsheetFormat = DevExpress.Spreadsheet.DocumentFormat;
 using SelsaRen.DataGenerator;
 using SelsaRen.DataGenerator.Generators;
 using SelsaRen.DataGenerator.Generators.Predefined;
@@ -176,7 +177,7 @@ CREATE TABLE People (
                 book.Worksheets[0].Cells[0, 0].Value = "Name";
                 book.Worksheets[0].Cells[1, 0].Value = "Ann";
                 book.Worksheets[0].Cells[2, 0].Value = "Bob";
-                book.SaveDocument(xlsx, DocumentFormat.Xlsx);
+                book.SaveDocument(xlsx, SpreadsheetFormat.Xlsx);
             }
             var excel = Gen<IGenerator>("Name", GT.GT_EXCEL_FILE);
             ((dynamic)excel).FileName = xlsx;

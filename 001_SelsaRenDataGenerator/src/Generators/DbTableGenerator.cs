@@ -38,7 +38,7 @@ namespace SelsaRen.DataGenerator.Generators
         }
 
         /// <summary>
-        /// Folder of the files an export writes
+        /// Folder of the files an export writes (the SQL export's single file goes there too)
         /// </summary>
         public static string ExportPath { get; set; }
 
@@ -120,6 +120,8 @@ namespace SelsaRen.DataGenerator.Generators
                 generator.Count = CountRows;
             string[] names = columns.Select(c => c.ToString()).ToArray();
             string file = Path.Combine(path ?? string.Empty, BaseTable.Name.Replace(@"\", "").Replace("/", ""));
+            if (!live)
+                ExportPath = path;
 
             BaseOutputGenerator output;
             switch (outputType)
@@ -130,9 +132,11 @@ namespace SelsaRen.DataGenerator.Generators
                     break;
                 case BaseOutputGenerator.OutputGeneratorType.GT_OUTPUT_TEXT:
                     output = new TextOutputGenerator(generators, Fresh(file + ".csv"), BaseTable.Name, names.ToList());
+                    output.GetDataWriter().DateFormat = GlobalOptions.Instance.ScriptOptions.DateFormat;
                     break;
                 case BaseOutputGenerator.OutputGeneratorType.GT_OUTPUT_XML:
                     output = new XmlOutputGenerator(generators, Fresh(file + ".xml"), columns.ToDictionary(c => c.ToString().Replace(" ", string.Empty), c => c.CSharpType), BaseTable.Name);
+                    output.GetDataWriter().DateFormat = GlobalOptions.Instance.ScriptOptions.DateFormat;
                     break;
                 case BaseOutputGenerator.OutputGeneratorType.GT_OUTPUT_JSON:
                     output = new JsonFileOutputGenerator(generators, Fresh(file + ".json"), BaseTable.Owner, BaseTable.Name, names);

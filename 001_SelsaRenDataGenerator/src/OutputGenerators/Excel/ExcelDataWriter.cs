@@ -146,7 +146,7 @@ namespace SelsaRen.DataGenerator.OutputGenerators.Excel
 					{
 						foreach (var byteVal in wrappedBytes.Bytes)
 						{
-							bytesVal += byteVal;
+							bytesVal += byteVal.ToString("X2");
 						}
 					}
 

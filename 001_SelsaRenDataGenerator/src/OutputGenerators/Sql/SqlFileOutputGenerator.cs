@@ -36,8 +36,8 @@ namespace SelsaRen.DataGenerator.OutputGenerators.Sql
         /// </summary>
         public static bool ExportToOneFile
         {
-            get { return m_exportToOneFile; }
-            set { m_exportToOneFile = value; }
+            get { return GlobalOptions.Instance.ScriptOptions.ExportToOneFile; }
+            set { GlobalOptions.Instance.ScriptOptions.ExportToOneFile = value; }
         }
 
         /// <summary>
@@ -159,9 +159,9 @@ namespace SelsaRen.DataGenerator.OutputGenerators.Sql
             }
             var outputGenerator = DataWriter as SqlFileDataWriter;
 
-            if (m_exportToOneFile)
+            if (ExportToOneFile)
             {
-                outputGenerator.FileName = DbTableGenerator.ExportPath + "\\ " + m_exportToOneFileName + ".sql";
+                outputGenerator.FileName = System.IO.Path.Combine(DbTableGenerator.ExportPath, m_exportToOneFileName + ".sql");
             }
             if (options.ApplyDateFormat)
             {

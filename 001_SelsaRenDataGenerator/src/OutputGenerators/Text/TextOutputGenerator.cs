@@ -148,7 +148,7 @@ namespace SelsaRen.DataGenerator.OutputGenerators.Text
                     }
                     else
                     {
-                        stringBuilder.Append(((DateTime)value).ToString("dd-MMM-yyyy"));
+                        stringBuilder.Append(((DateTime)value).ToString(GlobalOptions.Instance.ScriptOptions.DateFormat));
                     }
                 }
                 else if (columnType == typeof(string))

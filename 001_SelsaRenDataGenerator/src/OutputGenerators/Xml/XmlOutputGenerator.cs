@@ -152,7 +152,7 @@ namespace SelsaRen.DataGenerator.OutputGenerators.Xml
 
                     foreach (byte b in ((WrappedBytes)row[i]).Bytes)
                     {
-                        res += b;
+                        res += b.ToString("X2");
                     }
 
                     values[i] = res;
