@@ -14,7 +14,6 @@ namespace SelsaRen.Tests.DataGenerator
     /// <summary>
     /// The CSV, JSON, XML and Excel outputs of a script schema, read back; the previews show what the files hold
     /// </summary>
-    [Collection("GlobalOptions")]
     public class FileOutputTests : IDisposable
     {
         private const string Schema = @"

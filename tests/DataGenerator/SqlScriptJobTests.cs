@@ -14,7 +14,6 @@ namespace SelsaRen.Tests.DataGenerator
     /// <summary>
     /// From a SQL script schema to the INSERT script, as the program does it (GetDataFromScript, sorted tables, GenerateOutput)
     /// </summary>
-    [Collection("GlobalOptions")]
     public class SqlScriptJobTests : IDisposable
     {
         internal const string Schema = @"
