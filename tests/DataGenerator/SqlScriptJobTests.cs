@@ -17,6 +17,13 @@ namespace SelsaRen.Tests.DataGenerator
     public class SqlScriptJobTests : IDisposable
     {
         internal const string Schema = @"
+CREATE TABLE [sales].[Order] (
+    [OrderId] int NOT NULL PRIMARY KEY,
+    [CustomerId] int NOT NULL REFERENCES [dbo].[Customer]([Id]),
+    [Flag] tinyint NULL UNIQUE,
+    [Amount] decimal(8, 2) NOT NULL
+)
+GO
 CREATE TABLE [dbo].[Customer] (
     [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [Code] char(6) NOT NULL UNIQUE,
@@ -25,13 +32,6 @@ CREATE TABLE [dbo].[Customer] (
     [Joined] datetime2 NULL,
     [Photo] varbinary(16) NULL,
     [Token] uniqueidentifier NOT NULL
-)
-GO
-CREATE TABLE [sales].[Order] (
-    [OrderId] int NOT NULL PRIMARY KEY,
-    [CustomerId] int NOT NULL REFERENCES [dbo].[Customer]([Id]),
-    [Flag] tinyint NULL UNIQUE,
-    [Amount] decimal(8, 2) NOT NULL
 )
 ";
 
@@ -108,7 +108,7 @@ CREATE TABLE [sales].[Order] (
         public void NullsGoOnlyWhereTheColumnAllowsThem()
         {
             DataGeneratorProject project = Load(60);
-            Table customer = project.Tables[0];
+            Table customer = project.Tables[1];
             customer.AllowNull = true;
             customer.PercentageOfNull = 50;
             foreach (Column c in customer.Generator.Columns.Where(c => c.Generator != null))
@@ -150,7 +150,7 @@ CREATE TABLE [sales].[Order] (
         public void VerifyWarnsOfTooFewUniqueValuesAndParentRows()
         {
             DataGeneratorProject project = Load(10);
-            Table order = project.Tables[1];
+            Table order = project.Tables[0];
             order.CountRows = 300;
 
             List<DataGeneratorWarning> warnings = project.Verify(allowModifyGenerator: true);
