@@ -31,7 +31,8 @@ CREATE TABLE [dbo].[Customer] (
     [Score] int NULL CHECK ([Score] >= 10 AND [Score] <= 20),
     [Joined] datetime2 NULL,
     [Photo] varbinary(16) NULL,
-    [Token] uniqueidentifier NOT NULL
+    [Token] uniqueidentifier NOT NULL,
+    [Twice] AS ([Score] * 2)
 )
 ";
 
@@ -90,7 +91,7 @@ CREATE TABLE [dbo].[Customer] (
             List<Dictionary<string, string>> orders = Rows("Order");
             Assert.Equal(30, customers.Count);
             Assert.Equal(30, orders.Count);
-            Assert.DoesNotContain("Id", customers[0].Keys);
+            Assert.Equal(new[] { "Code", "Name", "Score", "Joined", "Photo", "Token" }, customers[0].Keys);
             Assert.All(customers, c => Assert.Matches(@"^N'\w{6}'$", c["Code"]));
             Assert.Equal(30, customers.Select(c => c["Code"]).Distinct().Count());
             Assert.All(customers, c => Assert.InRange(int.Parse(c["Score"]), 10, 20));
