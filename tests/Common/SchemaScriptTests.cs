@@ -12,6 +12,10 @@ namespace SelsaRen.Tests.Common
     public class SchemaScriptTests
     {
         private const string Shop = @"
+USE [master]
+GO
+CREATE DATABASE [Shop]
+GO
 USE [Shop]
 GO
 /* types */
@@ -42,6 +46,12 @@ GO
 ALTER TABLE [sales].[Order] WITH CHECK ADD CONSTRAINT [CK_Order_Placed] CHECK (([Placed]>dateadd(year,(-1),getdate())))
 GO
 ALTER TABLE [sales].[Order] ADD CONSTRAINT [DF_Code] DEFAULT ('A000') FOR [Code]
+GO
+ALTER TABLE [sales].[Order] CHECK CONSTRAINT [CK_Order_Placed]
+GO
+CREATE NONCLUSTERED INDEX [IX_Order_Placed] ON [sales].[Order] ([Placed] ASC) INCLUDE ([Code]) WITH (PAD_INDEX = OFF) ON [PRIMARY]
+GO
+EXEC sys.sp_addextendedproperty @name=N'MS_Description', @value=N'Orders' , @level0type=N'SCHEMA',@level0name=N'sales'
 GO
 CREATE VIEW [dbo].[BigCustomers] AS SELECT [Id] FROM [dbo].[Customer] WHERE [Balance] > 1000
 GO

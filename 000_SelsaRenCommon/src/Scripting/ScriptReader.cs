@@ -43,7 +43,6 @@ namespace SelsaRen.Common.Scripting
         private string m_batch;
         private List<SqlToken> m_tokens;
         private int m_pos;
-        private bool m_databaseNamed;
 
         public ScriptReader(SqlDatabase db, FormatProvider formater, Action<string> error)
         {
@@ -235,9 +234,8 @@ namespace SelsaRen.Common.Scripting
             if (token.Is("USE"))
             {
                 string name = ReadName();
-                if (!m_databaseNamed)
+                if (Tables.Count == 0)
                     m_db.Name = name;
-                m_databaseNamed = true;
             }
             else if (token.Is("IF"))
             {

@@ -75,7 +75,7 @@ namespace SelsaRen.Common.Scripting
         public event Action<string> OnIncrementProgress;
 
         /// <summary>
-        /// Reads the structure from script files: the first USE names the database, else the first file's name
+        /// Reads the structure from script files: the USE in force at the first table names the database, else the first file's name
         /// </summary>
         public void Init(MetadataSource source)
         {
