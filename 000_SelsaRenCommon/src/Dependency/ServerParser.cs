@@ -144,12 +144,9 @@ namespace SelsaRen.Common.Dependency
             var order = new List<ParsedObject>();
             while (left.Count > 0)
             {
-                ParsedObject next = left.FirstOrDefault(o => o.Table == null
-                    || !o.Table.ForeignKeys.Any(fk => fk.RefTable != o.Table && left.Any(p => p.Table == fk.RefTable)));
-                if (next == null)
-                {
-                    next = left.OrderBy(o => o.Table.ForeignKeys.Count(fk => fk.RefTable != o.Table && left.Any(p => p.Table == fk.RefTable))).First();
-                }
+                Func<ParsedObject, int> unresolved = o => o.Table == null ? 0
+                    : o.Table.ForeignKeys.Count(fk => fk.RefTable != o.Table && left.Any(p => p.Table == fk.RefTable));
+                ParsedObject next = left.FirstOrDefault(o => unresolved(o) == 0) ?? left.OrderBy(unresolved).First();
                 order.Add(next);
                 left.Remove(next);
             }

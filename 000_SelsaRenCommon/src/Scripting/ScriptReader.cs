@@ -736,7 +736,7 @@ namespace SelsaRen.Common.Scripting
             do
             {
                 trigger.IsInsert |= Accept("INSERT");
-                trigger.IsUpdate |= Accept("UPDATE");
+                Accept("UPDATE");
                 trigger.IsDelete |= Accept("DELETE");
             } while (Accept(","));
             m_triggers.Add(Tuple.Create(trigger, tableName[0], tableName[1]));

@@ -446,8 +446,6 @@ namespace SelsaRen.Common.Scripting
 
         public bool IsInsert { get; set; }
 
-        public bool IsUpdate { get; set; }
-
         public bool IsDelete { get; set; }
     }
 

@@ -238,7 +238,7 @@ namespace SelsaRen.DataGenerator.Generators
     {
         protected override byte[] GetValue(string item)
         {
-            return new VarBinaryCSVGenerator().Convert(item);
+            return VarBinaryCSVGenerator.FromHex(item);
         }
     }
 

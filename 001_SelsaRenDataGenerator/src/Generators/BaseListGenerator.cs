@@ -274,7 +274,7 @@ namespace SelsaRen.DataGenerator.Generators
     {
         protected override byte[] Parse(string text)
         {
-            return new VarBinaryCSVGenerator().Convert(text);
+            return VarBinaryCSVGenerator.FromHex(text);
         }
     }
 
@@ -328,7 +328,7 @@ namespace SelsaRen.DataGenerator.Generators
     {
         protected override byte[] Parse(string text)
         {
-            return new VarBinaryCSVGenerator().Convert(text);
+            return VarBinaryCSVGenerator.FromHex(text);
         }
     }
 

@@ -99,10 +99,10 @@ namespace SelsaRen.DataGenerator.Generators
     {
         protected override byte[] GetValue(string item)
         {
-            return Convert(item);
+            return FromHex(item);
         }
 
-        internal byte[] Convert(string item)
+        internal static byte[] FromHex(string item)
         {
             List<byte> bytes = new List<byte>();
             for (int i = 0; i < item.Length; i += 2)

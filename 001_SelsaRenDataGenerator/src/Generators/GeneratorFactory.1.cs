@@ -220,9 +220,13 @@ namespace SelsaRen.DataGenerator.Generators
             long count = int.MaxValue;
             if (generator is BitRandomGenerator)
                 count = 2;
-            else if (generator != null && generator.GetType().BaseType != null && generator.GetType().BaseType.IsGenericType
-                && generator.GetType().BaseType.GetGenericTypeDefinition() == typeof(BaseListGenerator<>))
-                count = ((System.Collections.IList)generator.GetType().GetProperty("Values").GetValue(generator)).Cast<object>().Distinct().Count();
+            else if (generator is IListGenerator)
+            {
+                var values = new HashSet<object>();
+                for (System.Collections.IEnumerator list = ((IListGenerator)generator).GetListData(); list.MoveNext();)
+                    values.Add(list.Current);
+                count = values.Count;
+            }
             else if (generator != null)
             {
                 object min = generator.GetType().GetProperty("MinValue")?.GetValue(generator);
