@@ -20,7 +20,6 @@ using SelsaRen.Common.Cli;
 using SelsaRen.Common.Misc;
 using SelsaRen.Updater;
 using DevExpress.LookAndFeel;
-using SelsaRen.Common.UI.Classes;
 using SelsaRen.Common.ReactiveTelemetry;
 
 namespace SelsaRen.Generate
@@ -121,33 +120,36 @@ namespace SelsaRen.Generate
 
         private static void InitializeOptions()
         {
-            GlobalOptions.Instance = GenerateCommon.Instance.DeserializeObject(GlobalOptions.Instance, GenerateCommon.Instance.OptionsDeployPath) as GlobalOptions;
-
-            GlobalOptions.Instance.CsvOptions = new CsvOptions() { Delimiter = ',', ShowColumnHeaders = true };
-            GlobalOptions.Instance.JsonOptions = new JsonOptions { ExportAsArray = true };
-            GlobalOptions.Instance.ExcelOptions = new ExcelOptions { Author = string.Empty, Header = true, Legal = "Copyright " };
+            var loadedOptions = GenerateCommon.Instance.DeserializeObject(GlobalOptions.Instance, GenerateCommon.Instance.OptionsDeployPath) as GlobalOptions;
+            GlobalOptions.Instance = loadedOptions ?? GlobalOptions.Instance;
 
             if (GlobalOptions.Instance.GeneralOptions == null)
             {
                 GlobalOptions.Instance.GeneralOptions = new GeneralOptions { ShowNewProjectDialog = true, ShowActionPlan = true, ShowFilterRow = false, MaxNumberOfRecentFiles = 7, NoStartUpAction = false, ShowPatches = true, CheckForUpdatesAtStartup = true, ShowLastOpenedProject = false };
             }
 
-            GlobalOptions.Instance.MainGridColumnVisibility = new MainGridColumnVisibility
+            if (loadedOptions == null)
             {
-                Keys = true,
-                Defaults = true,
-                Identity = true,
-                DataType = true,
-                Unique = true,
-                Nullable = true,
-                Constraints = true,
-                Triggers = true,
-                Generator = true,
-                Warnings = true
-            };
+                GlobalOptions.Instance.CsvOptions = new CsvOptions() { Delimiter = ',', ShowColumnHeaders = true };
+                GlobalOptions.Instance.JsonOptions = new JsonOptions { ExportAsArray = true };
+                GlobalOptions.Instance.ExcelOptions = new ExcelOptions { Author = string.Empty, Header = true, Legal = "Copyright " };
 
-            GlobalOptions.Instance.DatabaseOptions = new DatabaseOptions
-            {
+                GlobalOptions.Instance.MainGridColumnVisibility = new MainGridColumnVisibility
+                {
+                    Keys = true,
+                    Defaults = true,
+                    Identity = true,
+                    DataType = true,
+                    Unique = true,
+                    Nullable = true,
+                    Constraints = true,
+                    Triggers = true,
+                    Generator = true,
+                    Warnings = true
+                };
+
+                GlobalOptions.Instance.DatabaseOptions = new DatabaseOptions
+                {
 	            NumberOfRows = 100,
 	            PercentageOfNull = 0,
 	            ClearData = false,
@@ -160,10 +162,10 @@ namespace SelsaRen.Generate
 	            Unique = false,
 	            AllowNull = false,
 	            UserDefinedFolder = GenerateCommon.Instance.UserDefinedDefaultPath
-            };
+                };
 
-            GlobalOptions.Instance.ScriptOptions = new ScriptOptions
-            {
+                GlobalOptions.Instance.ScriptOptions = new ScriptOptions
+                {
 	            ApplyDateFormat = true,
 	            Author = string.Empty,
 	            BatchSize = 500,
@@ -180,7 +182,8 @@ namespace SelsaRen.Generate
 	            NoBatching = false,
 	            SetIdentityInsertOn = false,
 	            ExportPath = GenerateCommon.Instance.DefaultExportFolder
-            };
+                };
+            }
 
             if (GlobalOptions.Instance.CliSettings == null)
             {
@@ -203,9 +206,6 @@ namespace SelsaRen.Generate
             ProductInfo.Instance.Initialize(SelsaRenProductId.SelsaRenData, null);
 
             TmpArgs = args;
-
-            Application.EnableVisualStyles();
-            Application.SetCompatibleTextRenderingDefault(false);
 
             Core.ProjectManagement.Logging.InitializeLogging();
             Logger.Info("{0} {1}", ProductInfo.Instance.ProductName, ProductInfo.Instance.FormatVersion);
@@ -289,6 +289,8 @@ namespace SelsaRen.Generate
                 }
                 else
                 {
+                    Application.EnableVisualStyles();
+                    Application.SetCompatibleTextRenderingDefault(false);
                     Telemetry.Instance.Start(false);
                     if (GenerateCommon.Instance.IsFromAddin)
                     {
@@ -324,15 +326,10 @@ namespace SelsaRen.Generate
 			// parsing the parameters
 			ComConsole.InitializeConsoleMode(args);
 
-            ComConsole.UninitializeConsoleMode();
-
-            // processing 
-            int ret = new GenerateProcessor().Process(args);
-
             bool customOutput = false;
             foreach (string arg in args)
             {
-                if ((arg.Contains("/out")) || (arg.Contains("/out_to")) || (arg.Contains("/hth")) || (arg.Contains("/help_to_html")))
+                if ((arg.StartsWith("/out:")) || (arg.Contains("/out_to")) || (arg.Contains("/hth")) || (arg.Contains("/help_to_html")))
                 {
                     customOutput = true;
                     break;
@@ -350,6 +347,9 @@ namespace SelsaRen.Generate
                     }
                 }
             }
+
+            // processing 
+            int ret = new GenerateProcessor().Process(args);
 
             ComConsole.UninitializeConsoleMode();
 

@@ -38,6 +38,11 @@ namespace SelsaRen.Common.Db
         public string Password { get; set; }
 
         /// <summary>
+        /// Seconds to wait for the connection
+        /// </summary>
+        public int Timeout { get; set; } = 15;
+
+        /// <summary>
         /// Whether the session keeps a password
         /// </summary>
         public bool StoreEncryptedPassword

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 
@@ -44,6 +45,7 @@ namespace SelsaRen.Common.Scripting
     public class Scripting : IScripting
     {
         private MetadataSource m_source;
+        private SqlConnection m_connection;
 
         public Scripting()
         {
@@ -80,6 +82,14 @@ namespace SelsaRen.Common.Scripting
         public void Init(MetadataSource source)
         {
             m_source = source;
+        }
+
+        /// <summary>
+        /// Reads the schema of the connection's database
+        /// </summary>
+        public void Init(SqlConnection connection)
+        {
+            m_connection = connection;
         }
 
         public void Reload()

@@ -35,6 +35,10 @@ namespace SelsaRen.DataGenerator.Generators
 		/// <summary>
 		/// Represents decreasing order of hexadecimal characters
 		/// </summary>
-		SequenceOfHexCharsInDecrementOrder
+		SequenceOfHexCharsInDecrementOrder,
+		/// <summary>
+		/// No counter
+		/// </summary>
+		None
 	}
 }

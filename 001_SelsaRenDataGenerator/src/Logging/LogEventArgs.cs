@@ -15,6 +15,8 @@ namespace SelsaRen.DataGenerator.Logging
 
         public LogEventArgs() { }
 
+        public LogEventArgs(String _msg, LogLevel _level, Exception _exception, Table _table) : this(_msg, _level, _exception, _table, null) { }
+
         public LogEventArgs(String _msg, LogLevel _level, Exception _exception, Table _table, Column _column)
         {
             msg = _msg;

@@ -86,6 +86,24 @@ namespace SelsaRen.DataGenerator.Objects
         public DataGeneratorProject.GeneratorType GeneratorType { get; set; }
 
         /// <summary>
+        /// The generator the column is shown with
+        /// </summary>
+        [XmlIgnore]
+        public IGenerator CorrectGenerator
+        {
+            get { return Generator; }
+        }
+
+        /// <summary>
+        /// The generator as messages name it
+        /// </summary>
+        [XmlIgnore]
+        public string GeneratorStatement
+        {
+            get { return Generator == null ? string.Empty : Generator.ToString(); }
+        }
+
+        /// <summary>
         /// Whether a unique constraint or index holds the column
         /// </summary>
         public bool IsUnique

@@ -11,7 +11,7 @@ namespace SelsaRen.Generate.Core
 
         public string Description { get; set; }
 
-        public ActionPlan.OperationType ActionType { get; set; }
+        public SelsaRen.DataGenerator.ActionPlan.OperationType ActionType { get; set; }
 
         public string ActionName { get; set; }
 

@@ -7,11 +7,8 @@ using SelsaRen.Generate.Properties;
 using SelsaRen.Common.BusinessLogic;
 using System.Windows.Forms;
 using SelsaRen.Common.UI;
-using SelsaRen.Common.ProcessCommunication.Local;
 using System.IO;
-using SelsaRen.Common.Notifications;
 using SelsaRen.Common.Misc;
-using SelsaRen.Common.Scripting.Publish;
 namespace SelsaRen.Generate.Core
 {
     public class GenerateInfo: IProductInfo

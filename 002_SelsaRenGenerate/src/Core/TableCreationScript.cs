@@ -3,10 +3,9 @@ namespace SelsaRen.Generate.Core
 	using System;
 	using System.Globalization;
 	using System.IO;
-	using Scripting;
 	using ViewModel.Common;
     using SelsaRen.Common.Scripting;
-    using SelsaRen.Common.Dependency.ServerParser;
+    using static SelsaRen.Common.Dependency.ServerParser;
     using SelsaRen.Common.Dependency;
     using SelsaRen.Common.UI.Forms;
     using SelsaRen.Generate.Properties;

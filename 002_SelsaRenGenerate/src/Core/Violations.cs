@@ -118,7 +118,7 @@ namespace SelsaRen.Generate.Core
                 this.RemoveWarning(c, args);
             }
 
-            LogEventArgs dbUniqueInfo = new LogEventArgs(string.Format(GuiStrings.INFO_1, c.BaseColumn.Name), LogLevel.Information, null, t, c);
+            LogEventArgs dbUniqueInfo = new LogEventArgs(string.Format(GuiStrings.INFO_1, c.BaseColumn.Name), LogLevel.Info, null, t, c);
 
             if (c.Generator != null && c.Generator.DbUnique && !c.Generator.Unique)
             {
@@ -130,7 +130,7 @@ namespace SelsaRen.Generate.Core
                 this.RemoveWarning(c, dbUniqueInfo);
             }
 
-            LogEventArgs uniqueInfo = new LogEventArgs(string.Format(GuiStrings.INFO_2, c.BaseColumn.Name, t.BaseTable.QualifiedName), LogLevel.Information, null, t, c);
+            LogEventArgs uniqueInfo = new LogEventArgs(string.Format(GuiStrings.INFO_2, c.BaseColumn.Name, t.BaseTable.QualifiedName), LogLevel.Info, null, t, c);
 
             if (c.Generator != null && c.Generator.Unique && t.BaseTable.RowCount > 0 && !t.ClearData)
             {
@@ -173,7 +173,7 @@ namespace SelsaRen.Generate.Core
 					text = string.Format("Table {0} containts {1} delete triggers. {2}", table.ToString(), list.Count.ToString(), text2);
 				}
 
-                LogEventArgs item = new LogEventArgs(text, LogLevel.Information, null, table);
+                LogEventArgs item = new LogEventArgs(text, LogLevel.Info, null, table);
 				if (isClearData)
 				{
 					table.Warnings.Add(item);

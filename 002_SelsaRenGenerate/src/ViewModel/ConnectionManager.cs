@@ -12,18 +12,17 @@ using SelsaRen.Common.UI.Forms;
 using SelsaRen.DataGenerator;
 using SelsaRen.DataGenerator.CustomTypes;
 using SelsaRen.DataGenerator.Generators;
+using SelsaRen.DataGenerator.Generators.Other;
 using SelsaRen.DataGenerator.Generators.Predefined;
 using SelsaRen.DataGenerator.Helpers;
 using SelsaRen.DataGenerator.Objects;
 using SelsaRen.Generate.Core;
 using SelsaRen.Generate.Core.ProjectManagement;
 using SelsaRen.Generate.Core.ProjectsManagement;
-using SelsaRen.Generate.Core.WarningHandling;
 using SelsaRen.Generate.Enums;
 using SelsaRen.Generate.Properties;
 using SelsaRen.Generate.UI;
 using SelsaRen.Generate.UI.Controls;
-using SelsaRen.Generate.UI.Controls.GeneratorsUI.StandardGenerators.CSV;
 using SelsaRen.Generate.UI.Controls.GeneratorsUI.StandardGenerators.ManualForeignKey;
 using SelsaRen.Generate.UI.Controls.GeneratorsUI.StandardGenerators.Query;
 using SelsaRen.Generate.UI.Controls.GeneratorsUI.StandardGenerators.Table;
@@ -588,13 +587,13 @@ namespace SelsaRen.Generate.ViewModel
                                 }
                                 if (GenerateProcessor.RowCountApplied == true)
                                 {
-                                    gc.Tables[i].Generator.GenerationCountType = DataGenerator.Generators.DbTableGenerator.TableGenerationCountType.GenerateByRowCount;
+                                    gc.Tables[i].Generator.GenerationCountType = DataGenerator.Generators.DbTableGenerator.TableGenerationCountType.GENERATE_BY_COUNT;
                                     gc.Tables[i].CountRows = GenerateProcessor.TotalRows;
                                 }
                                 else
                                 {
                                     TimeSpan ts = TimeSpan.FromSeconds(GenerateProcessor.ExecutionTime);
-                                    gc.Tables[i].Generator.GenerationCountType = DataGenerator.Generators.DbTableGenerator.TableGenerationCountType.GenerateByTimeLimit;
+                                    gc.Tables[i].Generator.GenerationCountType = DataGenerator.Generators.DbTableGenerator.TableGenerationCountType.GENERATE_BY_TIME;
                                     gc.Tables[i].Generator.CountTime = ts;
                                 }
                                 if (GenerateProcessor.AllowNullApplied == true)
@@ -640,13 +639,13 @@ namespace SelsaRen.Generate.ViewModel
 
                         if (GenerateProcessor.RowCountApplied == true)
                         {
-                            gc.Tables[i].Generator.GenerationCountType = DataGenerator.Generators.DbTableGenerator.TableGenerationCountType.GenerateByRowCount;
+                            gc.Tables[i].Generator.GenerationCountType = DataGenerator.Generators.DbTableGenerator.TableGenerationCountType.GENERATE_BY_COUNT;
                             gc.Tables[i].CountRows = GenerateProcessor.TotalRows;
                         }
                         else
                         {
                             TimeSpan ts = TimeSpan.FromSeconds(GenerateProcessor.ExecutionTime);
-                            gc.Tables[i].Generator.GenerationCountType = DataGenerator.Generators.DbTableGenerator.TableGenerationCountType.GenerateByTimeLimit;
+                            gc.Tables[i].Generator.GenerationCountType = DataGenerator.Generators.DbTableGenerator.TableGenerationCountType.GENERATE_BY_TIME;
                             gc.Tables[i].Generator.CountTime = ts;
                         }
                         if (GenerateProcessor.AllowNullApplied == true)
@@ -1144,7 +1143,7 @@ namespace SelsaRen.Generate.ViewModel
             var column = col;
             string oldColumnName = column.BaseColumn.Name;
             column.BaseColumn.Name = baseColumnName;
-            var generatorType = DataGeneratorProject.GeneratorType.Predefined;
+            var generatorType = DataGeneratorProject.GeneratorType.GT_PREDEFINED;
             column.GeneratorType = generatorType;
 
             try
@@ -1185,7 +1184,7 @@ namespace SelsaRen.Generate.ViewModel
 
             if (gen is ICSVGenerator)
             {
-                CsvHelperDx.ReadyForGenerate(column, gen as ICSVGenerator);
+                CsvHelper.ReadyForGenerate(column, gen as ICSVGenerator);
             }
             else if (gen is IDirectoryGenerator)
             {

@@ -1,8 +1,7 @@
 using SelsaRen.Common.Logging;
 using SelsaRen.Common.UI.Forms;
 using SelsaRen.DataGenerator;
-using SelsaRen.DataGenerator.Constants;
-using SelsaRen.DataGenerator.DataGeneratorProject;
+using static SelsaRen.DataGenerator.DataGeneratorProject;
 using SelsaRen.DataGenerator.Objects;
 using SelsaRen.DataGenerator.OutputGenerators;
 using SelsaRen.Generate.Core.ApplicationTelemetry.Sensors;
@@ -11,7 +10,6 @@ using SelsaRen.Generate.UI;
 using SelsaRen.Generate.UI.Controls;
 using SelsaRen.Generate.UI.Forms;
 using SelsaRen.Generate.ViewModel.Common;
-using SelsaRen.Generate.ViewModel.Common.Application;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
@@ -116,7 +114,7 @@ namespace SelsaRen.Generate.Core.Exporting
                 GenerateCommon.Instance.Data.BeforeScripts.Add(AdditionalScriptService.Instance.PreGenerationScript);
             }
             //If Custom option is applied
-            else if (GenerateCommon.Instance.Data.AdditionalPreScriptType == ScriptType.Embedded && !string.IsNullOrEmpty(AdditionalScriptService.Instance.PreProcessingEmbeddedScript))
+            else if (GenerateCommon.Instance.Data.AdditionalPreScriptType == ScriptType.Internal && !string.IsNullOrEmpty(AdditionalScriptService.Instance.PreProcessingEmbeddedScript))
             {
                 GenerateCommon.Instance.Data.BeforeScripts.Add(AdditionalScriptService.Instance.PreProcessingEmbeddedScript);
             }
@@ -128,7 +126,7 @@ namespace SelsaRen.Generate.Core.Exporting
                 GenerateCommon.Instance.Data.AfterScripts.Add(AdditionalScriptService.Instance.PostGenerationScript);
             }
             //If Custom option is applied
-            else if (GenerateCommon.Instance.Data.AdditionalPostScriptType == ScriptType.Embedded && !string.IsNullOrEmpty(AdditionalScriptService.Instance.PostProcessingEmbeddedScript))
+            else if (GenerateCommon.Instance.Data.AdditionalPostScriptType == ScriptType.Internal && !string.IsNullOrEmpty(AdditionalScriptService.Instance.PostProcessingEmbeddedScript))
             {
                 GenerateCommon.Instance.Data.AfterScripts.Add(AdditionalScriptService.Instance.PostProcessingEmbeddedScript);
             }
@@ -292,7 +290,7 @@ namespace SelsaRen.Generate.Core.Exporting
                 dataSensor.Start();
                 //Generate to database
                 m_totalRows += GenerateCommon.Instance.Data.GenerateOutput(realConStrings,
-                    BaseOutputGenerator.OutputGeneratorType.Database);
+                    BaseOutputGenerator.OutputGeneratorType.GT_OUTPUT_LIVE);
 
                 end = DateTime.Now;
                 dataSensor.Finished(m_totalRows);

@@ -1,12 +1,9 @@
-using SelsaRen.Generate.Core.ApplicationTelemetry.Constants;
 using SelsaRen.Generate.Core.HelperMethods;
 using SelsaRen.Generate.UI;
 using SelsaRen.Generate.UI.Controls;
 using SelsaRen.Generate.UI.Controls.Dialogs;
 using SelsaRen.Generate.UI.Forms;
 using SelsaRen.Generate.ViewModel.Common;
-using SelsaRen.Generate.ViewModel.Common.Application;
-using SelsaRen.Generate.ViewModel.Common.Application.Constants;
 using System.ComponentModel;
 using System.Windows.Forms;
 using GenerateCommon = SelsaRen.Generate.ViewModel.Common.GenerateCommon;

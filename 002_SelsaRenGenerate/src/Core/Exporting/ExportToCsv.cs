@@ -9,13 +9,9 @@ using SelsaRen.Common.Logging;
 using SelsaRen.Common.UI.Forms;
 using SelsaRen.DataGenerator;
 using SelsaRen.DataGenerator.OutputGenerators;
-using SelsaRen.DataGenerator.UserActionLog;
-using SelsaRen.DataGenerator.UserActionLog.Csv;
-using SelsaRen.Generate.Controls;
 using SelsaRen.Generate.Core.ApplicationTelemetry.Sensors;
 using SelsaRen.Generate.Core.HelperMethods;
 using SelsaRen.Generate.Core.ProjectsManagement;
-using SelsaRen.Generate.Core.UserActionLog;
 using SelsaRen.Generate.Enums;
 using SelsaRen.Generate.Properties;
 using SelsaRen.Generate.UI;
@@ -124,7 +120,7 @@ namespace SelsaRen.Generate.Core.Exporting
                                                     TelemetryStrings.FeatureNameExportToCsv);
                 sensor.SetData(GenerateCommon.Instance.Data.Tables);
                 sensor.Start();
-                m_totalRows = GenerateCommon.Instance.Data.GenerateOutput(m_path, BaseOutputGenerator.OutputGeneratorType.CSV);
+                m_totalRows = GenerateCommon.Instance.Data.GenerateOutput(m_path, BaseOutputGenerator.OutputGeneratorType.GT_OUTPUT_TEXT);
                 sensor.Finished(m_totalRows);
             }
             catch (ThreadAbortException)

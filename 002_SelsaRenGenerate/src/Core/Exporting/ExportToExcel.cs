@@ -1,14 +1,12 @@
 using SelsaRen.Common.Logging;
 using SelsaRen.Common.UI.Forms;
-using SelsaRen.DataGenerator.DataGeneratorProject;
+using static SelsaRen.DataGenerator.DataGeneratorProject;
 using SelsaRen.DataGenerator.OutputGenerators;
 using SelsaRen.Generate.Core.ApplicationTelemetry.Sensors;
 using SelsaRen.Generate.Core.HelperMethods;
 using SelsaRen.Generate.UI;
 using SelsaRen.Generate.UI.Forms;
 using SelsaRen.Generate.ViewModel.Common;
-using SelsaRen.Generate.ViewModel.Common.Application;
-using SelsaRen.Generate.ViewModel.Common.Application.Constants;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -98,7 +96,7 @@ namespace SelsaRen.Generate.Core.Exporting
                 dataSensor.SetData(GenerateCommon.Instance.Data.Tables);
                 dataSensor.Start();
                 m_totalRows = GenerateCommon.Instance.Data.GenerateOutput(
-                    m_path, BaseOutputGenerator.OutputGeneratorType.Excel, null);
+                    m_path, BaseOutputGenerator.OutputGeneratorType.GT_OUTPUT_EXCEL, null);
                 dataSensor.Finished(m_totalRows);
             }
             catch (System.Threading.ThreadAbortException ex)

@@ -1,13 +1,12 @@
 using SelsaRen.Common.Logging;
 using SelsaRen.Common.UI.Forms;
-using SelsaRen.DataGenerator.DataGeneratorProject;
+using static SelsaRen.DataGenerator.DataGeneratorProject;
 using SelsaRen.DataGenerator.OutputGenerators;
 using SelsaRen.Generate.Core.ApplicationTelemetry.Sensors;
 using SelsaRen.Generate.Core.HelperMethods;
 using SelsaRen.Generate.UI;
 using SelsaRen.Generate.UI.Forms;
 using SelsaRen.Generate.ViewModel.Common;
-using SelsaRen.Generate.ViewModel.Common.Application;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -87,7 +86,7 @@ namespace SelsaRen.Generate.Core.Exporting
                 dataSensor.SetData(GenerateCommon.Instance.Data.Tables);
                 dataSensor.Start();
                 m_totalRows = GenerateCommon.Instance.Data.GenerateOutput(m_path,
-                    BaseOutputGenerator.OutputGeneratorType.JSON, null);
+                    BaseOutputGenerator.OutputGeneratorType.GT_OUTPUT_JSON, null);
                 dataSensor.Finished(m_totalRows);
             }
             catch (System.Threading.ThreadAbortException ex)

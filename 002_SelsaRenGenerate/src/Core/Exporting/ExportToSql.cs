@@ -9,15 +9,10 @@ using SelsaRen.Common.UI.Forms;
 using SelsaRen.DataGenerator;
 using SelsaRen.DataGenerator.OutputGenerators;
 using SelsaRen.DataGenerator.OutputGenerators.Sql;
-using SelsaRen.DataGenerator.UserActionLog;
-using SelsaRen.DataGenerator.UserActionLog.Csv;
-using SelsaRen.DataGenerator.UserActionLog.Sql;
-using SelsaRen.Generate.Controls;
 using SelsaRen.Generate.Core.ApplicationTelemetry.Sensors;
 using SelsaRen.Generate.Core.HelperMethods;
 using SelsaRen.Generate.Core.ProjectManagement;
 using SelsaRen.Generate.Core.ProjectsManagement;
-using SelsaRen.Generate.Core.UserActionLog;
 using SelsaRen.Generate.Enums;
 using SelsaRen.Generate.Properties;
 using SelsaRen.Generate.UI;
@@ -99,7 +94,7 @@ namespace SelsaRen.Generate.Core.Exporting
                                                     TelemetryStrings.FeatureNameExportToCsv);
                 sensor.SetData(GenerateCommon.Instance.Data.Tables);
                 sensor.Start();
-                m_totalRows = GenerateCommon.Instance.Data.GenerateOutput(m_path, BaseOutputGenerator.OutputGeneratorType.SQL);
+                m_totalRows = GenerateCommon.Instance.Data.GenerateOutput(m_path, BaseOutputGenerator.OutputGeneratorType.GT_OUTPUT_SQL);
                 sensor.Finished(m_totalRows);
             }
             catch (ThreadAbortException)
@@ -135,7 +130,7 @@ namespace SelsaRen.Generate.Core.Exporting
             ProgressBarFormForLoading.ShowDialog(MainForm.Instance);
             if (m_totalRows >= 0)
             {
-                if (ScriptOptions.ExportToOneFile)
+                if (GlobalOptions.Instance.ScriptOptions.ExportToOneFile)
                 {
                     var files = new StringCollection();
                     var path = $@"{m_path}\{SqlFileOutputGenerator.ExportToOneFileName}.sql";

@@ -9,13 +9,9 @@ using SelsaRen.Common.Logging;
 using SelsaRen.Common.UI.Forms;
 using SelsaRen.DataGenerator;
 using SelsaRen.DataGenerator.OutputGenerators;
-using SelsaRen.DataGenerator.UserActionLog;
-using SelsaRen.DataGenerator.UserActionLog.Csv;
-using SelsaRen.Generate.Controls;
 using SelsaRen.Generate.Core.ApplicationTelemetry.Sensors;
 using SelsaRen.Generate.Core.HelperMethods;
 using SelsaRen.Generate.Core.ProjectsManagement;
-using SelsaRen.Generate.Core.UserActionLog;
 using SelsaRen.Generate.Enums;
 using SelsaRen.Generate.Properties;
 using SelsaRen.Generate.UI;
@@ -105,7 +101,7 @@ namespace SelsaRen.Generate.Core.Exporting
                                                     TelemetryStrings.FeatureNameExportToCsv);
                 sensor.SetData(GenerateCommon.Instance.Data.Tables);
                 sensor.Start();
-                m_totalRows = GenerateCommon.Instance.Data.GenerateOutput(m_path, BaseOutputGenerator.OutputGeneratorType.XML);
+                m_totalRows = GenerateCommon.Instance.Data.GenerateOutput(m_path, BaseOutputGenerator.OutputGeneratorType.GT_OUTPUT_XML);
                 sensor.Finished(m_totalRows);
             }
             catch (ThreadAbortException)

@@ -14,7 +14,6 @@ using SelsaRen.DataGenerator.Generators.IronPython;
 using SelsaRen.DataGenerator.Logging;
 using SelsaRen.Common.UI;
 using SelsaRen.Common.UI.Forms;
-using SelsaRen.DataGenerator.Constants;
 using SelsaRen.DataGenerator.Helpers;
 using SelsaRen.DataGenerator.Objects;
 using SelsaRen.DataGenerator.OutputGenerators.DataWriter;
@@ -22,7 +21,7 @@ using SelsaRen.Generate.Core.Exporting;
 using SelsaRen.Generate.Core.HelperMethods;
 using SelsaRen.Generate.Properties;
 using SelsaRen.Generate.UI.Controls;
-using SelsaRen.Generate.UI.Controls.GeneratorsUI.StandardGenerators.RegularExpression;
+using SelsaRen.Generate.UI.Controls.StandardGenerators.RegularExpression;
 using SelsaRen.Generate.UI.Forms;
 using SelsaRen.Generate.ViewModel.Common;
 using DevExpress.LookAndFeel;
@@ -779,7 +778,7 @@ namespace SelsaRen.Generate.Core.GeneratingData
 
 							if (ex is IndexOutOfRangeException && ex.Message == "The column number is too high")
 							{
-								ExceptionHelper.CheckAndAdd(incorrectColumn: false, colObj: colObj, message: GuiStrings.FROM_CSV_ERROR_COL_NUM);
+								ExceptionHelper.CheckAndAdd(returnValue: false, key: colObj, value: GuiStrings.FROM_CSV_ERROR_COL_NUM);
 								isMessage = true;
 							}
 							if (ex is System.Data.SqlClient.SqlException && column.Generator is IQueryGenerator)
@@ -796,7 +795,7 @@ namespace SelsaRen.Generate.Core.GeneratingData
 							if (ex is System.InvalidCastException && column.Generator is IQueryGenerator)
 							{
 								var mes = GuiStrings.FROM_QUERY_INCOMPATIBLE_COLUMN;
-								ExceptionHelper.CheckAndAdd(incorrectColumn: false, colObj: colObj, message: mes);
+								ExceptionHelper.CheckAndAdd(returnValue: false, key: colObj, value: mes);
 								isMessage = true;
 							}
 

@@ -1,11 +1,9 @@
 using SelsaRen.Common.UI;
 using SelsaRen.DataGenerator.Logging;
 using SelsaRen.DataGenerator.Objects;
-using SelsaRen.Generate.UI.Controls.GridControls;
 using SelsaRen.Generate.UI.Forms;
 using SelsaRen.Generate.ViewModel;
 using SelsaRen.Generate.ViewModel.Common;
-using SelsaRen.Generate.ViewModel.Tables;
 using System.Drawing;
 
 
@@ -25,11 +23,11 @@ namespace SelsaRen.Generate.Core.GeneratingData
         {
             switch (column.Warning.Level)
             { 
-                case LogLevel.Debug:
+                case LogLevel.Warning:
                     return IconsExtensions.Small(Icons.Yellow, BackColorType.None);
-                case LogLevel.Message:
+                case LogLevel.Error:
                     return IconsExtensions.Small(Icons.red, BackColorType.None);
-                case LogLevel.Exception:
+                case LogLevel.Info:
                     return IconsExtensions.Small(Icons.alert, BackColorType.None);                
                 default:
                     return null;

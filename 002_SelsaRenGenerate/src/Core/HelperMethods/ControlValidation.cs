@@ -71,14 +71,14 @@ namespace SelsaRen.Generate.Core.HelperMethods
             {
                 switch(table.Generator.GenerationCountType)
                 {
-                    case DbTableGenerator.TableGenerationCountType.UserDefined:
+                    case DbTableGenerator.TableGenerationCountType.GENERATE_BY_COUNT:
                         message = "";
                         break;
-                    case DbTableGenerator.TableGenerationCountType.Proportional:
+                    case DbTableGenerator.TableGenerationCountType.GENERATE_BY_PERCENT:
                         bool isTableOk = TableProportionIsValid(table, out message);
                         if (!isTableOk) return isTableOk;
                         break;
-                    case DbTableGenerator.TableGenerationCountType.SameAsReferenced:
+                    case DbTableGenerator.TableGenerationCountType.GENERATE_BY_TIME:
                         message = "";
                         break;
                     default:

@@ -1,9 +1,7 @@
 using SelsaRen.DataGenerator.Logging;
 using SelsaRen.DataGenerator.Objects;
 using SelsaRen.Generate.ViewModel.Common;
-using SelsaRen.Generate.ViewModel.Tables;
 using SelsaRen.Generate.UI.Forms;
-using SelsaRen.Generate.UI.Controls.GeneratorsUI.StandardGenerators.CSV;
 using SelsaRen.Generate.UI.Controls.GeneratorsUI.StandardGenerators.Query;
 using SelsaRen.Common.UI.Forms;
 
@@ -11,7 +9,6 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 using System.Collections.Generic;
-using SelsaRen.Generate.UI.Controls.GeneratorsUI.StandardGenerators.TBL;
 
 using SelsaRen.DataGenerator.Generators;
 using SelsaRen.Generate.UI.Controls.Dialogs;
@@ -35,7 +32,7 @@ namespace SelsaRen.Generate.Core.HelperMethods
                     if (column.Generator is ICSVGenerator)
                     {
                         var csvGenerator = column.Generator as ICSVGenerator;
-                        ready = ready || !(CsvHelperDx.ReadyForGenerate(column, csvGenerator));
+                        ready = ready || !(CsvHelper.ReadyForGenerate(column, csvGenerator));
                     }
                     else if (column.Generator is IDirectoryGenerator)
                     {
@@ -85,8 +82,8 @@ namespace SelsaRen.Generate.Core.HelperMethods
 
         internal static bool HasWarnings()
         {
-            if (GenerateCommon.Instance.Tables.Any(t => t.Checked && t.Warnings.Any(w => w.Level == LogLevel.Exception)
-                || t.Generator.Columns.Any(c => c.Checked && c.Warning != null && c.Warning.Level == LogLevel.Exception)))
+            if (GenerateCommon.Instance.Tables.Any(t => t.Checked && t.Warnings.Any(w => w.Level == LogLevel.Error)
+                || t.Generator.Columns.Any(c => c.Checked && c.Warning != null && c.Warning.Level == LogLevel.Error)))
             {
                 MetroMessage.Warning(MainForm.Instance, GuiStrings.IN_ORDER_TO_PROCEED_RESOLVE_ALL_WARNINGS, MessageBoxButtons.OK);
                 return true;

@@ -1,8 +1,6 @@
 using SelsaRen.DataGenerator.Objects;
 using SelsaRen.Generate.ViewModel.Common;
-using SelsaRen.Generate.ViewModel.Tables;
 using SelsaRen.Generate.UI.Forms;
-using SelsaRen.Generate.UI.Controls.GeneratorsUI.StandardGenerators.CSV;
 using SelsaRen.Generate.UI.Controls.GeneratorsUI.StandardGenerators.Query;
 using SelsaRen.Common.UI.Forms;
 
@@ -11,7 +9,6 @@ using System.Windows.Forms;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
-using SelsaRen.Generate.UI.Controls.GeneratorsUI.StandardGenerators.TBL;
 
 using SelsaRen.DataGenerator.Generators;
 using SelsaRen.Generate.UI.Controls.Dialogs;

@@ -1,5 +1,4 @@
 using SelsaRen.Common.UI.Forms;
-using SelsaRen.Common.UI.UserControls;
 using SelsaRen.Generate.UI.Forms;
 using System;
 using System.Collections.Specialized;

@@ -2,7 +2,6 @@ using System;
 using SelsaRen.Common.BusinessLogic;
 using SelsaRen.Common.Misc;
 using SelsaRen.Common.UI;
-using SelsaRen.Generate.Core.OptionsManagemenet;
 using SelsaRen.Generate.Properties;
 using SelsaRen.Generate.Core.ProjectsManagement;
 

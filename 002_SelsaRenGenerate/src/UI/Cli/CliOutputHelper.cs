@@ -80,7 +80,7 @@ namespace SelsaRen.Generate.UI.Cli
                     }
                 }
 
-                Console.WriteLine(stringBuilder.ToString());
+                System.Console.WriteLine(stringBuilder.ToString());
 
                 number ++;
             }

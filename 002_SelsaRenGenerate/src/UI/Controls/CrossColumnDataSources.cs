@@ -39,16 +39,16 @@ namespace SelsaRen.Generate.UI.Controls
         {
             switch (((CrossColumnGenerator)currentColumn.Generator).GeneratorSubType)
             {
-                case CrossColumnGeneratorType.DateTimeAge:
-                case CrossColumnGeneratorType.IfThanElse:
+                case CrossColumnGeneratorType.TYPE_AGE:
+                case CrossColumnGeneratorType.TYPE_VOTE:
                     return column.BaseColumn.ClassOfThisNativeType == ClassOfNativeType.DateTime;
-                case CrossColumnGeneratorType.TwoNumberColumnsSum:
-                case CrossColumnGeneratorType.GreaterThan:
-                case CrossColumnGeneratorType.LowerThan:
+                case CrossColumnGeneratorType.TYPE_INITIALS:
+                case CrossColumnGeneratorType.TYPE_GREATER_THAN:
+                case CrossColumnGeneratorType.TYPE_LESS_THAN:
                     return true;
-                case CrossColumnGeneratorType.SingleFormulaColumn:
+                case CrossColumnGeneratorType.TYPE_PERCENT:
                     return column.BaseColumn.ClassOfThisNativeType == ClassOfNativeType.Int;
-                case CrossColumnGeneratorType.DateTimeAddPart:
+                case CrossColumnGeneratorType.TYPE_CALCULATION:
                     if (currentColumn.BaseColumn.ClassOfThisNativeType == ClassOfNativeType.String 
                         || currentColumn.BaseColumn.ClassOfThisNativeType == ClassOfNativeType.Special)
                     {

@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using SelsaRen.Common.UI;
-using SelsaRen.Common.UI.OptimizedPropertyGrid;
 using SelsaRen.DataGenerator.Generators;
 using SelsaRen.Generate.UI.Controls.GeneratorsUI.CrossColumnGenerators.ccSubgenerators;
 using System;
@@ -20,16 +19,16 @@ namespace SelsaRen.Generate.UI.Controls
         {
             switch (crossColumnGenerator.GeneratorSubType)
             {
-                case CrossColumnGeneratorType.DateTimeAddPart:
+                case CrossColumnGeneratorType.TYPE_CALCULATION:
                     return new axFormulaColumnFunctionDx(crossColumnGenerator, nullableView);
-                case CrossColumnGeneratorType.TwoNumberColumnsSum:
+                case CrossColumnGeneratorType.TYPE_INITIALS:
                     return new axTwoColumnsDx(crossColumnGenerator, nullableView);
-                case CrossColumnGeneratorType.DateTimeAge:
-                case CrossColumnGeneratorType.IfThanElse:
-                case CrossColumnGeneratorType.GreaterThan:
-                case CrossColumnGeneratorType.LowerThan:
+                case CrossColumnGeneratorType.TYPE_AGE:
+                case CrossColumnGeneratorType.TYPE_VOTE:
+                case CrossColumnGeneratorType.TYPE_GREATER_THAN:
+                case CrossColumnGeneratorType.TYPE_LESS_THAN:
                     return new axOneColumnDx(crossColumnGenerator, nullableView);
-                case CrossColumnGeneratorType.SingleFormulaColumn:
+                case CrossColumnGeneratorType.TYPE_PERCENT:
                     return new axFormulaTwoColumnsDx(crossColumnGenerator, nullableView);
                 default:
                     return null;
@@ -45,17 +44,17 @@ namespace SelsaRen.Generate.UI.Controls
         {
             switch (subgeneratorType)
             {
-                case CrossColumnGeneratorType.DateTimeAge:
+                case CrossColumnGeneratorType.TYPE_AGE:
                     return "(DateTime.Now - [Column0])/365.25";
-                case CrossColumnGeneratorType.DateTimeAddPart:
+                case CrossColumnGeneratorType.TYPE_CALCULATION:
                     return "[Column0].AddHours(x)";
-                case CrossColumnGeneratorType.GreaterThan:
+                case CrossColumnGeneratorType.TYPE_GREATER_THAN:
                     return "[Column0] > x";
-                case CrossColumnGeneratorType.LowerThan:
+                case CrossColumnGeneratorType.TYPE_LESS_THAN:
                     return "[Column0] < x";
-                case CrossColumnGeneratorType.SingleFormulaColumn:
+                case CrossColumnGeneratorType.TYPE_PERCENT:
                     return "([Column0] / [Column1]) * 100";
-                case CrossColumnGeneratorType.IfThanElse:
+                case CrossColumnGeneratorType.TYPE_VOTE:
                     return "((DateTime.Now - [Column0])/365) >= 18.00";
                 default:
                     return string.Empty;

@@ -1,6 +1,6 @@
 namespace SelsaRen.Generate.UI.Controls
 {
-    internal enum GeneratorType
+    public enum GeneratorType
     {
         Geography = 0,
         Geometry = 1,
@@ -8,6 +8,8 @@ namespace SelsaRen.Generate.UI.Controls
         DateTimeOffset = 3,
         Time = 4,
         Boolean = 5,
-        Other = 6
+        Other = 6,
+        Predefined = 7,
+        RegularExpression = 8
     }
 }

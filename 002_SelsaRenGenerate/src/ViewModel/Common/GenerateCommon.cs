@@ -1,11 +1,9 @@
-using SelsaRen.Common.Localization;
 using SelsaRen.Common.Misc;
 using SelsaRen.Common.Scripting;
 using SelsaRen.Common.UI.Forms;
 using SelsaRen.DataGenerator;
 using SelsaRen.DataGenerator.Generators;
 using SelsaRen.DataGenerator.Objects;
-using SelsaRen.DataGenerator.Randomizers;
 using SelsaRen.Generate.UI.Controls;
 using SelsaRen.Generate.UI.Forms;
 using System;

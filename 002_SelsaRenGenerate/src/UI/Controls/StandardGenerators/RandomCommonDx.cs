@@ -11,7 +11,6 @@ using SelsaRen.Generate.Core.GeneratingData;
 using SelsaRen.Generate.Properties;
 using SelsaRen.Generate.UI.Forms;
 using SelsaRen.Generate.ViewModel.Common;
-using SelsaRen.Generate.ViewModel.DataGenerator.Objects;
 using DevExpress.XtraEditors;
 using SelsaRen.DataGenerator.Logging;
 
