@@ -1,7 +1,10 @@
 using System;
+using System.Runtime.CompilerServices;
 using System.Globalization;
 using System.IO;
 using SelsaRen.Common.Misc;
+
+[assembly: InternalsVisibleTo("SelsaRen.Tests")]
 
 namespace SelsaRen.Activation
 {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using SelsaRen.DataGenerator;
@@ -53,18 +54,19 @@ namespace SelsaRen.Generate.Core.Objects
 
         public bool Unique { get; set; }
 
+        [Browsable(false)]
         public List<Table> Tables { get; set; }
 
         /// <summary>
         /// The settings pane of the database, once shown
         /// </summary>
-        [XmlIgnore]
+        [XmlIgnore, Browsable(false)]
         public Control Control { get; set; }
 
         /// <summary>
         /// The table whose settings the database passes on, while it does
         /// </summary>
-        [XmlIgnore]
+        [XmlIgnore, Browsable(false)]
         public Table Inherit { get; set; }
 
         public void SetValuesFromProject(Database database)

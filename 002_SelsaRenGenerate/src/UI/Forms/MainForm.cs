@@ -45,15 +45,15 @@ namespace SelsaRen.Generate.UI.Forms
             m_warnings.Columns.Add(GuiStrings.WARNING, 700);
             m_warningsPanel.ControlContainer.Controls.Add(m_warnings);
 
-            var top = new SplitContainer { Dock = DockStyle.Fill, SplitterDistance = 700 };
+            var top = new SplitContainer { Dock = DockStyle.Fill };
             top.Panel1.Controls.Add(Grid);
             top.Panel2.Controls.Add(GeneratorPanel);
-            var bottom = new SplitContainer { Dock = DockStyle.Fill, SplitterDistance = 760 };
+            var bottom = new SplitContainer { Dock = DockStyle.Fill };
             bottom.Panel1.Controls.Add(m_preview);
             bottom.Panel1.Controls.Add(m_noPreview);
             bottom.Panel2.Controls.Add(DependencyPanel);
             bottom.Panel2.Controls.Add(m_warningsPanel);
-            var main = new SplitContainer { Dock = DockStyle.Fill, Orientation = Orientation.Horizontal, SplitterDistance = 430 };
+            var main = new SplitContainer { Dock = DockStyle.Fill, Orientation = Orientation.Horizontal };
             main.Panel1.Controls.Add(top);
             main.Panel2.Controls.Add(bottom);
 
@@ -64,6 +64,11 @@ namespace SelsaRen.Generate.UI.Forms
             Controls.Add(status);
             RestoreSizeAndPosition();
             UpdateLabels();
+            Load += (sender, e) =>
+            {
+                main.SplitterDistance = main.Height * 3 / 5;
+                top.SplitterDistance = bottom.SplitterDistance = top.Width * 3 / 5;
+            };
         }
 
         /// <summary>
@@ -221,7 +226,7 @@ namespace SelsaRen.Generate.UI.Forms
             Text = GenerateCommon.Instance.Title;
             var tables = GenerateCommon.Instance.Tables;
             m_status.Text = tables == null
-                ? GuiStrings.SETUP_CONNECTION
+                ? GuiStrings.ESTABLISH_CONNECTION_TO_RETRIEVE_DATA
                 : string.Format("{0}: {1} tables, {2} checked", GenerateCommon.Instance.DatabaseName, tables.Count, tables.Count(t => t.Checked));
         }
 
