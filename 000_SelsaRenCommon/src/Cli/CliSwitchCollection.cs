@@ -210,15 +210,19 @@ namespace SelsaRen.Common.Cli
     }
 
     /// <summary>
-    /// The console of a command-line run: with /out:file (or /out_to:file) what the run writes goes to that file
+    /// The console of a command-line run: messages go to it instead of message boxes, and with /out:file
+    /// (or /out_to:file) what the run writes goes to that file
     /// </summary>
     public static class ComConsole
     {
         private static TextWriter s_console;
         private static StreamWriter s_file;
 
+        public static bool IsConsoleMode { get; private set; }
+
         public static void InitializeConsoleMode(string[] args)
         {
+            IsConsoleMode = true;
             var output = new CliStringSwitch("out", "out_to", string.Empty);
             string arg = (args ?? new string[0]).FirstOrDefault(a => output.HasNameAs(a) && a.IndexOf(':') > 0);
             if (arg == null || s_file != null)
@@ -230,6 +234,7 @@ namespace SelsaRen.Common.Cli
 
         public static void UninitializeConsoleMode()
         {
+            IsConsoleMode = false;
             if (s_file == null)
                 return;
             Console.SetOut(s_console);

@@ -1,30 +1,27 @@
 using System;
 using System.Windows.Forms;
-using SelsaRen.Common.Logging;
+using SelsaRen.Common.Misc;
 
 namespace SelsaRen.Common.UI
 {
     /// <summary>
-    /// Message boxes of the library; each message is logged too
+    /// Message boxes of the library; each message is logged too (MetroMessageInternal)
     /// </summary>
     public static class MetroMessages
     {
         public static DialogResult Info(string message)
         {
-            Logger.Info(message);
-            return MessageBox.Show(message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Information);
+            return Forms.MetroMessageInternal.ShowInternal(null, message, ProductInfo.Instance.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Information, false);
         }
 
         public static DialogResult Warning(string message, MessageBoxButtons buttons)
         {
-            Logger.Warning(message);
-            return MessageBox.Show(message, Application.ProductName, buttons, MessageBoxIcon.Warning);
+            return Forms.MetroMessageInternal.ShowInternal(null, message, ProductInfo.Instance.ProductName, buttons, MessageBoxIcon.Warning, false);
         }
 
         public static DialogResult Exception(Exception exception)
         {
-            Logger.Exception(exception);
-            return MessageBox.Show(exception.Message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            return Forms.MetroMessageInternal.ShowInternal(null, exception.Message, ProductInfo.Instance.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error, false);
         }
     }
 }

@@ -78,9 +78,13 @@ namespace SelsaRen.DataGenerator.Generators
 
         public bool ClearData { get; set; }
 
+        /// <summary>
+        /// The table's name; a project file keeps it for the table it is read into
+        /// </summary>
         public string TableName
         {
-            get { return BaseTable == null ? null : BaseTable.Name; }
+            get { return BaseTable == null ? m_tableName : BaseTable.Name; }
+            set { m_tableName = value; }
         }
 
         /// <summary>
@@ -88,8 +92,12 @@ namespace SelsaRen.DataGenerator.Generators
         /// </summary>
         public string TableSchemaName
         {
-            get { return BaseTable == null ? null : BaseTable.Owner + "." + BaseTable.Name; }
+            get { return BaseTable == null ? m_tableSchemaName : BaseTable.Owner + "." + BaseTable.Name; }
+            set { m_tableSchemaName = value; }
         }
+
+        private string m_tableName;
+        private string m_tableSchemaName;
 
         /// <summary>
         /// The columns whose values are written: checked, with a generator, and not filled by the server

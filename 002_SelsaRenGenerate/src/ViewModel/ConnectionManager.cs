@@ -274,7 +274,7 @@ namespace SelsaRen.Generate.ViewModel
                 m_databaseName = GenerateCommon.Instance.DatabaseName = DataGeneratorProject.Scripter.Databases[0].Name;
             }
 
-            gc.Data.ServerName = AxConnectToDbGenerateDx.Instance.ServerName;
+            gc.Data.ServerName = GenerateProcessor.IsConsole ? ProjectOptions.ServerName : AxConnectToDbGenerateDx.Instance.ServerName;
 
             gc.Data.SortedTables = gc.Data.getSortedList();
             if (gc.Data.Tables.Count > 0)
@@ -415,7 +415,7 @@ namespace SelsaRen.Generate.ViewModel
                                 }
                             }
                         }
-                        catch (Exception exc)
+                        catch (Exception exc) when (!(exc is CliException))
                         {
                             throw new CliException(1, exc.Message);
                         }

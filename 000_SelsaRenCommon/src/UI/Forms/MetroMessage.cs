@@ -1,18 +1,27 @@
 using System;
 using System.Windows.Forms;
+using SelsaRen.Common.Cli;
 using SelsaRen.Common.Logging;
 using SelsaRen.Common.Misc;
 
 namespace SelsaRen.Common.UI.Forms
 {
     /// <summary>
-    /// Message boxes of the products: every message is logged and shown over its owner
+    /// Message boxes of the products: every message is logged and shown over its owner; on the command line it is
+    /// written to the console and the box's first button is taken
     /// </summary>
     public class MetroMessageInternal
     {
         public static DialogResult ShowInternal(IWin32Window owner, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon, bool checkUACNeeded)
         {
             Logger.Info("{0}: {1}", icon, text);
+            if (ComConsole.IsConsoleMode)
+            {
+                Console.WriteLine(text);
+                return buttons == MessageBoxButtons.OK || buttons == MessageBoxButtons.OKCancel ? DialogResult.OK
+                    : buttons == MessageBoxButtons.AbortRetryIgnore ? DialogResult.Abort
+                    : buttons == MessageBoxButtons.RetryCancel ? DialogResult.Retry : DialogResult.Yes;
+            }
             return owner == null ? MessageBox.Show(text, caption, buttons, icon) : MessageBox.Show(owner, text, caption, buttons, icon);
         }
     }

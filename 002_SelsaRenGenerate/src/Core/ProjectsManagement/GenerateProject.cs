@@ -193,6 +193,7 @@ namespace SelsaRen.Generate.Core.ProjectsManagement
         {
             Project.ConnectionForm = new SerializeConnectionForm();
             Project.Db = OriginalDatabase.Instance;
+            Project.Db.Tables = GenerateCommon.Instance.Tables;
             Project.FillEmptyTables = GlobalOptions.Instance.DatabaseOptions.FillEmptyTables;
             Project.ScriptOutputTemplate =
                 ProjectOptions.Instance.SqlScriptOutputTemplate;
@@ -312,7 +313,7 @@ namespace SelsaRen.Generate.Core.ProjectsManagement
 
                 if (!GlobalOptions.Instance.DatabaseOptions.UseScriptSource)
                 {
-                    if (!string.IsNullOrEmpty(ConnectionFormDx.Instance.SafeConnectionString))
+                    if (!GenerateProcessor.IsConsole && !string.IsNullOrEmpty(ConnectionFormDx.Instance.SafeConnectionString))
                     {
                         currentSession.AsXml = ConnectionFormDx.Instance.SafeConnectionString;
                     }
@@ -328,7 +329,8 @@ namespace SelsaRen.Generate.Core.ProjectsManagement
 
                     connectionString = currentSession.ConnectionString;
 
-                    AxConnectToDbGenerateDx.Instance.ConnectionString = connectionString;
+                    if (!GenerateProcessor.IsConsole)
+                        AxConnectToDbGenerateDx.Instance.ConnectionString = connectionString;
                 }
 
                 reader.Close();
@@ -368,11 +370,13 @@ namespace SelsaRen.Generate.Core.ProjectsManagement
                 Logger.Error(GuiStrings.OPENING_PROJECT_FAILED);
             }
 
-            MainForm.Instance.Grid.SyncCheckStateFromDataSource();
-
             Logger.Info(GuiStrings.OPENING_PROJECT_FINISHED);
 
-            MainGrid.Instance.SelectDatabase();
+            if (!GenerateProcessor.IsConsole)
+            {
+                MainForm.Instance.Grid.SyncCheckStateFromDataSource();
+                MainGrid.Instance.SelectDatabase();
+            }
         }
 
         #endregion Public methods

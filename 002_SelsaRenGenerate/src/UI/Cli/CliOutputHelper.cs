@@ -177,7 +177,7 @@ namespace SelsaRen.Generate.UI.Cli
         /// </summary>
         public void PrintTables()
         {
-            List<DataGenerator.Objects.Table> databaseTables = GenerateProject.SerProject.Db.Tables;
+            List<DataGenerator.Objects.Table> databaseTables = ViewModel.Common.GenerateCommon.Instance.Tables.FindAll(t => t.Checked);
 
 
             PrintMessage("---------------------------------------------------------------");
