@@ -18,7 +18,7 @@ namespace SelsaRen.Generate.Core
                 Table dt = GenerateCommon.Instance.Tables.FirstOrDefault(t => t.ToString() == $"{reference.FKTable.Owner}.{reference.FKTable.Name}");
                 if (dt == null)
                 {
-                    break;
+                    continue;
                 }
                 DependencyCatalog dependency = new DependencyCatalog(dt, string.Format(GuiStrings.CHILD_TABLES_X_COUNT, table.BaseTable.References.Count.ToString("n0")));
                 if (!dependencies.Any(t => t.Table.Equals(dependency.Table)))
@@ -39,7 +39,7 @@ namespace SelsaRen.Generate.Core
                 Table dt = GenerateCommon.Instance.Tables.FirstOrDefault(t => t.ToString() == $"{foreignKey.RefTable.Owner}.{foreignKey.RefTable.Name}");
                 if (dt == null)
                 {
-                    break;
+                    continue;
                 }
                 DependencyCatalog dependency = new DependencyCatalog(dt, string.Format(GuiStrings.PARENT_TABLES_X_COUNT, table.BaseTable.ForeignKeys.Count.ToString("n0")));
                 if (!foreignKeys.Any(t => t.Table.Equals(dependency.Table)))

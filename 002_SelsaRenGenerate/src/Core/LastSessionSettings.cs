@@ -27,6 +27,12 @@ namespace SelsaRen.Generate.Core
             set => right = value;
         }
 
+        public int Top
+        {
+            get => top;
+            set => top = value;
+        }
+
         public int Width
         {
             get => width;
@@ -54,6 +60,8 @@ namespace SelsaRen.Generate.Core
 
 		private static int right;
 
+		private static int top;
+
 		private static int width;
 
 		private static int height;
@@ -63,7 +71,8 @@ namespace SelsaRen.Generate.Core
 		public void GetSizeAndPos(MainForm form)
 		{
 			Left = form.Location.X;
-			Right = form.Location.Y;
+			Right = form.Right;
+			Top = form.Location.Y;
 			Width = form.Width;
 			Height = form.Height;
 			Maximized = form.WindowState == FormWindowState.Maximized;

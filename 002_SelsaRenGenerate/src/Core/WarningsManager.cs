@@ -1,6 +1,9 @@
 using System.Collections.Generic;
+using System.Linq;
 using SelsaRen.DataGenerator.Logging;
+using SelsaRen.DataGenerator.Objects;
 using SelsaRen.Generate.UI.Forms;
+using SelsaRen.Generate.ViewModel.Common;
 
 namespace SelsaRen.Generate.Core
 {
@@ -37,12 +40,25 @@ namespace SelsaRen.Generate.Core
         }
 
         /// <summary>
+        /// Every current warning: those of the rules, of the tables and of the columns
+        /// </summary>
+        public List<LogEventArgs> AllWarnings()
+        {
+            var tables = GenerateCommon.Instance.Tables ?? new List<Table>();
+            return WarningsCollection.Concat(tables.SelectMany(t => t.Warnings))
+                .Concat(tables.SelectMany(t => t.Generator.Columns).Select(c => c.Warning).Where(w => w != null))
+                .Distinct().ToList();
+        }
+
+        /// <summary>
         /// Shows the current warnings in the main window
         /// </summary>
         public void Manage()
         {
-            if (MainForm.Instance != null)
-                MainForm.Instance.ShowWarnings(WarningsCollection);
+            if (MainForm.Instance == null)
+                return;
+            MainForm.Instance.ShowWarnings(AllWarnings());
+            MainForm.Instance.Grid.GridView.LayoutChanged();
         }
     }
 }

@@ -35,6 +35,30 @@ namespace SelsaRen.Generate.Properties {
             }
         }
         
+        internal static string FeatureNameExportToExcel {
+            get {
+                return ResourceManager.GetString("FeatureNameExportToExcel", Culture);
+            }
+        }
+        
+        internal static string FeatureNameExportToJson {
+            get {
+                return ResourceManager.GetString("FeatureNameExportToJson", Culture);
+            }
+        }
+        
+        internal static string FeatureNameExportToSql {
+            get {
+                return ResourceManager.GetString("FeatureNameExportToSql", Culture);
+            }
+        }
+        
+        internal static string FeatureNameExportToXml {
+            get {
+                return ResourceManager.GetString("FeatureNameExportToXml", Culture);
+            }
+        }
+        
         internal static string FeatureNameGenerators {
             get {
                 return ResourceManager.GetString("FeatureNameGenerators", Culture);

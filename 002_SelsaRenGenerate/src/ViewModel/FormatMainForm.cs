@@ -266,15 +266,7 @@ namespace SelsaRen.Generate.ViewModel
         /// <returns></returns>
         internal static bool ColumnHasDefaults(Table table)
         {
-            if (table.BaseTable.HasTriggers)
-            {
-                foreach (var trigger in table.BaseTable.Triggers)
-                {
-                    if (trigger.ParentName == table.BaseTable.Name)
-                        return true;
-                }
-            }
-            return false;
+            return table.BaseTable.Columns.Any(c => c.DefaultValue != null);
         }
 
         /// <summary>

@@ -31,7 +31,7 @@ namespace SelsaRen.Generate.Core.Exporting
         private string m_path;
         private GenerateProject m_generateProject = new GenerateProject();
 
-        private int m_totalRows;
+        private int m_totalRows = -1;
         private LoadingProgressInfo2 cpi;
         /// <summary>
         /// A constructor that creates a new instance of ExportToCsv object

@@ -24,7 +24,7 @@ namespace SelsaRen.Generate.Core.Exporting
 
         private string m_path;
 
-        private int m_totalRows;
+        private int m_totalRows = -1;
 
         //For progress
         private int progress;
@@ -92,7 +92,7 @@ namespace SelsaRen.Generate.Core.Exporting
 
             try
             {
-                var dataSensor = new DataGenerationFeatureSensor(TelemetryStrings.FeatureCategoryExport, TelemetryStrings.FeatureNameExportToCsv);
+                var dataSensor = new DataGenerationFeatureSensor(TelemetryStrings.FeatureCategoryExport, TelemetryStrings.FeatureNameExportToExcel);
                 dataSensor.SetData(GenerateCommon.Instance.Data.Tables);
                 dataSensor.Start();
                 m_totalRows = GenerateCommon.Instance.Data.GenerateOutput(

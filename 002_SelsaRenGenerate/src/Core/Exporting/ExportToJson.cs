@@ -26,7 +26,7 @@ namespace SelsaRen.Generate.Core.Exporting
 
         private int m_progress;
 
-        private int m_totalRows;
+        private int m_totalRows = -1;
         #endregion
 
         #region Public methods
@@ -82,7 +82,7 @@ namespace SelsaRen.Generate.Core.Exporting
             try
             {
                 var dataSensor = new ApplicationTelemetry.Sensors.DataGenerationFeatureSensor(
-                    TelemetryStrings.FeatureCategoryExport, TelemetryStrings.FeatureNameExportToCsv);
+                    TelemetryStrings.FeatureCategoryExport, TelemetryStrings.FeatureNameExportToJson);
                 dataSensor.SetData(GenerateCommon.Instance.Data.Tables);
                 dataSensor.Start();
                 m_totalRows = GenerateCommon.Instance.Data.GenerateOutput(m_path,

@@ -32,7 +32,7 @@ namespace SelsaRen.Generate.Core.Exporting
         private string m_path;
         private GenerateProject m_generateProject = new GenerateProject();
         private int m_progress;
-        private int m_totalRows;
+        private int m_totalRows = -1;
 
         /// <summary>
         /// Constructor of ExportToSql class
@@ -91,7 +91,7 @@ namespace SelsaRen.Generate.Core.Exporting
             {
                 DataGenerationFeatureSensor sensor =
                     new DataGenerationFeatureSensor(TelemetryStrings.FeatureCategoryExport,
-                                                    TelemetryStrings.FeatureNameExportToCsv);
+                                                    TelemetryStrings.FeatureNameExportToSql);
                 sensor.SetData(GenerateCommon.Instance.Data.Tables);
                 sensor.Start();
                 m_totalRows = GenerateCommon.Instance.Data.GenerateOutput(m_path, BaseOutputGenerator.OutputGeneratorType.GT_OUTPUT_SQL);

@@ -31,7 +31,7 @@ namespace SelsaRen.Generate.Core.Exporting
         private string m_path;
         private GenerateProject m_generateProject = new GenerateProject();
 
-        private int m_totalRows;
+        private int m_totalRows = -1;
         private int progress = 0;
         private LoadingProgressInfo2 cpi;
 
@@ -98,7 +98,7 @@ namespace SelsaRen.Generate.Core.Exporting
             {
                 DataGenerationFeatureSensor sensor =
                     new DataGenerationFeatureSensor(TelemetryStrings.FeatureCategoryExport,
-                                                    TelemetryStrings.FeatureNameExportToCsv);
+                                                    TelemetryStrings.FeatureNameExportToXml);
                 sensor.SetData(GenerateCommon.Instance.Data.Tables);
                 sensor.Start();
                 m_totalRows = GenerateCommon.Instance.Data.GenerateOutput(m_path, BaseOutputGenerator.OutputGeneratorType.GT_OUTPUT_XML);

@@ -268,9 +268,9 @@ namespace SelsaRen.Generate.Core.GeneratingData
 			var v = p as WrappedBytes;
 			var img = new System.Drawing.Bitmap(w, h, System.Drawing.Imaging.PixelFormat.Format32bppRgb);
 			var _gen = System.Drawing.Imaging.PixelFormat.Format32bppRgb;
-			var bmpData = img.LockBits(new System.Drawing.Rectangle(0, 0, 10, 10), System.Drawing.Imaging.ImageLockMode.WriteOnly, _gen);
+			var bmpData = img.LockBits(new System.Drawing.Rectangle(0, 0, w, h), System.Drawing.Imaging.ImageLockMode.WriteOnly, _gen);
 			var p_receiver = bmpData.Scan0;
-			System.Runtime.InteropServices.Marshal.Copy(v.Bytes, 0, p_receiver, w * h * 4);
+			System.Runtime.InteropServices.Marshal.Copy(v.Bytes, 0, p_receiver, Math.Min(v.Bytes.Length, w * h * 4));
 			img.UnlockBits(bmpData);
 			return img; ;
 		}
@@ -297,11 +297,6 @@ namespace SelsaRen.Generate.Core.GeneratingData
 			{
 				if (!string.IsNullOrEmpty(tableName))
 				{
-					if ((m_currentTable != null) && (m_currentTable != table))
-					{
-						m_currentTable = table;
-					}
-
 					table = tables.Where(tx =>
 					{
 						if (tx.BaseTable != null)
@@ -309,9 +304,16 @@ namespace SelsaRen.Generate.Core.GeneratingData
 							("{0}.{1}", tx.BaseTable.Owner, tx.BaseTable.Name) == tableName;
 						return tx.Generator.TableSchemaName == tableName;
 					}).Select(tx => tx).FirstOrDefault();
+
+					if ((m_currentTable != null) && (m_currentTable != table))
+					{
+						m_currentTable = table;
+					}
 				}
 					
 			}
+			if (table == null)
+				return null;
 
 			foreach (var genCol in table.Generator.Columns)
 			{

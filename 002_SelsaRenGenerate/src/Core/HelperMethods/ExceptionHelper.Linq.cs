@@ -46,20 +46,22 @@ namespace SelsaRen.Generate.Core.HelperMethods
                     }
                 }
             }
-            return ready;
+            return !ready;
         }
 
 
         public static bool HasErrors()
         {
+            bool fileGeneratorsAreOK = AdditionalChecksIfFileGeneratorsAreOK();
+
             if (IncorrectColumns.Count > 0)
             {
                 var incorrectColumns = IncorrectColumns.ToArray();
+                MetroMessage.Warning(MainForm.Instance, string.Join(Environment.NewLine, incorrectColumns.Select(c => c.Key + ": " + c.Value)), MessageBoxButtons.OK);
+                return true;
             }
 
-            AdditionalChecksIfFileGeneratorsAreOK();
-
-            return false;
+            return !fileGeneratorsAreOK;
         }
 
         public static void CheckAndAdd(bool returnValue, string key, string value, Column c = null)

@@ -49,13 +49,13 @@ namespace SelsaRen.Generate.Core.HelperMethods
                 if (column.Generator is IListGenerator && ex.TargetSite.Name == "RefreshGeneratedData")
                 {
                     // 3
-                    MetroMessage.Info(MainForm.Instance, "Incorrect settings for the column \"" + column.BaseColumn.Name + "\\r\n\r\nThe value list cannot be empty");
+                    MetroMessage.Info(MainForm.Instance, "Incorrect settings for the column \"" + column.BaseColumn.Name + "\"\r\n\r\nThe value list cannot be empty");
                 }
                 else
                     if (ex.TargetSite.Name == "PermissionDemand" && ex is System.InvalidOperationException)
                     {
                         //4
-                        MetroMessage.Info(MainForm.Instance, string.Format("Incorrect settings for the column \"" + column.BaseColumn.Name + "\\\r\n\r\nThe server for generator \"{0}\" is not correct", column.GeneratorStatement));
+                        MetroMessage.Info(MainForm.Instance, string.Format("Incorrect settings for the column \"" + column.BaseColumn.Name + "\"\r\n\r\nThe server for generator \"{0}\" is not correct", column.GeneratorStatement));
                     }
                     else
                         if (ex.TargetSite.Name == "ValidateCommand" && ex is System.InvalidOperationException)
@@ -65,12 +65,12 @@ namespace SelsaRen.Generate.Core.HelperMethods
                                 if (string.IsNullOrEmpty((column.Generator as IQueryGenerator).Query))
                                 {
                                     //5
-                                    MetroMessage.Info(MainForm.Instance, string.Format("Incorrect settings for the column \"" + column.BaseColumn.Name + "\\\r\n\r\nThe query for generator \"{0}\" cannot be empty", column.GeneratorStatement));
+                                    MetroMessage.Info(MainForm.Instance, string.Format("Incorrect settings for the column \"" + column.BaseColumn.Name + "\"\r\n\r\nThe query for generator \"{0}\" cannot be empty", column.GeneratorStatement));
                                 }
                                 else
                                 {
                                     //6
-                                    MetroMessage.Info(MainForm.Instance, string.Format("Incorrect settings for the column \"" + column.BaseColumn.Name + "\\\r\n\r\nThe database for generator \"{0}\" is not correct", column.GeneratorStatement));
+                                    MetroMessage.Info(MainForm.Instance, string.Format("Incorrect settings for the column \"" + column.BaseColumn.Name + "\"\r\n\r\nThe database for generator \"{0}\" is not correct", column.GeneratorStatement));
                                 }
                             }
                         }
@@ -80,19 +80,19 @@ namespace SelsaRen.Generate.Core.HelperMethods
                                 if (column.Generator is IQueryGenerator)
                                 {
                                     //7
-                                    MetroMessage.Info(MainForm.Instance, "Incorrect settings for the column \"" + column.BaseColumn.Name + "\\\r\n\r\n" + ex.Message);
+                                    MetroMessage.Info(MainForm.Instance, "Incorrect settings for the column \"" + column.BaseColumn.Name + "\"\r\n\r\n" + ex.Message);
                                 }
                                 else
                                 {
                                     //8 samo za Table Generator
-                                    MetroMessage.Info(MainForm.Instance, "Incorrect settings for the column \"" + column.BaseColumn.Name + "\\\r\n\r\nThe database, table or column for \"Table\" generator are not correct");
+                                    MetroMessage.Info(MainForm.Instance, "Incorrect settings for the column \"" + column.BaseColumn.Name + "\"\r\n\r\nThe database, table or column for \"Table\" generator are not correct");
                                 }
                             }
                             else
                                 if (ex.TargetSite.Name == ".ctor" && column.Generator is ICSVGenerator)
                                 {
                                     //9
-                                    MetroMessage.Info(MainForm.Instance, "Incorrect settings for the column \"" + column.BaseColumn.Name + "\\\r\n\r\nFile path cannot be empty");
+                                    MetroMessage.Info(MainForm.Instance, "Incorrect settings for the column \"" + column.BaseColumn.Name + "\"\r\n\r\nFile path cannot be empty");
                                 }
                                 else
                                 {

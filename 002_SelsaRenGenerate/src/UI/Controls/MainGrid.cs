@@ -82,7 +82,7 @@ namespace SelsaRen.Generate.UI.Controls
         }
 
         /// <summary>
-        /// Checks (or unchecks) every table
+        /// Selects (or clears) every row of the view; the tables' check state is kept
         /// </summary>
         public void SelectAllGroups(bool select)
         {
@@ -90,7 +90,6 @@ namespace SelsaRen.Generate.UI.Controls
                 GridView.SelectAll();
             else
                 GridView.ClearSelection();
-            SyncCheckStateToDataSource();
         }
 
         /// <summary>

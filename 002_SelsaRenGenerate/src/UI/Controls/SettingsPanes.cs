@@ -16,20 +16,68 @@ using Database = SelsaRen.Generate.Core.Objects.Database;
 namespace SelsaRen.Generate.UI.Controls
 {
     /// <summary>
-    /// A titled pane of settings: a property editor of the object the settings belong to
+    /// A titled pane of settings, each field bound to a property of the object the settings belong to
     /// </summary>
     public class SettingsPaneDx : XtraUserControl
     {
-        protected SettingsPaneDx(string title, object settings)
+        private readonly TableLayoutPanel m_fields = new TableLayoutPanel { Dock = DockStyle.Top, ColumnCount = 2, AutoSize = true, Padding = new Padding(6) };
+
+        protected SettingsPaneDx(string title)
         {
-            Dock = DockStyle.Fill;
             Size = new Size(420, 420);
-            Settings = new PropertyGrid { Dock = DockStyle.Fill, SelectedObject = settings, ToolbarVisible = false };
-            Controls.Add(Settings);
+            m_fields.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 170));
+            m_fields.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100));
+            Controls.Add(m_fields);
             Controls.Add(new Label { Text = title, Dock = DockStyle.Top, Height = 24, Font = new Font(Font, FontStyle.Bold), TextAlign = ContentAlignment.MiddleLeft });
         }
 
-        protected PropertyGrid Settings { get; private set; }
+        /// <summary>
+        /// Raised when the user changes a field
+        /// </summary>
+        protected event EventHandler Changed;
+
+        protected Control AddField(string label, object source, string property, Control editor, string boundProperty)
+        {
+            editor.Dock = DockStyle.Fill;
+            editor.DataBindings.Add(boundProperty, source, property, false, DataSourceUpdateMode.OnPropertyChanged);
+            editor.Validated += (sender, e) => Changed?.Invoke(this, EventArgs.Empty);
+            m_fields.Controls.Add(new Label { Text = label, Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleLeft });
+            m_fields.Controls.Add(editor);
+            return editor;
+        }
+
+        protected void AddNumber(string label, object source, string property, int maximum)
+        {
+            AddField(label, source, property, new NumericUpDown { Maximum = maximum }, "Value");
+        }
+
+        protected void AddCheck(string label, object source, string property)
+        {
+            var check = (CheckBox)AddField(label, source, property, new CheckBox(), "Checked");
+            check.CheckedChanged += (sender, e) => Changed?.Invoke(this, EventArgs.Empty);
+        }
+
+        protected void AddChoice(string label, object source, string property, params string[] values)
+        {
+            var combo = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
+            combo.Items.AddRange(values);
+            AddField(label, source, property, combo, "SelectedItem");
+        }
+
+        /// <summary>
+        /// The generation settings a database and its tables share
+        /// </summary>
+        protected void AddGenerationSettings(object source, string rows)
+        {
+            AddNumber(GuiStrings.NUMBER_OF_ROWS, source, rows, int.MaxValue);
+            AddCheck(GuiStrings.ALLOW_NULL, source, "AllowNull");
+            AddNumber(GuiStrings.PERCENTAGE_OF_NULL, source, "PercentageOfNull", 100);
+            AddCheck(GuiStrings.CLEAR_DATA, source, "ClearData");
+            AddCheck(GuiStrings.SET_UNIQUE, source, "Unique");
+            AddCheck(GuiStrings.SHUFFLE, source, "Shuffle");
+            AddCheck(GuiStrings.LOOP, source, "Loop");
+            AddChoice(GuiStrings.ON_ERROR, source, "InvalidData", "Stop generation", "Skip row");
+        }
     }
 
     /// <summary>
@@ -37,12 +85,14 @@ namespace SelsaRen.Generate.UI.Controls
     /// </summary>
     public class AxDatabaseGenerationSettingsDx : SettingsPaneDx
     {
-        public AxDatabaseGenerationSettingsDx() : base(GuiStrings.SET_DATABASE_OPTIONS, Database.Instance)
+        public AxDatabaseGenerationSettingsDx() : base(GuiStrings.SET_DATABASE_OPTIONS)
         {
             Database.Instance.Control = this;
-            var apply = new Button { Text = GuiStrings.APPLY_SETTINGS_TO_TABLES, Dock = DockStyle.Bottom, Height = 28 };
+            AddGenerationSettings(Database.Instance, "RowCount");
+            var apply = new Button { Text = GuiStrings.APPLY_SETTINGS_TO_TABLES, Dock = DockStyle.Top, Height = 28 };
             apply.Click += (sender, e) => ApplyToTables();
             Controls.Add(apply);
+            apply.BringToFront();
         }
 
         private static void ApplyToTables()
@@ -58,41 +108,78 @@ namespace SelsaRen.Generate.UI.Controls
                 table.Loop = database.Loop;
                 table.Shuffle = database.Shuffle;
                 table.Unique = database.Unique;
+                AxTableGenerationSettingsDx.ApplyToColumns(table);
             }
         }
     }
 
     /// <summary>
-    /// The selected table's generation settings: rows or time, nulls, clearing, errors
+    /// The selected table's generation settings: rows, nulls, clearing, unique values and errors
     /// </summary>
     public class AxTableGenerationSettingsDx : SettingsPaneDx
     {
-        public AxTableGenerationSettingsDx() : base(GuiStrings.SET_TABLE_OPTIONS, GenerateCommon.Instance.Table)
+        public AxTableGenerationSettingsDx() : base(GuiStrings.SET_TABLE_OPTIONS)
         {
-            Settings.PropertyValueChanged += (sender, e) => TestData.Instance.Generate(GenerateCommon.Instance.Table);
+            Table table = GenerateCommon.Instance.Table;
+            AddGenerationSettings(table, "CountRows");
+            AddNumber(GuiStrings.SEED, table, "Seed", int.MaxValue);
+            Changed += (sender, e) =>
+            {
+                ApplyToColumns(table);
+                TestData.Instance.Generate(table);
+                WarningsManager.Instance.Manage();
+            };
+        }
+
+        /// <summary>
+        /// The columns' generators take the table's null, unique and seed settings
+        /// </summary>
+        internal static void ApplyToColumns(Table table)
+        {
+            foreach (Column column in table.Generator.Columns.Where(c => c.Generator != null))
+                ApplyToColumn(table, column);
+        }
+
+        internal static void ApplyToColumn(Table table, Column column)
+        {
+            bool isXmlNullable = column.BaseColumn.TypeStatement.ToLower().Contains("xml") && column.BaseColumn.TypeStatement.ToLower().Contains("content");
+            column.Generator.SetValuesFromParent(column.Generator, table, column.BaseColumn.IsNullable && !isXmlNullable, column.IsUnique || column.BaseColumn.InPrimaryKey);
+            WarningsManager.Instance.Violation.ValidateColumns(table, column);
         }
     }
 
     /// <summary>
-    /// The selected column's generator: the kinds of generator the column can take, and the settings of the chosen one
+    /// The selected column's generator: the kinds of generator the column can take, and the editor of the chosen one
     /// </summary>
-    public class AxColumnGenerationSettingsDx : SettingsPaneDx
+    public class AxColumnGenerationSettingsDx : XtraUserControl
     {
         private readonly ComboBox m_generators = new ComboBox { Dock = DockStyle.Top, DropDownStyle = ComboBoxStyle.DropDownList };
+        private readonly Panel m_editor = new Panel { Dock = DockStyle.Fill };
         private readonly Column m_column;
 
-        public AxColumnGenerationSettingsDx() : base(GuiStrings.SET_COLUMN_OPTIONS, GenerateCommon.Instance.SelectedColumn.Generator)
+        public AxColumnGenerationSettingsDx()
         {
             Instance = this;
+            Size = new Size(420, 520);
             m_column = GenerateCommon.Instance.SelectedColumn;
+            Controls.Add(m_editor);
             Controls.Add(m_generators);
-            m_generators.BringToFront();
-            Settings.BringToFront();
+            Controls.Add(new Label { Text = GuiStrings.SET_COLUMN_OPTIONS + ": " + m_column, Dock = DockStyle.Top, Height = 24, Font = new Font(Font, FontStyle.Bold), TextAlign = ContentAlignment.MiddleLeft });
+            DataGeneratorProject.GeneratorType current = m_column.GeneratorType;
             foreach (DataGeneratorProject.GeneratorType type in Enum.GetValues(typeof(DataGeneratorProject.GeneratorType)))
-                m_generators.Items.Add(type);
-            m_generators.SelectedItem = m_column.GeneratorType;
+            {
+                if (type == current || GeneratorFactory.Instance.GetGenerator(m_column, type) != null)
+                    m_generators.Items.Add(type);
+            }
+            m_column.GeneratorType = current;
+            m_generators.Format += (sender, e) =>
+            {
+                if (e.ListItem is DataGeneratorProject.GeneratorType)
+                    e.Value = System.Globalization.CultureInfo.CurrentCulture.TextInfo.ToTitleCase(e.ListItem.ToString().Substring(3).Replace('_', ' ').ToLowerInvariant());
+            };
+            m_generators.SelectedItem = current;
             m_generators.SelectedIndexChanged += OnGeneratorChosen;
-            Settings.PropertyValueChanged += (sender, e) => Refresh(m_column);
+            ShowEditor();
         }
 
         public static AxColumnGenerationSettingsDx Instance { get; private set; }
@@ -106,32 +193,28 @@ namespace SelsaRen.Generate.UI.Controls
             m_generators.Items.Add(GuiStrings.SERVER_ASSIGNED);
             m_generators.SelectedIndex = 0;
             m_generators.Enabled = false;
-            Settings.SelectedObject = null;
+            m_editor.Controls.Clear();
+        }
+
+        private void ShowEditor()
+        {
+            m_editor.Controls.Clear();
+            if (m_column.Generator == null)
+                return;
+            Control editor = GeneratorsUI.GeneratorEditorDx.For(m_column);
+            editor.Dock = DockStyle.Fill;
+            m_editor.Controls.Add(editor);
         }
 
         private void OnGeneratorChosen(object sender, EventArgs e)
         {
-            if (!(m_generators.SelectedItem is DataGeneratorProject.GeneratorType))
-                return;
             var type = (DataGeneratorProject.GeneratorType)m_generators.SelectedItem;
-            try
-            {
-                m_column.Generator = GeneratorFactory.Instance.GetGenerator(m_column, type);
-                m_column.GeneratorType = type;
-                Settings.SelectedObject = m_column.Generator;
-                Refresh(m_column);
-            }
-            catch (Exception ex) when (!(ex is OutOfMemoryException))
-            {
-                SelsaRen.Common.UI.Forms.MetroMessage.Warning(FindForm(), ex.Message);
-                m_generators.SelectedItem = m_column.GeneratorType;
-            }
-        }
-
-        private static void Refresh(Column column)
-        {
-            UIHelper.UpdateTreeview(column);
-            TestData.Instance.Generate(GenerateCommon.Instance.Table);
+            m_column.Generator = GeneratorFactory.Instance.GetGenerator(m_column, type);
+            AxTableGenerationSettingsDx.ApplyToColumn(GenerateCommon.Instance.Table, m_column);
+            ShowEditor();
+            UIHelper.UpdateTreeview(m_column);
+            TestData.Instance.Generate(m_column, -2);
+            WarningsManager.Instance.Manage();
         }
     }
 

@@ -121,8 +121,8 @@ namespace SelsaRen.Generate.UI.Forms
             view.DropDownItems.Add(Item("DDL script", (s, e) => new TableCreationScript().CreationScript(), Keys.None));
             view.DropDownItems.Add(Item(GuiStrings.EXPAND_ALL, (s, e) => Grid.GridView.ExpandAllGroups(), Keys.None));
             view.DropDownItems.Add(Item(GuiStrings.COLLAPSE_ALL, (s, e) => Grid.GridView.CollapseGroupLevel(1), Keys.None));
-            view.DropDownItems.Add(Item(GuiStrings.CHECK_ALL, (s, e) => Grid.SelectAllGroups(true), Keys.None));
-            view.DropDownItems.Add(Item(GuiStrings.UNCHECK_ALL, (s, e) => Grid.SelectAllGroups(false), Keys.None));
+            view.DropDownItems.Add(Item(GuiStrings.CHECK_ALL, (s, e) => CheckAllTables(true), Keys.None));
+            view.DropDownItems.Add(Item(GuiStrings.UNCHECK_ALL, (s, e) => CheckAllTables(false), Keys.None));
 
             menu.Items.AddRange(new ToolStripItem[] { file, generate, view });
             return menu;
@@ -136,6 +136,13 @@ namespace SelsaRen.Generate.UI.Forms
             return item;
         }
 
+        private void CheckAllTables(bool check)
+        {
+            (GenerateCommon.Instance.Tables ?? new List<DataGenerator.Objects.Table>()).ForEach(t => t.Checked = check);
+            Grid.SyncCheckStateFromDataSource();
+            UpdateLabels();
+        }
+
         private void NewProject(object sender, EventArgs e)
         {
             GenerateCommon.Instance.IsProject = false;
@@ -144,6 +151,7 @@ namespace SelsaRen.Generate.UI.Forms
             {
                 Grid.SelectDatabase();
                 UpdateLabels();
+                WarningsManager.Instance.Manage();
             }
         }
 
@@ -159,6 +167,7 @@ namespace SelsaRen.Generate.UI.Forms
             GenerateCommon.Instance.ProjectFullPath = file;
             GenerateCommon.Instance.Project.StartDeserialization(file);
             UpdateLabels();
+            WarningsManager.Instance.Manage();
         }
 
         private void SaveProject(bool saveAs)
@@ -236,7 +245,7 @@ namespace SelsaRen.Generate.UI.Forms
             if (settings == null || settings.Width <= 0 || settings.Height <= 0)
                 return;
             StartPosition = FormStartPosition.Manual;
-            Bounds = new Rectangle(settings.Left, settings.Right, settings.Width, settings.Height);
+            Bounds = new Rectangle(settings.Left, settings.Top, settings.Width, settings.Height);
             if (settings.Maximized)
                 WindowState = FormWindowState.Maximized;
         }

@@ -6,7 +6,10 @@ using DevExpress.XtraEditors;
 using SelsaRen.DataGenerator.Generators;
 using SelsaRen.DataGenerator.Logging;
 using SelsaRen.DataGenerator.Objects;
+using SelsaRen.Generate.Core;
+using SelsaRen.Generate.Core.GeneratingData;
 using SelsaRen.Generate.Core.HelperMethods;
+using SelsaRen.Generate.UI.Controls.StandardGenerators;
 using SelsaRen.Generate.Properties;
 using SelsaRen.Generate.ViewModel;
 using SelsaRen.Generate.ViewModel.Common;
@@ -14,18 +17,78 @@ using SelsaRen.Generate.ViewModel.Common;
 namespace SelsaRen.Generate.UI.Controls.GeneratorsUI
 {
     /// <summary>
-    /// An editor of a generator's settings: its properties, changed in place
+    /// The editor of a column's generator: its properties, changed in place. Each change is checked by the helper of
+    /// the generator's kind (random, CSV, directory, regular expression, list), and the preview is refreshed.
     /// </summary>
-    public class GeneratorEditorDx : XtraUserControl
+    public class GeneratorEditorDx : RandomCommonDx
     {
-        protected GeneratorEditorDx(object generator)
+        private readonly Column m_column;
+
+        public GeneratorEditorDx(Column column)
         {
-            Editor = new PropertyGrid { Dock = DockStyle.Fill, SelectedObject = generator, ToolbarVisible = false, HelpVisible = true };
+            m_column = column;
+            Editor = new PropertyGrid { Dock = DockStyle.Fill, SelectedObject = column.Generator, ToolbarVisible = false, HelpVisible = true };
+            Editor.PropertyValueChanged += (sender, e) => OnGeneratorChanged(e.ChangedItem.PropertyDescriptor == null ? string.Empty : e.ChangedItem.PropertyDescriptor.Name);
             Controls.Add(Editor);
             Height = 320;
+            var csv = column.Generator as ICSVGenerator;
+            var directory = column.Generator as IDirectoryGenerator;
+            if (csv != null)
+                AddButton(GuiStrings.Load_text_or_csv_file, () => CsvHelper.LoadFile(csv));
+            if (directory != null)
+                AddButton(GuiStrings.SELECT_FOLDER, () => DirectoryHelper.LoadDirectory(directory));
         }
 
         public PropertyGrid Editor { get; private set; }
+
+        /// <summary>
+        /// The editor of the column's generator
+        /// </summary>
+        public static Control For(Column column)
+        {
+            var crossColumn = column.Generator as CrossColumnGenerator;
+            Control editor = crossColumn == null ? null : CrossColumnHelper.GetSubgeneratorView(crossColumn, null);
+            if (column.Generator is SelsaRen.DataGenerator.Generators.Other.ManualForeignKeyGenerator)
+                editor = new StandardGenerators.ManualForeignKey.AxManualForeignKeyGeneratorDx(column);
+            else if (column.Generator is ITableGenerator)
+                editor = new StandardGenerators.Table.AxFromTableDx(column);
+            else if (column.Generator is IQueryGenerator)
+                editor = new StandardGenerators.Query.AxFromQueryDx(column);
+            return editor ?? new GeneratorEditorDx(column);
+        }
+
+        private void AddButton(string text, Action action)
+        {
+            var button = new Button { Text = text, Dock = DockStyle.Top, Height = 26 };
+            button.Click += (sender, e) =>
+            {
+                action();
+                Editor.Refresh();
+                OnGeneratorChanged(string.Empty);
+            };
+            Controls.Add(button);
+        }
+
+        private void OnGeneratorChanged(string propertyName)
+        {
+            IGenerator generator = m_column.Generator;
+            if (generator is BaseRandomGenerator)
+                OnPropertyChanged((BaseGenerator)generator, propertyName);
+            else if (generator is ICSVGenerator)
+                CsvHelper.ActionOnPropertyChanged((ICSVGenerator)generator);
+            else if (generator is IDirectoryGenerator)
+                DirectoryHelper.ActionOnPropertyChanged((IDirectoryGenerator)generator);
+            else if (generator is IRegExpGenerator)
+                RegularExpressionHelper.OnPropertyChanged(generator, propertyName);
+            else
+            {
+                if (generator is IListGenerator)
+                    ListHelper<object>.ReadyForGenerate(m_column, (IListGenerator)generator);
+                TestData.Instance.Generate(m_column, -2);
+            }
+            UIHelper.UpdateTreeview(m_column);
+            WarningsManager.Instance.Manage();
+        }
 
         /// <summary>
         /// A connection to the connected database for a generator that reads from it
@@ -45,7 +108,7 @@ namespace SelsaRen.Generate.UI.Controls.GeneratorsUI.StandardGenerators.Table
     /// </summary>
     public class AxFromTableDx : GeneratorEditorDx
     {
-        public AxFromTableDx(Column column) : base(column.Generator)
+        public AxFromTableDx(Column column) : base(column)
         {
             var generator = column.Generator as ITableGenerator;
             if (generator != null && generator.Connection == null)
@@ -61,7 +124,7 @@ namespace SelsaRen.Generate.UI.Controls.GeneratorsUI.StandardGenerators.Query
     /// </summary>
     public class AxFromQueryDx : GeneratorEditorDx
     {
-        public AxFromQueryDx(Column column) : base(column.Generator)
+        public AxFromQueryDx(Column column) : base(column)
         {
             Instance = this;
             var generator = column.Generator as IQueryGenerator;
@@ -93,7 +156,7 @@ namespace SelsaRen.Generate.UI.Controls.GeneratorsUI.StandardGenerators.ManualFo
     /// </summary>
     public class AxManualForeignKeyGeneratorDx : GeneratorEditorDx
     {
-        public AxManualForeignKeyGeneratorDx(Column column) : base(column.Generator)
+        public AxManualForeignKeyGeneratorDx(Column column) : base(column)
         {
             var generator = column.Generator as SelsaRen.DataGenerator.Generators.Other.ManualForeignKeyGenerator;
             var source = generator == null ? null : generator.TableGenerator;
@@ -110,7 +173,7 @@ namespace SelsaRen.Generate.UI.Controls.GeneratorsUI.CrossColumnGenerators.ccSub
     /// </summary>
     public class CrossColumnEditorDx : GeneratorEditorDx
     {
-        protected CrossColumnEditorDx(CrossColumnGenerator generator, Control nullableView) : base(generator)
+        protected CrossColumnEditorDx(CrossColumnGenerator generator, Control nullableView) : base(generator.SelectedColumn)
         {
             if (nullableView != null)
             {

@@ -1,0 +1,154 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using SelsaRen.Common.Cli;
+using SelsaRen.DataGenerator;
+using SelsaRen.DataGenerator.Generators;
+using SelsaRen.DataGenerator.Objects;
+using SelsaRen.Generate.Console;
+using SelsaRen.Generate.Core;
+using SelsaRen.Generate.Core.HelperMethods;
+using SelsaRen.Generate.Core.ProjectsManagement;
+using SelsaRen.Generate.UI.Controls;
+using SelsaRen.Generate.UI.Forms;
+using SelsaRen.Generate.ViewModel;
+using SelsaRen.Generate.ViewModel.Common;
+using Xunit;
+
+namespace SelsaRen.Tests.Generate
+{
+    /// <summary>
+    /// The window's rules, driven as the window drives them: a SQL script loaded through the connection's progress
+    /// form into the main grid (the window is created, not shown; the tests run under an X display)
+    /// </summary>
+    public class WindowTests : IDisposable
+    {
+        private const string Schema = @"
+CREATE TABLE dbo.Customer (
+  CustomerId int IDENTITY(1,1) PRIMARY KEY,
+  Name nvarchar(50) NOT NULL,
+  Code char(2) NOT NULL UNIQUE,
+  Age int NULL CHECK (Age BETWEEN 18 AND 99)
+)
+GO
+CREATE TABLE dbo.[Order] (
+  OrderId int IDENTITY(1,1) PRIMARY KEY,
+  CustomerId int NOT NULL REFERENCES dbo.Customer(CustomerId),
+  Amount decimal(10, 2) NOT NULL
+)
+";
+        private readonly string m_dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        private readonly MainForm m_form;
+
+        public WindowTests()
+        {
+            Directory.CreateDirectory(m_dir);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(m_dir, "data"));
+            string script = Path.Combine(m_dir, "Shop.sql");
+            File.WriteAllText(script, Schema);
+            // the window starts with none of the state an earlier command-line run (another test) left
+            foreach (var property in typeof(GenerateProcessor).GetProperties(BindingFlags.Public | BindingFlags.Static))
+                property.SetValue(null, property.PropertyType == typeof(string[]) ? new string[0] : property.PropertyType.IsValueType ? Activator.CreateInstance(property.PropertyType) : null);
+            GlobalOptions.Instance = new GlobalOptions();
+            GlobalOptions.Instance.GeneralOptions = new GeneralOptions();
+            GlobalOptions.Instance.DatabaseOptions.UseScriptSource = true;
+            GlobalOptions.Instance.DatabaseOptions.ScriptSourcePath = script;
+            GenerateCommon.Instance.IsProject = false;
+            m_form = new MainForm();
+            Assert.NotEqual(IntPtr.Zero, m_form.Handle);
+            new ConnectionManager();
+            Assert.True(ConnectionManager.Instance.StartProgressForm());
+        }
+
+        public void Dispose()
+        {
+            m_form.Dispose();
+            GlobalOptions.Instance = new GlobalOptions();
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
+            Directory.Delete(m_dir, true);
+        }
+
+        private static Table TableNamed(string name)
+        {
+            return GenerateCommon.Instance.Tables.Single(t => t.ToString() == name);
+        }
+
+        [Fact]
+        public void Grid_groups_columns_under_their_tables_and_checks_choose_the_tables()
+        {
+            var view = m_form.Grid.GridView;
+            Assert.Equal(7, view.RowCount);
+            int database = view.GetChildRowHandle(-1, 0);
+            Assert.Equal("Shop", view.GetGroupRowValue(database));
+            Assert.Equal(2, view.GetChildRowCount(database));
+            Assert.True(GenerateCommon.Instance.Tables.All(t => t.Checked));
+            Assert.Equal(7, view.GetSelectedRows().Length);
+
+            var order = GenerateCommon.Instance.Tables.Single(t => t.ToString() == "dbo.Order");
+            order.Checked = false;
+            m_form.Grid.SyncCheckStateFromDataSource();
+            Assert.Equal(4, view.GetSelectedRows().Length);
+
+            var row = (CatalogObject)view.GetRow(0);
+            Assert.Equal("CustomerId", row.ColumnName);
+            Assert.True(row.Identity);
+            Assert.Equal("Primary key", row.Keys);
+            Assert.True(((CatalogObject)view.GetRow(3)).CheckConstraints);
+        }
+
+        [Fact]
+        public void Warnings_of_the_rules_and_of_the_editors_reach_the_warnings_list()
+        {
+            Table customer = TableNamed("dbo.Customer");
+            Column age = customer.Generator.Columns.Single(c => c.BaseColumn.Name == "Age");
+            age.Generator.Unique = true;
+            customer.CountRows = 500;
+            WarningsManager.Instance.Violation.ValidateColumns(customer, age);
+            Assert.NotNull(age.Warning);
+            Assert.Contains(age.Warning, WarningsManager.Instance.AllWarnings());
+            customer.CountRows = 10;
+            WarningsManager.Instance.Violation.ValidateColumns(customer, age);
+            Assert.Null(age.Warning);
+
+            Column name = customer.Generator.Columns.Single(c => c.BaseColumn.Name == "Name");
+            name.Generator = GeneratorFactory.Instance.GetGenerator(name, DataGeneratorProject.GeneratorType.GT_CSV);
+            Assert.False(CsvHelper.ReadyForGenerate(name, (ICSVGenerator)name.Generator));
+            Assert.Contains(name.Warning, WarningsManager.Instance.AllWarnings());
+            ComConsole.InitializeConsoleMode(new string[0]);
+            try
+            {
+                Assert.True(ExceptionHelper.HasErrors());
+            }
+            finally
+            {
+                ComConsole.UninitializeConsoleMode();
+            }
+        }
+
+        [Fact]
+        public void Saved_project_opens_with_its_settings()
+        {
+            Table customer = TableNamed("dbo.Customer");
+            customer.CountRows = 42;
+            customer.PercentageOfNull = 30;
+            TableNamed("dbo.Order").Checked = false;
+            Column name = customer.Generator.Columns.Single(c => c.BaseColumn.Name == "Name");
+            name.Generator = GeneratorFactory.Instance.GetGenerator(name, DataGeneratorProject.GeneratorType.GT_REGEXP);
+            ((IRegExpGenerator)name.Generator).RegExp = "[A-Z]{3}-[0-9]{2}";
+            string file = Path.Combine(m_dir, "Shop.axgn");
+            GenerateCommon.Instance.Project.Save(file);
+
+            GenerateCommon.Instance.Project.StartDeserialization(file);
+
+            customer = TableNamed("dbo.Customer");
+            Assert.Equal(42, customer.CountRows);
+            Assert.Equal(30, customer.PercentageOfNull);
+            Assert.False(TableNamed("dbo.Order").Checked);
+            name = customer.Generator.Columns.Single(c => c.BaseColumn.Name == "Name");
+            Assert.Equal("[A-Z]{3}-[0-9]{2}", ((IRegExpGenerator)name.Generator).RegExp);
+            Assert.Equal("[A-Z]{3}-[0-9]{2}", ((IRegExpGenerator)name.Generator).RegexText);
+            Assert.Equal(4, m_form.Grid.GridView.GetSelectedRows().Length);
+        }
+    }
+}
