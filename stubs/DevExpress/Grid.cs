@@ -578,6 +578,8 @@ namespace DevExpress.XtraGrid.Views.Grid
                 }
                 m_grid.Rows.Clear();
                 m_visible = new List<int>();
+                if (m_grid.ColumnCount == 0)
+                    return;
                 AddVisible(m_root);
                 int first = ShowSelectionCheckBoxes ? 1 : 0;
                 foreach (int handle in m_visible)

@@ -15,7 +15,7 @@ namespace SelsaRen.Common.UI.Forms
             Text = title;
             ClientSize = new Size(700, 500);
             StartPosition = FormStartPosition.CenterParent;
-            Controls.Add(new TextBox
+            var text = new TextBox
             {
                 Multiline = true,
                 ReadOnly = readOnly,
@@ -24,7 +24,15 @@ namespace SelsaRen.Common.UI.Forms
                 Dock = DockStyle.Fill,
                 Font = new Font(FontFamily.GenericMonospace, 9f),
                 Text = script
-            });
+            };
+            Controls.Add(text);
+            Shown += (sender, e) => text.Select(0, 0);
+            KeyPreview = true;
+            KeyDown += (sender, e) =>
+            {
+                if (e.KeyCode == Keys.Escape)
+                    Close();
+            };
         }
 
         public static void ShowFile(IWin32Window owner, string fileName, string description, string title, bool readOnly,
