@@ -82,7 +82,7 @@ namespace SelsaRen.Tests.Generate
         public void Command_line_ends_with_TrialExpired_when_the_trial_is_over()
         {
             string data = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            string trial = Path.Combine(data, @"SelsaRen\SelsaRen Generate", "trial");
+            string trial = Path.Combine(data, "SelsaRen", "SelsaRen Generate", "trial");
             Directory.CreateDirectory(Path.GetDirectoryName(trial));
             File.WriteAllText(trial, DateTime.Now.AddDays(-30).ToString("o", CultureInfo.InvariantCulture));
 

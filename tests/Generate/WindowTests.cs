@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using SelsaRen.Common.Cli;
+using SelsaRen.Common.Misc;
 using SelsaRen.DataGenerator;
 using SelsaRen.DataGenerator.Generators;
 using SelsaRen.DataGenerator.Objects;
@@ -12,6 +13,7 @@ using SelsaRen.Generate.Core.HelperMethods;
 using SelsaRen.Generate.Core.ProjectsManagement;
 using SelsaRen.Generate.UI.Controls;
 using SelsaRen.Generate.UI.Forms;
+using SelsaRen.Generate.UI.Helpers;
 using SelsaRen.Generate.ViewModel;
 using SelsaRen.Generate.ViewModel.Common;
 using Xunit;
@@ -149,6 +151,73 @@ CREATE TABLE dbo.[Order] (
             Assert.Equal("[A-Z]{3}-[0-9]{2}", ((IRegExpGenerator)name.Generator).RegExp);
             Assert.Equal("[A-Z]{3}-[0-9]{2}", ((IRegExpGenerator)name.Generator).RegexText);
             Assert.Equal(4, m_form.Grid.GridView.GetSelectedRows().Length);
+        }
+
+        [Fact]
+        public void User_defined_generators_are_kept_in_a_file_of_the_user_defined_folder_and_shared_as_files()
+        {
+            Assert.Equal(GenerateCommon.Instance.UserDefinedDefaultPath, Path.GetDirectoryName(UserDefinedHelper.DefaultPath));
+            Table customer = TableNamed("dbo.Customer");
+            Column name = customer.Generator.Columns.Single(c => c.BaseColumn.Name == "Name");
+            name.Generator = GeneratorFactory.Instance.GetGenerator(name, DataGeneratorProject.GeneratorType.GT_REGEXP);
+            ((IRegExpGenerator)name.Generator).RegExp = "[A-Z]{4}";
+            string share = Path.Combine(m_dir, "share");
+            Directory.CreateDirectory(share);
+            string generatorName = "Codes" + Guid.NewGuid().ToString("N");
+            ((BaseGenerator)name.Generator).SaveAsUserDefined(generatorName, "nvarchar", true, new System.Collections.Generic.List<string> { share });
+
+            Assert.True(File.Exists(UserDefinedHelper.DefaultPath));
+            Assert.Contains(generatorName, UserDefinedHelper.GetGeneratorNamesForType("nvarchar"));
+            Assert.Equal("[A-Z]{4}", ((IRegExpGenerator)UserDefinedHelper.GetGenerator(generatorName)).RegExp);
+            string shared = Path.Combine(share, generatorName + ".xml");
+            Assert.True(File.Exists(shared));
+
+            UserDefinedHelper.Delete(generatorName);
+            Assert.DoesNotContain(generatorName, UserDefinedHelper.GetGeneratorNamesForType("nvarchar"));
+            new UserDefinedHelper().LoadFromFile(new[] { shared });
+            Assert.Contains(generatorName, UserDefinedHelper.GetGeneratorNamesForType("nvarchar"));
+            UserDefinedHelper.Delete(generatorName);
+        }
+
+        [Fact]
+        public void Csv_mapping_gives_columns_the_values_of_their_csv_columns()
+        {
+            string file = Path.Combine(m_dir, "people.csv");
+            File.WriteAllLines(file, new[] { "Id;FullName", "1;Ann", "2;Bob", "3;Cy" });
+            Table customer = TableNamed("dbo.Customer");
+            Column name = customer.Generator.Columns.Single(c => c.BaseColumn.Name == "Name");
+
+            CsvMappingFormDx.MapColumn(customer, name, file, ';', 1, true);
+
+            Assert.Null(name.Warning);
+            var values = new System.Collections.Generic.List<string>();
+            var data = name.Generator.GetGeneratedData(3);
+            while (data.MoveNext())
+                values.Add(Convert.ToString(data.Current));
+            Assert.Equal(new[] { "Ann", "Bob", "Cy" }, values.OrderBy(v => v).ToArray());
+        }
+
+        [Fact]
+        public void Aliases_are_kept_and_a_missing_folder_is_refused()
+        {
+            Alias.Aliases.Clear();
+            Alias.Aliases.Add(new Alias { Name = "Test server", ServerName = "127.0.0.1,1433" });
+            Alias.Save();
+            Alias.Aliases.Clear();
+            Alias.Load();
+            Assert.Equal("127.0.0.1,1433", Alias.Aliases.Single(a => a.Name == "Test server").ServerName);
+            Assert.Equal(Alias.FileName, GenerateCommon.Instance.AliasFileDeployPath);
+
+            ComConsole.InitializeConsoleMode(new string[0]);
+            try
+            {
+                Assert.False(new DevExpress.XtraEditors.ButtonEdit { Text = Path.Combine(m_dir, "none") }.ValidatePath());
+                Assert.True(new DevExpress.XtraEditors.ButtonEdit { Text = m_dir }.ValidatePath());
+            }
+            finally
+            {
+                ComConsole.UninitializeConsoleMode();
+            }
         }
     }
 }

@@ -49,7 +49,7 @@ namespace SelsaRen.Activation
             get
             {
                 return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
-                    @"SelsaRen\" + ProductInfo.Instance.ProductName, "trial");
+                    "SelsaRen", ProductInfo.Instance.ProductName, "trial");
             }
         }
 

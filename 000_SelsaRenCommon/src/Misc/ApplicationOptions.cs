@@ -60,7 +60,7 @@ namespace SelsaRen.Common.Misc
             get
             {
                 return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
-                    @"SelsaRen\" + ProductInfo.Instance.ProductName, "Aliases.xml");
+                    "SelsaRen", ProductInfo.Instance.ProductName, "Aliases.xml");
             }
         }
 
@@ -79,6 +79,15 @@ namespace SelsaRen.Common.Misc
             catch (InvalidOperationException e)
             {
                 Logger.Exception(e);
+            }
+        }
+
+        public static void Save()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(FileName));
+            using (var writer = File.Create(FileName))
+            {
+                new XmlSerializer(typeof(List<Alias>)).Serialize(writer, Aliases);
             }
         }
 

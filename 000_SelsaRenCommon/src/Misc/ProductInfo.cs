@@ -14,9 +14,12 @@ namespace SelsaRen.Common.Misc
 
     public static class SelsaRenProductIdExtensions
     {
+        /// <summary>
+        /// Both ids name the data generation product
+        /// </summary>
         public static string ProductName(this SelsaRenProductId id)
         {
-            return id == SelsaRenProductId.Generate ? "SelsaRen Generate" : "SelsaRen Data";
+            return "SelsaRen Generate";
         }
 
         public static string ProductNameNoSpace(this SelsaRenProductId id)

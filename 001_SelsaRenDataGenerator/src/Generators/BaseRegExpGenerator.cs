@@ -114,6 +114,7 @@ namespace SelsaRen.DataGenerator.Generators
         protected string regExp;
 
 
+        [NonSerialized]
         private Xeger generator;
 
 

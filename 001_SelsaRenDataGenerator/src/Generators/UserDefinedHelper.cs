@@ -232,6 +232,7 @@ namespace SelsaRen.DataGenerator.Generators
                 var doc = new XmlDocument();
                 try
                 {
+                    Directory.CreateDirectory(Path.GetDirectoryName(DefaultPath));
                     using (var xw = doc.CreateNavigator().AppendChild())
                     {
                         xw.WriteStartElement("UserDefinedGenerators");
@@ -283,7 +284,7 @@ namespace SelsaRen.DataGenerator.Generators
                         shareDoc.FirstChild.AppendChild(shareNode);
                         foreach (var dest in shareDestinations)
                         {
-                            shareDoc.Save($"{dest}\\{name}.xml");
+                            shareDoc.Save(Path.Combine(dest, name + ".xml"));
                         }
                     }
                     catch (Exception ex)

@@ -203,7 +203,7 @@ namespace SelsaRen.Generate.ViewModel
 
                 MainForm.Instance.Invoke(new BindDelegate(BindCatalogToTreeview), Core.Catalog.Instance.Objects);
 
-                UserDefinedHelper.DefaultPath = GenerateCommon.Instance.UserDefinedDefaultPath;
+                UserDefinedHelper.DefaultPath = Path.Combine(GenerateCommon.Instance.UserDefinedDefaultPath, "UserDefinedGenerators.xml");
                 UserDefinedHelper.Load();
                 IsConnected = true;
             }

@@ -179,7 +179,79 @@ namespace SelsaRen.Generate.UI.Controls
             };
             m_generators.SelectedItem = current;
             m_generators.SelectedIndexChanged += OnGeneratorChosen;
+            Controls.Add(UserDefinedBar());
             ShowEditor();
+        }
+
+        /// <summary>
+        /// The user-defined generators of the column's type: use one, save the column's generator as one (and share
+        /// it as a file), load shared ones, delete one
+        /// </summary>
+        private Control UserDefinedBar()
+        {
+            var bar = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 64 };
+            var names = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 160 };
+            Action fill = () =>
+            {
+                names.Items.Clear();
+                names.Items.AddRange(UserDefinedHelper.GetGeneratorNamesForType(m_column.BaseColumn.NativeTypeName).ToArray());
+            };
+            fill();
+            bar.Controls.Add(new Label { Text = GuiStrings.USER_DEFINED, AutoSize = true });
+            bar.Controls.Add(names);
+            AddButton(bar, GuiStrings.APPLY, () =>
+            {
+                if (names.SelectedItem == null)
+                    return;
+                m_column.Generator = UserDefinedHelper.GetGenerator((string)names.SelectedItem);
+                m_column.GeneratorType = DataGeneratorProject.GeneratorType.GT_USERDEFINED;
+                OnGeneratorSet();
+            });
+            AddButton(bar, GuiStrings.SAVE_AS_USER_DEFINED, () => SaveUserDefined(false, fill));
+            AddButton(bar, GuiStrings.SAVE_AS_USER_DEFINED + " + share", () => SaveUserDefined(true, fill));
+            AddButton(bar, GuiStrings.Load_text_or_csv_file, () =>
+            {
+                using (var dialog = new OpenFileDialog { Filter = "XML (*.xml)|*.xml", Multiselect = true })
+                {
+                    if (dialog.ShowDialog(this) == DialogResult.OK)
+                        new UserDefinedHelper().LoadFromFile(dialog.FileNames);
+                }
+                fill();
+            });
+            AddButton(bar, GuiStrings.DELETE_USER_DEFINED, () =>
+            {
+                if (names.SelectedItem != null && SelsaRen.Common.UI.Forms.MetroMessage.Question(this, GuiStrings.DELETE_USERDEF_GEN_QUESTION, MessageBoxButtons.YesNo) == DialogResult.Yes)
+                    UserDefinedHelper.Delete((string)names.SelectedItem);
+                fill();
+            });
+            return bar;
+        }
+
+        private static void AddButton(FlowLayoutPanel bar, string text, Action action)
+        {
+            var button = new Button { Text = text, AutoSize = true };
+            button.Click += (sender, e) => action();
+            bar.Controls.Add(button);
+        }
+
+        private void SaveUserDefined(bool share, Action fill)
+        {
+            var generator = m_column.Generator as BaseGenerator;
+            string name = UI.Forms.PromptFormDx.Ask(this, GuiStrings.SPECIFY_NAME_FOR_THIS_GENERATOR);
+            if (generator == null || string.IsNullOrWhiteSpace(name))
+                return;
+            var destinations = new List<string>();
+            if (share)
+            {
+                var folder = new Dialogs.axFolderBrowserDialog { Description = GuiStrings.SELECT_FOLDER };
+                if (folder.ShowDialog(this) != DialogResult.OK)
+                    return;
+                destinations.Add(folder.SelectedPath);
+            }
+            generator.SaveAsUserDefined(name.Trim(), m_column.BaseColumn.NativeTypeName, share, destinations);
+            if (!UserDefinedHelper.IsSave)
+                SelsaRen.Common.UI.Forms.MetroMessage.Warning(this, GuiStrings.GENERATOR_NAME_EXIST);
+            fill();
         }
 
         public static AxColumnGenerationSettingsDx Instance { get; private set; }
@@ -211,6 +283,11 @@ namespace SelsaRen.Generate.UI.Controls
             var type = (DataGeneratorProject.GeneratorType)m_generators.SelectedItem;
             m_column.Generator = GeneratorFactory.Instance.GetGenerator(m_column, type);
             AxTableGenerationSettingsDx.ApplyToColumn(GenerateCommon.Instance.Table, m_column);
+            OnGeneratorSet();
+        }
+
+        private void OnGeneratorSet()
+        {
             ShowEditor();
             UIHelper.UpdateTreeview(m_column);
             TestData.Instance.Generate(m_column, -2);

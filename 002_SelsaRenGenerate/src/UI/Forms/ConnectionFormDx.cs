@@ -21,7 +21,7 @@ namespace SelsaRen.Generate.UI.Forms
         {
             s_instance = this;
             Text = GenerateCommon.Instance.ProductName + " - Connect";
-            ClientSize = new Size(460, 260);
+            ClientSize = new Size(460, 300);
             FormBorderStyle = FormBorderStyle.FixedDialog;
             StartPosition = FormStartPosition.CenterParent;
             MaximizeBox = MinimizeBox = false;

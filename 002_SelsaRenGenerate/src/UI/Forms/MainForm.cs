@@ -6,7 +6,10 @@ using System.Linq;
 using System.Windows.Forms;
 using DevExpress.XtraBars.Docking;
 using DevExpress.XtraEditors;
+using SelsaRen.Activation;
 using SelsaRen.Common.Logging;
+using SelsaRen.Common.Misc;
+using SelsaRen.Common.UI.Forms;
 using SelsaRen.DataGenerator;
 using SelsaRen.DataGenerator.Logging;
 using SelsaRen.Generate.Core;
@@ -16,6 +19,7 @@ using SelsaRen.Generate.Properties;
 using SelsaRen.Generate.UI.Controls;
 using SelsaRen.Generate.ViewModel;
 using SelsaRen.Generate.ViewModel.Common;
+using SelsaRen.Updater;
 
 namespace SelsaRen.Generate.UI.Forms
 {
@@ -124,7 +128,24 @@ namespace SelsaRen.Generate.UI.Forms
             view.DropDownItems.Add(Item(GuiStrings.CHECK_ALL, (s, e) => CheckAllTables(true), Keys.None));
             view.DropDownItems.Add(Item(GuiStrings.UNCHECK_ALL, (s, e) => CheckAllTables(false), Keys.None));
 
-            menu.Items.AddRange(new ToolStripItem[] { file, generate, view });
+            var tools = new ToolStripMenuItem("Tools");
+            tools.DropDownItems.Add(Item(GuiStrings.OPTIONS, (s, e) => new OptionsFormDx().ShowDialog(this), Keys.None));
+            tools.DropDownItems.Add(Item(GuiStrings.ALIAS_MANAGEMENT, (s, e) => new AliasManagementFormDx().ShowDialog(this), Keys.None));
+            tools.DropDownItems.Add(Item(GuiStrings.PRE_PROCESSING_SCRIPT + " / " + GuiStrings.POST_PROCESSING_SCRIPT, (s, e) => new AdditionalScriptsFormDx().ShowDialog(this), Keys.None));
+            tools.DropDownItems.Add(Item(GuiStrings.MAP + " CSV...", (s, e) => MapCsv(), Keys.None));
+
+            var help = new ToolStripMenuItem(GuiStrings.HELP);
+            help.DropDownItems.Add(Item(GuiStrings.HELP, (s, e) => OpenPage(GuiStrings.HELP_URL), Keys.F1));
+            help.DropDownItems.Add(Item(GuiStrings.SUPPORT, (s, e) => OpenPage(GuiStrings.SUPPORT_CENTER), Keys.None));
+            help.DropDownItems.Add(Item(GuiStrings.SEND_LOGS, (s, e) => SendLogs(), Keys.None));
+            help.DropDownItems.Add(new ToolStripSeparator());
+            help.DropDownItems.Add(Item(GuiStrings.GET_UPDATES, (s, e) => ProductUpdater.CheckForUpdates(this), Keys.None));
+            help.DropDownItems.Add(Item(GuiStrings.ACTIVATE, (s, e) => ActivationUI.ShowTrialNotice(this, ActivationManager.Instance()), Keys.None));
+            help.DropDownItems.Add(Item(GuiStrings.PURCHASE_AND_UPGRADE, (s, e) => OpenPage(GuiStrings.PRODUCT_PAGE), Keys.None));
+            help.DropDownItems.Add(new ToolStripSeparator());
+            help.DropDownItems.Add(Item(GuiStrings.ABOUT, (s, e) => About(), Keys.None));
+
+            menu.Items.AddRange(new ToolStripItem[] { file, generate, view, tools, help });
             return menu;
         }
 
@@ -134,6 +155,48 @@ namespace SelsaRen.Generate.UI.Forms
             if (keys != Keys.None)
                 item.ShortcutKeys = keys;
             return item;
+        }
+
+        private void MapCsv()
+        {
+            if (GenerateCommon.Instance.Table == null)
+            {
+                MetroMessage.Info(this, GuiStrings.SELECT_TABLE_IN_ORDER_TO_PREVIEW_TEST_DATA);
+                return;
+            }
+            new CsvMappingFormDx(GenerateCommon.Instance.Table).ShowDialog(this);
+            WarningsManager.Instance.Manage();
+        }
+
+        private void OpenPage(string address)
+        {
+            try
+            {
+                System.Diagnostics.Process.Start(address);
+            }
+            catch (Exception e) when (e is System.ComponentModel.Win32Exception || e is FileNotFoundException)
+            {
+                MetroMessage.Info(this, address);
+            }
+        }
+
+        private void SendLogs()
+        {
+            try
+            {
+                System.Diagnostics.Process.Start("mailto:support@selsaren.example?subject=" + Uri.EscapeDataString(GenerateCommon.Instance.ProductName + " logs"));
+            }
+            catch (Exception e) when (e is System.ComponentModel.Win32Exception || e is FileNotFoundException)
+            {
+                MetroMessage.Info(this, string.Format(GuiStrings.CountOpenEmailClient, GenerateCommon.Instance.LogFolder));
+            }
+        }
+
+        private void About()
+        {
+            var manager = ActivationManager.Instance();
+            MetroMessage.Info(this, string.Format("{0} {1}{2}{3}", GenerateCommon.Instance.ProductName, ProductInfo.Instance.FormatVersion, Environment.NewLine,
+                manager.State == ActivationState.Activated ? GuiStrings.PRODUCT_ACTIVATED : string.Format("Trial: {0} days left", manager.TrialDaysLeft)));
         }
 
         private void CheckAllTables(bool check)

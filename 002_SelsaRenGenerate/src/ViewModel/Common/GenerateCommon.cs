@@ -22,7 +22,7 @@ namespace SelsaRen.Generate.ViewModel.Common
     /// </summary>
     public class GenerateCommon
     {
-        private const string GENERATE_SUBFOLDER = @"SelsaRen\SelsaRen Generate";
+        private static readonly string GENERATE_SUBFOLDER = Path.Combine("SelsaRen", "SelsaRen Generate");
 
         /// <summary>
         /// Gets a value indicating whether this instance is loaded.
@@ -44,7 +44,7 @@ namespace SelsaRen.Generate.ViewModel.Common
         /// <summary>
         /// Path of the folder that stores log files
         /// </summary>
-        public string LogFolder { get; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), GENERATE_SUBFOLDER + @"\Log");
+        public string LogFolder { get; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Path.Combine(GENERATE_SUBFOLDER, "Log"));
 
         private string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), GENERATE_SUBFOLDER);
 
@@ -67,7 +67,7 @@ namespace SelsaRen.Generate.ViewModel.Common
         /// </summary>
         public string MyDocumentsFolder
         {
-            get => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), string.Format(@"SelsaRen\{0}", "SelsaRen Generate"));
+            get => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), GENERATE_SUBFOLDER);
         }
 
         /// <summary>
@@ -77,7 +77,7 @@ namespace SelsaRen.Generate.ViewModel.Common
         {
             get
             {
-                return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), string.Format(@"SelsaRen\{0}", "SelsaRen Generate"));
+                return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), GENERATE_SUBFOLDER);
             }
         }
 
