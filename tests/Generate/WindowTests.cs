@@ -219,5 +219,24 @@ CREATE TABLE dbo.[Order] (
                 ComConsole.UninitializeConsoleMode();
             }
         }
+
+        [Fact]
+        public void Every_generator_a_column_can_take_opens_its_editor()
+        {
+            Table customer = TableNamed("dbo.Customer");
+            GenerateCommon.Instance.Table = customer;
+            Column code = customer.Generator.Columns.Single(c => c.BaseColumn.Name == "Code");
+            GenerateCommon.Instance.SelectedColumn = code;
+            var pane = new AxColumnGenerationSettingsDx();
+            var kinds = pane.Controls.OfType<System.Windows.Forms.ComboBox>().Single();
+            Assert.True(kinds.Items.Count > 8);
+            for (int i = 0; i < kinds.Items.Count; i++)
+            {
+                kinds.SelectedIndex = i;
+                Assert.Equal(kinds.Items[i], code.GeneratorType);
+                Assert.NotNull(code.Generator);
+                Assert.Single(pane.Controls.OfType<System.Windows.Forms.Panel>().Single(p => !(p is System.Windows.Forms.FlowLayoutPanel)).Controls.Cast<System.Windows.Forms.Control>());
+            }
+        }
     }
 }

@@ -172,6 +172,7 @@ namespace SelsaRen.Generate.UI.Controls
                     m_generators.Items.Add(type);
             }
             m_column.GeneratorType = current;
+            m_generators.FormattingEnabled = true;
             m_generators.Format += (sender, e) =>
             {
                 if (e.ListItem is DataGeneratorProject.GeneratorType)
