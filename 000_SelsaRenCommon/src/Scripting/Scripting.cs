@@ -94,6 +94,8 @@ namespace SelsaRen.Common.Scripting
 
         public void Reload()
         {
+            if (m_source == null)
+                throw new InvalidOperationException("The schema of a live database cannot be read yet: use a SQL script as the metadata source.");
             var load = FormatProvider.Options.Load;
             var db = new SqlDatabase
             {
