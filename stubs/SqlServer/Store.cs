@@ -57,18 +57,15 @@ namespace SqlServer
             var connection = new SqliteConnection("Data Source=:memory:");
             connection.Open();
             Run(connection, "PRAGMA foreign_keys = ON");
-            Run(connection, "CREATE TABLE [sys.tables] (name TEXT, schema_id INTEGER, object_id INTEGER PRIMARY KEY)");
             foreach (SqlTable table in scripting.Tables)
-            {
                 Run(connection, CreateTable(table));
-                Run(connection, string.Format("INSERT INTO [sys.tables] (name, schema_id) VALUES ('{0}', 1)", table.Name.Replace("'", "''")));
-            }
+            Catalog.Create(connection, scripting.Tables);
             m_databases[name] = connection;
             m_tables[name] = scripting.Tables.ToList();
             DefaultDatabase = DefaultDatabase ?? name;
         }
 
-        private static void Run(SqliteConnection connection, string sql)
+        internal static void Run(SqliteConnection connection, string sql)
         {
             using (var command = new SqliteCommand(sql, connection))
                 command.ExecuteNonQuery();
@@ -86,7 +83,7 @@ namespace SqlServer
             return "TEXT";
         }
 
-        private static string Name(string owner, string name)
+        internal static string Name(string owner, string name)
         {
             return "[" + owner + "." + name + "]";
         }
@@ -134,7 +131,7 @@ namespace SqlServer
                 string pattern = string.Format(@"(?:\[{0}\]|\b{0})\s*\.\s*(?:\[{1}\]|\b{1}\b)", Regex.Escape(table.Owner), Regex.Escape(table.Name));
                 sql = Regex.Replace(sql, pattern, Name(table.Owner, table.Name), RegexOptions.IgnoreCase);
             }
-            sql = Regex.Replace(sql, @"\bsys\s*\.\s*tables\b", "[sys.tables]", RegexOptions.IgnoreCase);
+            sql = Regex.Replace(sql, @"\b(sys|INFORMATION_SCHEMA)\s*\.\s*(\w+)\b", m => "[" + m.Groups[1].Value.ToLowerInvariant().Replace("information_schema", "INFORMATION_SCHEMA") + "." + m.Groups[2].Value + "]", RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"(?<![\w'])N'", "'");
             sql = Regex.Replace(sql, @"\bNEWID\s*\(\s*\)", "RANDOM()", RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"\b(?:GETDATE|SYSDATETIME)\s*\(\s*\)", "datetime('now')", RegexOptions.IgnoreCase);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
@@ -94,19 +95,47 @@ namespace SelsaRen.Common.Scripting
 
         public void Reload()
         {
-            if (m_source == null)
-                throw new InvalidOperationException("The schema of a live database cannot be read yet: use a SQL script as the metadata source.");
             var load = FormatProvider.Options.Load;
-            var db = new SqlDatabase
+            SqlDatabase db;
+            ScriptReader reader;
+            Dictionary<string, long> rows = null;
+            if (m_connection != null)
             {
-                Name = Path.GetFileNameWithoutExtension(m_source.Files.FirstOrDefault() ?? string.Empty),
-                ServerName = "(script)"
-            };
-            var reader = new ScriptReader(db, FormatProvider, m_source.RaiseParseError);
-            foreach (string file in m_source.Files)
+                db = new SqlDatabase { Name = m_connection.Database, ServerName = m_connection.DataSource };
+                reader = new ScriptReader(db, FormatProvider, error => { });
+                OnIncrementProgress?.Invoke(db.Name);
+                bool open = m_connection.State == ConnectionState.Open;
+                if (!open)
+                    m_connection.Open();
+                try
+                {
+                    reader.Read(LiveSchema.Script(m_connection, out rows));
+                }
+                finally
+                {
+                    if (!open)
+                        m_connection.Close();
+                }
+            }
+            else
             {
-                OnIncrementProgress?.Invoke(file);
-                reader.Read(File.ReadAllText(file));
+                db = new SqlDatabase
+                {
+                    Name = Path.GetFileNameWithoutExtension(m_source.Files.FirstOrDefault() ?? string.Empty),
+                    ServerName = "(script)"
+                };
+                reader = new ScriptReader(db, FormatProvider, m_source.RaiseParseError);
+                foreach (string file in m_source.Files)
+                {
+                    OnIncrementProgress?.Invoke(file);
+                    reader.Read(File.ReadAllText(file));
+                }
+            }
+            foreach (SqlTable table in rows == null ? new List<SqlTable>() : reader.Tables)
+            {
+                long count;
+                if (rows.TryGetValue(table.Owner + "." + table.Name, out count))
+                    table.RowCount = count;
             }
             Databases.Clear();
             Databases.Add(db);
