@@ -17,6 +17,13 @@ namespace SqlServer
     {
         public List<string> Columns { get; set; }
 
+        /// <summary>
+        /// The columns' SQL types, when the result has them (a table's metadata)
+        /// </summary>
+        public List<string> Types { get; set; }
+
+        public List<int> Scales { get; set; }
+
         public List<object[]> Rows { get; } = new List<object[]>();
 
         public int RowsAffected { get; set; }
@@ -133,6 +140,8 @@ namespace SqlServer
             }
             sql = Regex.Replace(sql, @"\b(sys|INFORMATION_SCHEMA)\s*\.\s*(\w+)\b", m => "[" + m.Groups[1].Value.ToLowerInvariant().Replace("information_schema", "INFORMATION_SCHEMA") + "." + m.Groups[2].Value + "]", RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"(?<![\w'])N'", "'");
+            sql = Regex.Replace(sql, @"\bTRUNCATE\s+TABLE\b", "DELETE FROM", RegexOptions.IgnoreCase);
+            sql = Regex.Replace(sql, @"@@trancount", "0", RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"\bNEWID\s*\(\s*\)", "RANDOM()", RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"\b(?:GETDATE|SYSDATETIME)\s*\(\s*\)", "datetime('now')", RegexOptions.IgnoreCase);
             Match top = Regex.Match(sql, @"\bSELECT\s+TOP\s*\(?\s*(\d+)\s*\)?", RegexOptions.IgnoreCase);
@@ -144,6 +153,128 @@ namespace SqlServer
         /// <summary>
         /// Runs a batch: its result sets, or the rows it changed
         /// </summary>
+        private SqlTable Table(string database, string name)
+        {
+            Match parts = Regex.Match(name.Trim(), @"^(?:\[?(?<o>[^\].]+)\]?\.)?\[?(?<n>[^\]]+)\]?$");
+            string owner = parts.Groups["o"].Success ? parts.Groups["o"].Value : "dbo";
+            SqlTable table = m_tables[database].FirstOrDefault(t => string.Equals(t.Owner, owner, StringComparison.OrdinalIgnoreCase)
+                && string.Equals(t.Name, parts.Groups["n"].Value, StringComparison.OrdinalIgnoreCase));
+            if (table == null)
+                throw new StoreException(208, string.Format("Invalid object name '{0}'.", name));
+            return table;
+        }
+
+        private static Result Single(string column, string type, object value)
+        {
+            var result = new Result { Columns = new List<string> { column }, Types = new List<string> { type } };
+            result.Rows.Add(new[] { value });
+            return result;
+        }
+
+        /// <summary>
+        /// What SqlBulkCopy asks first: the transaction count, the table's columns (no rows) and their collations
+        /// </summary>
+        private List<Result> BulkProbe(string database, string name)
+        {
+            SqlTable table = Table(database, name);
+            var columns = table.Columns.Where(c => !c.IsComputed).ToList();
+            var metadata = new Result { Columns = columns.Select(c => c.Name).ToList(), Types = columns.Select(c => c.NativeTypeName).ToList(), Scales = columns.Select(c => c.Scale).ToList() };
+            var collations = new Result { Columns = new List<string> { "colid", "name", "tds_collation", "collation_name" }, Types = new List<string> { "int", "nvarchar", "varbinary", "nvarchar" } };
+            for (int i = 0; i < columns.Count; i++)
+            {
+                bool text = Tokens.ColumnType.Of(columns[i].NativeTypeName).Code == 0xE7;
+                collations.Rows.Add(new object[] { i + 1, columns[i].Name, text ? new byte[] { 0x09, 0x04, 0xD0, 0x00, 0x34 } : null, text ? "SQL_Latin1_General_CP1_CI_AS" : null });
+            }
+            return new List<Result> { Single("trancount", "int", 0), metadata, collations };
+        }
+
+        /// <summary>
+        /// The rows of a bulk load into the table the insert bulk statement named; checks apply when it asked for them
+        /// </summary>
+        public int InsertBulk(string database, string statement, List<string> names, List<object[]> rows)
+        {
+            Match insert = Regex.Match(statement, @"^\s*insert\s+bulk\s+(?<t>(?:\[[^\]]+\]|\w+)(?:\.(?:\[[^\]]+\]|\w+))?)", RegexOptions.IgnoreCase);
+            SqlTable table = Table(database, insert.Groups["t"].Value);
+            bool checks = Regex.IsMatch(statement, @"\bCHECK_CONSTRAINTS\b", RegexOptions.IgnoreCase);
+            lock (m_lock)
+            {
+                SqliteConnection connection = m_databases[database];
+                Run(connection, "PRAGMA ignore_check_constraints = " + (checks ? "0" : "1"));
+                int inserted = 0;
+                try
+                {
+                    foreach (object[] row in rows)
+                    {
+                        using (var command = new SqliteCommand(string.Format("INSERT INTO {0} ({1}) VALUES ({2})", Name(table.Owner, table.Name),
+                            string.Join(", ", names.Select(n => "[" + n + "]")), string.Join(", ", names.Select((n, i) => "@p" + i))), connection))
+                        {
+                            for (int i = 0; i < names.Count; i++)
+                                command.Parameters.AddWithValue("@p" + i, row[i]);
+                            command.ExecuteNonQuery();
+                            inserted++;
+                        }
+                    }
+                }
+                catch (SqliteException e)
+                {
+                    throw new StoreException(547, string.Format("The statement conflicted with a constraint of table \"{0}.{1}\": {2} ({3} rows inserted)", table.Owner, table.Name, e.Message, inserted));
+                }
+                finally
+                {
+                    Run(connection, "PRAGMA ignore_check_constraints = 0");
+                }
+                return inserted;
+            }
+        }
+
+        /// <summary>
+        /// The statements SQLite has no twin for: the bulk copy probe, DBCC CHECKIDENT, NOCHECK/CHECK CONSTRAINT,
+        /// DISABLE/ENABLE TRIGGER and BACKUP DATABASE; null for any other batch
+        /// </summary>
+        private List<Result> Special(string database, string sql)
+        {
+            Match match = Regex.Match(sql, @"select\s+@@trancount;\s*SET\s+FMTONLY\s+ON\s+select\s+\*\s+from\s+(?<t>.+?)\s+SET\s+FMTONLY\s+OFF", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            if (match.Success)
+                return BulkProbe(database, match.Groups["t"].Value);
+            var none = new List<Result> { new Result() };
+            match = Regex.Match(sql, @"^\s*DBCC\s+CHECKIDENT\s*\(\s*'(?<t>[^']+)'\s*,\s*RESEED\s*,\s*(?<n>-?\d+)\s*\)", RegexOptions.IgnoreCase);
+            if (match.Success)
+            {
+                SqlTable table = Table(database, match.Groups["t"].Value);
+                lock (m_lock)
+                {
+                    string name = table.Owner + "." + table.Name;
+                    Run(m_databases[database], string.Format("DELETE FROM sqlite_sequence WHERE name = '{0}'; INSERT INTO sqlite_sequence (name, seq) VALUES ('{0}', {1})",
+                        name.Replace("'", "''"), long.Parse(match.Groups["n"].Value, CultureInfo.InvariantCulture)));
+                }
+                return none;
+            }
+            match = Regex.Match(sql, @"^\s*ALTER\s+TABLE\s+(?<t>\S+)\s+(?<w>WITH\s+CHECK\s+|WITH\s+NOCHECK\s+)?(?<c>NOCHECK|CHECK)\s+CONSTRAINT\s+", RegexOptions.IgnoreCase);
+            if (match.Success)
+            {
+                Table(database, match.Groups["t"].Value);
+                lock (m_lock)
+                    Run(m_databases[database], "PRAGMA ignore_check_constraints = " + (match.Groups["c"].Value.Equals("NOCHECK", StringComparison.OrdinalIgnoreCase) ? "1" : "0"));
+                return none;
+            }
+            match = Regex.Match(sql, @"^\s*(?:DISABLE|ENABLE)\s+TRIGGER\s+.+?\s+ON\s+(?<t>\S+)\s*;?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            if (match.Success)
+            {
+                Table(database, match.Groups["t"].Value);
+                return none;
+            }
+            match = Regex.Match(sql, @"^\s*BACKUP\s+DATABASE\s+\[?(?<d>\w+)\]?\s+TO\s+DISK\s*=\s*N?'(?<f>[^']+)'", RegexOptions.IgnoreCase);
+            if (match.Success)
+            {
+                if (File.Exists(match.Groups["f"].Value))
+                    File.Delete(match.Groups["f"].Value);
+                lock (m_lock)
+                    Run(m_databases[match.Groups["d"].Value], "VACUUM INTO '" + match.Groups["f"].Value.Replace("'", "''") + "'");
+                return none;
+            }
+            return null;
+        }
+
         public List<Result> Execute(ref string database, string sql)
         {
             Match use = Regex.Match(sql.Trim(), @"^USE\s+\[?(\w+)\]?\s*;?$", RegexOptions.IgnoreCase);
@@ -154,6 +285,11 @@ namespace SqlServer
                 database = use.Groups[1].Value;
                 return new List<Result>();
             }
+            if (Regex.IsMatch(sql, @"^\s*insert\s+bulk\s", RegexOptions.IgnoreCase))
+                return new List<Result>();
+            List<Result> special = Special(database, sql);
+            if (special != null)
+                return special;
             lock (m_lock)
             {
                 var results = new List<Result>();

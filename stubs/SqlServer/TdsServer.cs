@@ -89,6 +89,7 @@ namespace SqlServer
             private readonly TdsServer m_server;
             private string m_database;
             private int m_packetSize = 4096;
+            private string m_bulk;
 
             public Session(Stream stream, TdsServer server)
             {
@@ -112,7 +113,15 @@ namespace SqlServer
                                 return;
                             break;
                         case SqlBatch:
-                            Send(Answer(BatchText(message)));
+                            string text = BatchText(message);
+                            if (Environment.GetEnvironmentVariable("TDS_TRACE") != null)
+                                Console.Error.WriteLine("batch: " + text);
+                            if (System.Text.RegularExpressions.Regex.IsMatch(text, @"^\s*insert\s+bulk\s", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
+                                m_bulk = text;
+                            Send(Answer(text));
+                            break;
+                        case BulkLoad:
+                            Send(Load(message));
                             break;
                         case Attention:
                             Send(Done(0x0020, 0, 0));
@@ -297,6 +306,27 @@ namespace SqlServer
                 return reply.ToArray();
             }
 
+            /// <summary>
+            /// The rows of a bulk load go into the table of the insert bulk statement before it
+            /// </summary>
+            private byte[] Load(byte[] message)
+            {
+                var reply = new Tokens();
+                try
+                {
+                    List<string> names;
+                    List<object[]> rows = Tokens.ReadBulkRows(message, out names);
+                    int inserted = m_server.m_store.InsertBulk(m_database, m_bulk ?? string.Empty, names, rows);
+                    reply.Done(0x0010, 0xC3, inserted);
+                }
+                catch (StoreException e)
+                {
+                    reply.Error(e.Number, 16, e.Message);
+                    reply.Done(0x0002, 0, 0);
+                }
+                return reply.ToArray();
+            }
+
             private static byte[] Error(int number, byte severity, string message)
             {
                 var tokens = new Tokens();
@@ -383,105 +413,222 @@ namespace SqlServer
         }
 
         /// <summary>
-        /// COLMETADATA and the ROWs of a result: integers as INT or BIGINT, reals as FLOAT, bytes as VARBINARY,
-        /// everything else as NVARCHAR
+        /// The TDS type of a column: INTN (1, 2, 4, 8), BITN, FLTN, GUIDN, NVARCHAR or BIGVARBINARY
+        /// </summary>
+        internal struct ColumnType
+        {
+            public byte Code;
+            public int Length;
+            public byte Scale;
+
+            public static ColumnType Of(string sqlType, int scale = 0)
+            {
+                switch (sqlType)
+                {
+                    case "decimal": case "numeric": return new ColumnType { Code = 0x6A, Length = 17, Scale = (byte)scale };
+                    case "money": case "smallmoney": return new ColumnType { Code = 0x6A, Length = 17, Scale = 4 };
+                    case "tinyint": return new ColumnType { Code = 0x26, Length = 1 };
+                    case "smallint": return new ColumnType { Code = 0x26, Length = 2 };
+                    case "int": return new ColumnType { Code = 0x26, Length = 4 };
+                    case "bigint": return new ColumnType { Code = 0x26, Length = 8 };
+                    case "bit": return new ColumnType { Code = 0x68, Length = 1 };
+                    case "float": case "real":
+                        return new ColumnType { Code = 0x6D, Length = 8 };
+                    case "uniqueidentifier": return new ColumnType { Code = 0x24, Length = 16 };
+                    case "binary": case "varbinary": case "image": case "timestamp": case "rowversion":
+                        return new ColumnType { Code = 0xA5, Length = 8000 };
+                    default: return new ColumnType { Code = 0xE7, Length = 8000 };
+                }
+            }
+
+            public static ColumnType Of(IEnumerable<object> values)
+            {
+                var list = values.Where(v => v != null && v != DBNull.Value).ToList();
+                if (list.Count > 0 && list.All(v => v is long || v is int))
+                    return Of(list.All(v => Convert.ToInt64(v) >= int.MinValue && Convert.ToInt64(v) <= int.MaxValue) ? "int" : "bigint");
+                if (list.Count > 0 && list.All(v => v is double || v is long || v is int))
+                    return Of("float");
+                if (list.Count > 0 && list.All(v => v is byte[]))
+                    return Of("varbinary");
+                return Of("nvarchar");
+            }
+        }
+
+        private void Metadata(List<string> names, ColumnType[] types)
+        {
+            m_writer.Write((byte)0x81);
+            m_writer.Write((ushort)names.Count);
+            for (int c = 0; c < names.Count; c++)
+            {
+                m_writer.Write(0u);
+                m_writer.Write((ushort)0x0009);
+                m_writer.Write(types[c].Code);
+                if (types[c].Code == 0xE7 || types[c].Code == 0xA5)
+                    m_writer.Write((ushort)types[c].Length);
+                else
+                    m_writer.Write((byte)types[c].Length);
+                if (types[c].Code == 0xE7)
+                    m_writer.Write(new byte[] { 0x09, 0x04, 0xD0, 0x00, 0x34 });
+                if (types[c].Code == 0x6A)
+                    m_writer.Write(new byte[] { 38, types[c].Scale });
+                m_writer.Write(BVarChar(names[c]));
+            }
+        }
+
+        private void Value(ColumnType type, object value)
+        {
+            if (value == DBNull.Value)
+                value = null;
+            switch (type.Code)
+            {
+                case 0xE7:
+                    if (value == null)
+                    {
+                        m_writer.Write((ushort)0xFFFF);
+                        break;
+                    }
+                    string text = Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
+                    if (text.Length > 4000)
+                        text = text.Substring(0, 4000);
+                    m_writer.Write((ushort)(text.Length * 2));
+                    m_writer.Write(Encoding.Unicode.GetBytes(text));
+                    break;
+                case 0xA5:
+                    var bytes = value as byte[] ?? (value == null ? null : Encoding.UTF8.GetBytes(value.ToString()));
+                    m_writer.Write(bytes == null ? (ushort)0xFFFF : (ushort)Math.Min(bytes.Length, 8000));
+                    if (bytes != null)
+                        m_writer.Write(bytes, 0, Math.Min(bytes.Length, 8000));
+                    break;
+                default:
+                    if (value == null)
+                    {
+                        m_writer.Write((byte)0);
+                        break;
+                    }
+                    m_writer.Write((byte)type.Length);
+                    if (type.Code == 0x6A)
+                    {
+                        decimal number = Convert.ToDecimal(value, System.Globalization.CultureInfo.InvariantCulture);
+                        var scaled = new System.Numerics.BigInteger(Math.Abs(Math.Round(number * (decimal)Math.Pow(10, type.Scale))));
+                        m_writer.Write((byte)(number < 0 ? 0 : 1));
+                        var digits = scaled.ToByteArray();
+                        m_writer.Write(digits.Concat(new byte[16]).Take(16).ToArray());
+                    }
+                    else if (type.Code == 0x6D)
+                        m_writer.Write(Convert.ToDouble(value, System.Globalization.CultureInfo.InvariantCulture));
+                    else if (type.Code == 0x24)
+                        m_writer.Write(Guid.Parse(value.ToString()).ToByteArray());
+                    else if (type.Code == 0x68)
+                        m_writer.Write((byte)(Convert.ToBoolean(value is string ? (object)((string)value != "0" && !((string)value).Equals("false", StringComparison.OrdinalIgnoreCase)) : value) ? 1 : 0));
+                    else if (type.Length == 1)
+                        m_writer.Write(Convert.ToByte(value));
+                    else if (type.Length == 2)
+                        m_writer.Write(Convert.ToInt16(value));
+                    else if (type.Length == 4)
+                        m_writer.Write(Convert.ToInt32(value));
+                    else
+                        m_writer.Write(Convert.ToInt64(value));
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// COLMETADATA and the ROWs of a result, typed by the result's SQL types, else by its values
         /// </summary>
         public void Table(Result result)
         {
             int count = result.Columns.Count;
-            var kinds = new char[count];
+            var types = new ColumnType[count];
             for (int c = 0; c < count; c++)
-            {
-                var values = result.Rows.Select(r => r[c]).Where(v => v != null && v != DBNull.Value).ToList();
-                if (values.Count > 0 && values.All(v => v is long || v is int))
-                    kinds[c] = values.All(v => Convert.ToInt64(v) >= int.MinValue && Convert.ToInt64(v) <= int.MaxValue) ? 'i' : 'l';
-                else if (values.Count > 0 && values.All(v => v is double || v is long || v is int))
-                    kinds[c] = 'f';
-                else if (values.Count > 0 && values.All(v => v is byte[]))
-                    kinds[c] = 'b';
-                else
-                    kinds[c] = 's';
-            }
-            m_writer.Write((byte)0x81);
-            m_writer.Write((ushort)count);
-            for (int c = 0; c < count; c++)
-            {
-                m_writer.Write(0u);
-                m_writer.Write((ushort)0x0009);
-                switch (kinds[c])
-                {
-                    case 'i':
-                        m_writer.Write(new byte[] { 0x26, 4 });
-                        break;
-                    case 'l':
-                        m_writer.Write(new byte[] { 0x26, 8 });
-                        break;
-                    case 'f':
-                        m_writer.Write(new byte[] { 0x6D, 8 });
-                        break;
-                    case 'b':
-                        m_writer.Write((byte)0xA5);
-                        m_writer.Write((ushort)8000);
-                        break;
-                    default:
-                        m_writer.Write((byte)0xE7);
-                        m_writer.Write((ushort)8000);
-                        m_writer.Write(new byte[] { 0x09, 0x04, 0xD0, 0x00, 0x34 });
-                        break;
-                }
-                m_writer.Write(BVarChar(result.Columns[c]));
-            }
+                types[c] = result.Types != null ? ColumnType.Of(result.Types[c], result.Scales == null ? 0 : result.Scales[c]) : ColumnType.Of(result.Rows.Select(r => r[c]));
+            Metadata(result.Columns, types);
             foreach (object[] row in result.Rows)
             {
                 m_writer.Write((byte)0xD1);
                 for (int c = 0; c < count; c++)
+                    Value(types[c], row[c]);
+            }
+        }
+
+        /// <summary>
+        /// The rows of a bulk load: its COLMETADATA, then each ROW read by the column types
+        /// </summary>
+        public static List<object[]> ReadBulkRows(byte[] message, out List<string> names)
+        {
+            var reader = new BinaryReader(new MemoryStream(message), Encoding.Unicode);
+            names = new List<string>();
+            var types = new List<ColumnType>();
+            var rows = new List<object[]>();
+            while (reader.BaseStream.Position < reader.BaseStream.Length)
+            {
+                byte token = reader.ReadByte();
+                if (token == 0x81)
                 {
-                    object value = row[c] == DBNull.Value ? null : row[c];
-                    switch (kinds[c])
+                    int count = reader.ReadUInt16();
+                    for (int c = 0; c < count; c++)
                     {
-                        case 'i':
-                        case 'l':
-                        case 'f':
-                            if (value == null)
-                            {
-                                m_writer.Write((byte)0);
-                            }
-                            else if (kinds[c] == 'f')
-                            {
-                                m_writer.Write((byte)8);
-                                m_writer.Write(Convert.ToDouble(value));
-                            }
-                            else if (kinds[c] == 'i')
-                            {
-                                m_writer.Write((byte)4);
-                                m_writer.Write(Convert.ToInt32(value));
-                            }
-                            else
-                            {
-                                m_writer.Write((byte)8);
-                                m_writer.Write(Convert.ToInt64(value));
-                            }
-                            break;
-                        case 'b':
-                            var bytes = (byte[])value;
-                            m_writer.Write(bytes == null ? (ushort)0xFFFF : (ushort)Math.Min(bytes.Length, 8000));
-                            if (bytes != null)
-                                m_writer.Write(bytes, 0, Math.Min(bytes.Length, 8000));
-                            break;
-                        default:
-                            if (value == null)
-                            {
-                                m_writer.Write((ushort)0xFFFF);
-                                break;
-                            }
-                            string text = Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
-                            if (text.Length > 4000)
-                                text = text.Substring(0, 4000);
-                            m_writer.Write((ushort)(text.Length * 2));
-                            m_writer.Write(Encoding.Unicode.GetBytes(text));
-                            break;
+                        reader.ReadUInt32();
+                        reader.ReadUInt16();
+                        var type = new ColumnType { Code = reader.ReadByte() };
+                        type.Length = type.Code == 0xE7 || type.Code == 0xA5 ? reader.ReadUInt16() : reader.ReadByte();
+                        if (type.Code == 0xE7)
+                            reader.ReadBytes(5);
+                        if (type.Code == 0x6A || type.Code == 0x6C)
+                        {
+                            reader.ReadByte();
+                            type.Scale = reader.ReadByte();
+                        }
+                        types.Add(type);
+                        names.Add(Encoding.Unicode.GetString(reader.ReadBytes(reader.ReadByte() * 2)));
                     }
                 }
+                else if (token == 0xD1)
+                {
+                    var row = new object[types.Count];
+                    for (int c = 0; c < types.Count; c++)
+                        row[c] = ReadValue(reader, types[c]);
+                    rows.Add(row);
+                }
+                else
+                {
+                    break;
+                }
+            }
+            return rows;
+        }
+
+        private static object ReadValue(BinaryReader reader, ColumnType type)
+        {
+            if (type.Code == 0xE7 || type.Code == 0xA5)
+            {
+                int length = reader.ReadUInt16();
+                if (length == 0xFFFF)
+                    return null;
+                byte[] bytes = reader.ReadBytes(length);
+                return type.Code == 0xE7 ? (object)Encoding.Unicode.GetString(bytes) : bytes;
+            }
+            int size = reader.ReadByte();
+            if (size == 0)
+                return null;
+            switch (type.Code)
+            {
+                case 0x6A:
+                case 0x6C:
+                    bool positive = reader.ReadByte() == 1;
+                    var magnitude = new System.Numerics.BigInteger(reader.ReadBytes(size - 1).Concat(new byte[] { 0 }).ToArray());
+                    double real = (double)magnitude / Math.Pow(10, type.Scale);
+                    return positive ? real : -real;
+                case 0x6D: return size == 8 ? reader.ReadDouble() : reader.ReadSingle();
+                case 0x24: return new Guid(reader.ReadBytes(16)).ToString();
+                case 0x68: return (long)reader.ReadByte();
+                default:
+                    switch (size)
+                    {
+                        case 1: return (long)reader.ReadByte();
+                        case 2: return (long)reader.ReadInt16();
+                        case 4: return (long)reader.ReadInt32();
+                        default: return reader.ReadInt64();
+                    }
             }
         }
     }

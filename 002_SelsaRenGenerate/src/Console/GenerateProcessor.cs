@@ -186,7 +186,7 @@ namespace SelsaRen.Generate.Console
             foreach (var output in outputs)
             {
                 Print(s_exporting[output.Key]);
-                string target = output.Value;
+                string target = output.Key == BaseOutputGenerator.OutputGeneratorType.GT_OUTPUT_LIVE ? ConnectionManager.Instance.ConnectionString : output.Value;
                 if (output.Key != BaseOutputGenerator.OutputGeneratorType.GT_OUTPUT_LIVE && !Directory.Exists(target))
                 {
                     Directory.CreateDirectory(target);

@@ -27,9 +27,17 @@ namespace SelsaRen.DataGenerator.OutputGenerators.LiveDB
         private static readonly int CORE_COUNT = 1;
         static LiveDBOutputGenerator()
         {
-            foreach (ManagementObject o in new ManagementObjectSearcher("Select * from Win32_Processor").Get())
+            try
             {
-                CORE_COUNT += int.Parse(o["NumberOfCores"].ToString());
+                foreach (ManagementObject o in new ManagementObjectSearcher("Select * from Win32_Processor").Get())
+                {
+                    CORE_COUNT += int.Parse(o["NumberOfCores"].ToString());
+                }
+            }
+            catch (NotImplementedException)
+            {
+                // no WMI on Mono
+                CORE_COUNT += Environment.ProcessorCount;
             }
         }
 
