@@ -14,6 +14,7 @@ using SelsaRen.DataGenerator.Objects;
 using SelsaRen.DataGenerator.OutputGenerators;
 using SelsaRen.DataGenerator.PostGenerationSummary;
 using SelsaRen.Generate.Core;
+using SelsaRen.Generate.Core.HelperMethods;
 using SelsaRen.Generate.Core.ProjectManagement;
 using SelsaRen.Generate.Core.ProjectsManagement;
 using SelsaRen.Generate.Properties;
@@ -84,6 +85,12 @@ namespace SelsaRen.Generate.Console
                 Logger.Error(e.Message);
                 System.Console.WriteLine(e.Message);
                 return e.Code;
+            }
+            catch (SqlException e)
+            {
+                Logger.Exception(e);
+                System.Console.WriteLine(e.Message);
+                return (int)CliReturnCodes.ConnectionFailed;
             }
         }
 
@@ -182,6 +189,9 @@ namespace SelsaRen.Generate.Console
             if (outputs.Count > 1)
                 Print(CliStrings.TestDataWillBeExportedInAllOutputTypes);
 
+            if (outputs.Any(o => o.Key == BaseOutputGenerator.OutputGeneratorType.GT_OUTPUT_LIVE))
+                PrepareDatabase(common.Data);
+
             int code = (int)CliReturnCodes.Success;
             foreach (var output in outputs)
             {
@@ -204,6 +214,25 @@ namespace SelsaRen.Generate.Console
             }
             Print(code == (int)CliReturnCodes.Success ? CliStrings.ExecutionSuccessfullyFinished : CliStrings.ExecutionFinishedWithErrors);
             return code;
+        }
+
+        /// <summary>
+        /// Before the rows go into the database: the pre- and post-processing scripts of /prs and /pos, and the backup of /bu
+        /// </summary>
+        private static void PrepareDatabase(DataGeneratorProject data)
+        {
+            AdditionalScriptService scripts = AdditionalScriptService.Instance;
+            data.PreProcessingScriptFileName = scripts.PreGenerationScript;
+            data.PostProcessingScriptFileName = scripts.PostGenerationScript;
+            data.AdditionalPreScriptType = string.IsNullOrEmpty(scripts.PreGenerationScript) ? ScriptType.None : ScriptType.External;
+            data.AdditionalPostScriptType = string.IsNullOrEmpty(scripts.PostGenerationScript) ? ScriptType.None : ScriptType.External;
+            data.BeforeScripts = new List<string> { scripts.PreGenerationScript }.Where(f => !string.IsNullOrEmpty(f)).ToList();
+            data.AfterScripts = new List<string> { scripts.PostGenerationScript }.Where(f => !string.IsNullOrEmpty(f)).ToList();
+            if (GlobalOptions.Instance.DatabaseOptions.DoBackup)
+            {
+                Print(CliStrings.BackupDatabase);
+                new ExecuteQuery().ExecuteBackup(new SqlConnection(ConnectionManager.Instance.ConnectionString));
+            }
         }
 
         /// <summary>

@@ -1,0 +1,130 @@
+using System;
+using System.Data.SqlClient;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using SelsaRen.DataGenerator;
+using SelsaRen.Generate.Console;
+using SelsaRen.Generate.UI.Cli;
+using SqlServer;
+using Xunit;
+
+namespace SelsaRen.Tests.Generate
+{
+    /// <summary>
+    /// Command-line runs against a live database: the SQL Server stand-in, on a port of this machine, with a schema of
+    /// the test's own
+    /// </summary>
+    public class LiveDatabaseTests : IDisposable
+    {
+        private const string Schema = @"
+CREATE DATABASE Shop
+GO
+USE Shop
+GO
+CREATE TABLE dbo.Customer (
+  CustomerId int IDENTITY(1,1) PRIMARY KEY,
+  FirstName nvarchar(50) NOT NULL,
+  Email varchar(100) NULL UNIQUE,
+  Age int NULL CHECK (Age BETWEEN 18 AND 99),
+  Balance decimal(10, 2) NOT NULL,
+  Joined datetime NOT NULL
+)
+GO
+CREATE TABLE dbo.[Order] (
+  OrderId int IDENTITY(1,1) PRIMARY KEY,
+  CustomerId int NOT NULL REFERENCES dbo.Customer(CustomerId),
+  Paid bit NOT NULL,
+  Token uniqueidentifier NOT NULL
+)
+";
+        private readonly string m_dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        private readonly TdsServer m_server;
+
+        public LiveDatabaseTests()
+        {
+            Directory.CreateDirectory(m_dir);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(m_dir, "data"));
+            string script = Path.Combine(m_dir, "Shop.sql");
+            File.WriteAllText(script, Schema);
+            var store = new Store();
+            store.Load(script);
+            m_server = new TdsServer(0, "tester", "Secret#1", store);
+            m_server.Start();
+        }
+
+        public void Dispose()
+        {
+            m_server.Dispose();
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
+            GlobalOptions.Instance = new GlobalOptions();
+            Directory.Delete(m_dir, true);
+        }
+
+        private string Server
+        {
+            get { return "/s:127.0.0.1," + m_server.Port; }
+        }
+
+        private int Run(params string[] args)
+        {
+            Type program = typeof(GenerateProcessor).Assembly.GetType("SelsaRen.Generate.Program");
+            GlobalOptions.Instance = new GlobalOptions();
+            program.GetMethod("InitializeOptions", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            return (int)program.GetMethod("RunCli", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { args });
+        }
+
+        private object[] Column(string sql)
+        {
+            using (var connection = new SqlConnection("Data Source=127.0.0.1," + m_server.Port + ";Initial Catalog=Shop;User ID=tester;Password=Secret#1"))
+            {
+                connection.Open();
+                using (var reader = new SqlCommand(sql, connection).ExecuteReader())
+                {
+                    var values = new System.Collections.Generic.List<object>();
+                    while (reader.Read())
+                        values.Add(reader.GetValue(0));
+                    return values.ToArray();
+                }
+            }
+        }
+
+        [Fact]
+        public void Rows_go_into_the_database_and_keep_its_keys_and_checks()
+        {
+            Assert.Equal(0, Run(Server, "/d:Shop", "/u:tester", "/p:Secret#1", "/ot:database", "/r:6"));
+
+            var customers = Column("SELECT CustomerId FROM dbo.Customer").Select(Convert.ToInt32).ToList();
+            Assert.Equal(6, customers.Count);
+            Assert.All(Column("SELECT CustomerId FROM dbo.[Order]"), id => Assert.Contains(Convert.ToInt32(id), customers));
+            Assert.All(Column("SELECT Age FROM dbo.Customer WHERE Age IS NOT NULL"), age => Assert.InRange(Convert.ToInt32(age), 18, 99));
+            Assert.Equal(6, Column("SELECT Token FROM dbo.[Order]").Distinct().Count());
+        }
+
+        [Fact]
+        public void Live_schema_to_a_file_and_clearing_before_inserting_again()
+        {
+            Assert.Equal(0, Run(Server, "/d:Shop", "/u:tester", "/p:Secret#1", "/ot:database", "/r:3"));
+            string pre = Path.Combine(m_dir, "pre.sql");
+            File.WriteAllText(pre, "INSERT INTO dbo.Customer (FirstName, Balance, Joined) VALUES (N'Pre', 1, '2020-01-01')\r\nGO\r\nDELETE FROM dbo.Customer WHERE FirstName = N'Pre'\r\nGO\r\n");
+            string post = Path.Combine(m_dir, "post.sql");
+            File.WriteAllText(post, "UPDATE dbo.Customer SET FirstName = N'Post'");
+            Assert.Equal(0, Run(Server, "/d:Shop", "/u:tester", "/p:Secret#1", "/ot:sql", "/on:" + Path.Combine(m_dir, "sql"), "/ot2:database", "/r:4", "/c",
+                "/bu:" + m_dir, "/prs:" + pre, "/pos:" + post));
+
+            Assert.Equal(4, File.ReadAllLines(Path.Combine(m_dir, "sql", "Customer.sql")).Count(l => l.StartsWith("INSERT INTO", StringComparison.Ordinal)));
+            Assert.Equal(4, Column("SELECT CustomerId FROM dbo.Customer").Length);
+            Assert.Equal(4, Column("SELECT OrderId FROM dbo.[Order]").Length);
+            Assert.True(File.Exists(Path.Combine(m_dir, "Shop.bak")));
+            Assert.All(Column("SELECT FirstName FROM dbo.Customer"), name => Assert.Equal("Post", name));
+        }
+
+        [Fact]
+        public void Connection_errors_and_full_tables_give_their_codes()
+        {
+            Assert.Equal((int)CliReturnCodes.ConnectionFailed, Run(Server, "/d:Shop", "/u:tester", "/p:wrong", "/ot:database", "/r:1"));
+            Assert.Equal(0, Run(Server, "/d:Shop", "/u:tester", "/p:Secret#1", "/ot:database", "/r:1"));
+            Assert.Equal(CliOutputHelper.NoEmptyTables, Run(Server, "/d:Shop", "/u:tester", "/p:Secret#1", "/ot:database", "/r:1", "/foet"));
+        }
+    }
+}
