@@ -1,6 +1,7 @@
 // The SQL Server stand-in's state: each database is a SQLite database (Mono.Data.Sqlite) whose tables are created from
-// the CREATE statements of a T-SQL script, read with the program's own script reader. T-SQL batches are turned into
-// SQLite's dialect (two-part names, TOP, NEWID, GETDATE) and run there; constraints are SQLite's own.
+// the CREATE statements of a T-SQL script, read with the program's own script reader, and filled by its INSERT batches.
+// T-SQL batches are turned into SQLite's dialect (two-part names, TOP, NEWID, GETDATE) and run there; constraints are
+// SQLite's own.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -70,6 +71,9 @@ namespace SqlServer
             m_databases[name] = connection;
             m_tables[name] = scripting.Tables.ToList();
             DefaultDatabase = DefaultDatabase ?? name;
+            foreach (string batch in Regex.Split(File.ReadAllText(scriptFile), @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
+                if (Regex.IsMatch(batch, @"^\s*INSERT\s", RegexOptions.IgnoreCase))
+                    Execute(ref name, batch);
         }
 
         internal static void Run(SqliteConnection connection, string sql)
@@ -137,6 +141,9 @@ namespace SqlServer
             {
                 string pattern = string.Format(@"(?:\[{0}\]|\b{0})\s*\.\s*(?:\[{1}\]|\b{1}\b)", Regex.Escape(table.Owner), Regex.Escape(table.Name));
                 sql = Regex.Replace(sql, pattern, Name(table.Owner, table.Name), RegexOptions.IgnoreCase);
+                // without an alias, the table's own name qualifies its columns ([Table].[Column])
+                sql = Regex.Replace(sql, @"\b(FROM|JOIN)\s+" + Regex.Escape(Name(table.Owner, table.Name)) + @"(?=\s*(?:$|;|\)|\bWHERE\b|\bORDER\b|\bGROUP\b))",
+                    "$1 " + Name(table.Owner, table.Name) + " AS [" + table.Name + "]", RegexOptions.IgnoreCase);
             }
             sql = Regex.Replace(sql, @"\b(sys|INFORMATION_SCHEMA)\s*\.\s*(\w+)\b", m => "[" + m.Groups[1].Value.ToLowerInvariant().Replace("information_schema", "INFORMATION_SCHEMA") + "." + m.Groups[2].Value + "]", RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"(?<![\w'])N'", "'");

@@ -120,6 +120,17 @@ CREATE TABLE dbo.[Order] (
         }
 
         [Fact]
+        public void Foreign_keys_take_the_parents_existing_rows_when_the_parent_is_not_generated()
+        {
+            Column("INSERT INTO dbo.Customer (FirstName, Balance, Joined) VALUES (N'Ann', 1, '2020-01-01'), (N'Bob', 2, '2020-01-02')");
+            Assert.Equal(0, Run(Server, "/d:Shop", "/u:tester", "/p:Secret#1", "/ot:database", "/r:5", "/inc:dbo.Order"));
+
+            Assert.Equal(2, Column("SELECT CustomerId FROM dbo.Customer").Length);
+            Assert.All(Column("SELECT CustomerId FROM dbo.[Order]"), id => Assert.InRange(Convert.ToInt32(id), 1, 2));
+            Assert.Equal(5, Column("SELECT OrderId FROM dbo.[Order]").Length);
+        }
+
+        [Fact]
         public void Connection_errors_and_full_tables_give_their_codes()
         {
             Assert.Equal((int)CliReturnCodes.ConnectionFailed, Run(Server, "/d:Shop", "/u:tester", "/p:wrong", "/ot:database", "/r:1"));

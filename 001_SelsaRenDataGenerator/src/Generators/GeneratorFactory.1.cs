@@ -151,15 +151,17 @@ namespace SelsaRen.DataGenerator.Generators
         }
 
         /// <summary>
-        /// Gives the foreign key columns of the table the values of the columns they reference
+        /// Gives the foreign key columns of the table the values of the columns they reference: those the parent's
+        /// generator makes, or, on a live database when the parent is not generated, the parent's existing rows
         /// </summary>
         public void SetupTableFk(List<Table> tables, Table table)
         {
             ForeignKeyHelper.Tables = tables;
+            var live = DataGeneratorProject.Connection as SqlDbConnection;
             foreach (SqlForeignKey fk in table.BaseTable.ForeignKeys)
             {
-                Table parent = tables.FirstOrDefault(t => t.BaseTable == fk.RefTable);
-                if (parent == null)
+                Table parent = tables.FirstOrDefault(t => t.BaseTable == fk.RefTable && t.Checked);
+                if (parent == null && live == null)
                     continue;
                 for (int i = 0; i < fk.FKColumns.Count; i++)
                 {
@@ -172,6 +174,8 @@ namespace SelsaRen.DataGenerator.Generators
                     source.ColumnName = QuoteName(fk.RefTable.Name) + "." + QuoteName(fk.RefColumns[i].Name);
                     source.Source = SourceType.Table;
                     source.SelectedColumn = c;
+                    if (parent == null)
+                        source.Connection = live.SqlConnectionObj;
                     bool unique = c.IsUnique || c.BaseColumn.InPrimaryKey;
                     var generator = new ForeignKeyGenerator(fk, source) { SelectedColumn = c };
                     generator.SetValuesFromParent(generator, table, c.BaseColumn.IsNullable, unique);
