@@ -196,8 +196,11 @@ namespace SelsaRen.Generate.Core.Exporting
         private string GetConnectionString()
         {
             SqlConnectionStringBuilder sqlConnectionStringBuilder = new SqlConnectionStringBuilder(AxConnectToDbGenerateDx.Instance.ConnectionString);
+            SqlAuthenticationMethod authentication = SqlAuthenticationMethod.NotSpecified;
+            try { authentication = sqlConnectionStringBuilder.Authentication; }
+            catch (NotImplementedException) { } // Mono's SqlClient has no Active Directory sign-in
 
-            if (sqlConnectionStringBuilder.Authentication == SqlAuthenticationMethod.ActiveDirectoryInteractive)
+            if (authentication == SqlAuthenticationMethod.ActiveDirectoryInteractive)
             {
                 var session = AxConnectToDbGenerateDx.Instance.Session;
 
@@ -208,7 +211,7 @@ namespace SelsaRen.Generate.Core.Exporting
                 sqlConnectionStringBuilder.Pooling = false;
                 sqlConnectionStringBuilder.Authentication = SqlAuthenticationMethod.ActiveDirectoryInteractive;
             }
-            else if (sqlConnectionStringBuilder.Authentication == SqlAuthenticationMethod.ActiveDirectoryIntegrated)
+            else if (authentication == SqlAuthenticationMethod.ActiveDirectoryIntegrated)
             {
                 sqlConnectionStringBuilder.DataSource = ProjectManagement.ProjectOptions.ServerName;
                 sqlConnectionStringBuilder.InitialCatalog = ProjectManagement.ProjectOptions.Database;

@@ -191,7 +191,8 @@ namespace SelsaRen.Generate.Core.ProjectsManagement
         /// <returns>SerializeProject.</returns>
         public SerializeProject CreateProject()
         {
-            Project.ConnectionForm = new SerializeConnectionForm();
+            Project.ConnectionForm = new SerializeConnectionForm { CurrentSession = new CurrentSession(ProjectOptions.ServerName, ProjectOptions.Database,
+                ProjectOptions.TrustedConnection, ProjectOptions.Username, ProjectOptions.Password).AsXml };
             Project.Db = OriginalDatabase.Instance;
             Project.Db.Tables = GenerateCommon.Instance.Tables;
             Project.FillEmptyTables = GlobalOptions.Instance.DatabaseOptions.FillEmptyTables;
@@ -339,7 +340,7 @@ namespace SelsaRen.Generate.Core.ProjectsManagement
                
                 if (!GenerateProcessor.IsConsole)
                 {
-                    if (currentSession.TrustedConnection)
+                    if (currentSession.TrustedConnection || currentSession.StoreEncryptedPassword)
                     {
                         LoadProject(connectionString);
                     }

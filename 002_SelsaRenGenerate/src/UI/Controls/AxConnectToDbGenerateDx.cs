@@ -96,7 +96,13 @@ namespace SelsaRen.Generate.UI.Controls
         public string ConnectionString
         {
             get { return m_connectionString ?? Session.ConnectionString; }
-            set { m_connectionString = value; }
+            set
+            {
+                // an opened project's connection fills the fields
+                m_connectionString = value;
+                var builder = new SqlConnectionStringBuilder(value);
+                AxConnectToDb.Session = new CurrentSession(builder.DataSource, builder.InitialCatalog, builder.IntegratedSecurity, builder.UserID, builder.Password);
+            }
         }
 
         /// <summary>

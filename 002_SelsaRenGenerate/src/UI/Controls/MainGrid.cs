@@ -115,6 +115,9 @@ namespace SelsaRen.Generate.UI.Controls
             var rows = Enumerable.Range(0, GridView.RowCount).Select(h => new { Row = GridView.GetRow(h) as CatalogObject, Selected = selected.Contains(h) }).Where(r => r.Row != null).ToList();
             foreach (var table in rows.GroupBy(r => r.Row.Table))
                 table.Key.Checked = table.Any(r => r.Selected);
+            var data = GenerateCommon.Instance.Data;
+            if (data != null)
+                data.SortedTables = data.getSortedList();
         }
 
         /// <summary>
