@@ -75,7 +75,7 @@ namespace SelsaRen.IxvaVel_Package
         {
             canClose = true;
             loader.QueryCloseLoader(ref canClose);
-            return base.QueryClose(out canClose);
+            return canClose ? base.QueryClose(out canClose) : VSConstants.S_OK;
         }
 
         public object GetServiceLocal(Type serviceType)

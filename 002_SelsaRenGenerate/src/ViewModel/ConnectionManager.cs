@@ -812,7 +812,8 @@ namespace SelsaRen.Generate.ViewModel
         internal void LoadProjectFromSSMS(string table)
         {
             MainForm.Instance.Grid.GridView.ClearSelection();
-            MainForm.Instance.Grid.GridView.SelectRow(-1);
+            GenerateCommon.Instance.Tables.ForEach(t => t.Checked = string.Equals(t.ToString(), table.Replace("[", "").Replace("]", ""), StringComparison.OrdinalIgnoreCase));
+            MainForm.Instance.Grid.SyncCheckStateFromDataSource();
         }
 
         #endregion

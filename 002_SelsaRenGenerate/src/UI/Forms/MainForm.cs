@@ -73,6 +73,27 @@ namespace SelsaRen.Generate.UI.Forms
                 main.SplitterDistance = main.Height * 3 / 5;
                 top.SplitterDistance = bottom.SplitterDistance = top.Width * 3 / 5;
             };
+            Shown += (sender, e) => ConnectFromAddin();
+        }
+
+        /// <summary>
+        /// Started by the SSMS add-in: connects to the server and database it names and selects its table
+        /// </summary>
+        private void ConnectFromAddin()
+        {
+            var common = GenerateCommon.Instance;
+            if (!common.IsFromAddin)
+                return;
+            GlobalOptions.Instance.DatabaseOptions.UseScriptSource = false;
+            ConnectionFormDx.Instance.ConnectToDbGenerate.ConnectionString = ConnectionManager.Instance.ConnectionString;
+            ConnectionFormDx.Instance.ConnectToDbGenerate.ConnectionDirty = true;
+            if (!ConnectionManager.Instance.StartProgressForm())
+                return;
+            if (common.IsTableSpecifiedInAddin)
+                ConnectionManager.Instance.LoadProjectFromSSMS(common.TableNameFromSsms);
+            Grid.SelectDatabase();
+            UpdateLabels();
+            WarningsManager.Instance.Manage();
         }
 
         /// <summary>
