@@ -131,6 +131,29 @@ CREATE TABLE dbo.[Order] (
         }
 
         [Fact]
+        public void Query_table_and_manual_key_generators_take_the_servers_rows()
+        {
+            Column("INSERT INTO dbo.Customer (FirstName, Balance, Joined) VALUES (N'Ann', 1, '2020-01-01'), (N'Bob', 2, '2020-01-02'), (N'Cid', 3, '2020-01-03')");
+            var connection = new SqlConnection("Data Source=127.0.0.1," + m_server.Port + ";Initial Catalog=Shop;User ID=tester;Password=Secret#1");
+            var query = new SelsaRen.DataGenerator.Generators.IntQueryGenerator { Connection = connection, Query = "SELECT TOP 2 CustomerId FROM dbo.Customer ORDER BY CustomerId DESC" };
+            var table = new SelsaRen.DataGenerator.Generators.IntTableGenerator { Connection = connection, TableName = "dbo.Customer", ColumnName = "[Customer].[CustomerId]", Loop = true };
+            var manual = new SelsaRen.DataGenerator.Generators.Other.ManualForeignKeyGenerator(new SelsaRen.DataGenerator.Generators.IntTableGenerator { Connection = connection, TableName = "dbo.Customer", ColumnName = "[Customer].[CustomerId]" });
+            Func<SelsaRen.DataGenerator.Generators.IGenerator, int[]> values = generator =>
+            {
+                generator.Count = 6;
+                var items = generator.GetGeneratedData(6);
+                var list = new System.Collections.Generic.List<int>();
+                while (items.MoveNext())
+                    list.Add(Convert.ToInt32(items.Current));
+                return list.ToArray();
+            };
+
+            Assert.Equal(new[] { 2, 3 }, values(query).Distinct().OrderBy(v => v));
+            Assert.Equal(new[] { 1, 2, 3 }, values(table).Distinct().OrderBy(v => v));
+            Assert.All(values(manual), id => Assert.InRange(id, 1, 3));
+        }
+
+        [Fact]
         public void Connection_errors_and_full_tables_give_their_codes()
         {
             Assert.Equal((int)CliReturnCodes.ConnectionFailed, Run(Server, "/d:Shop", "/u:tester", "/p:wrong", "/ot:database", "/r:1"));
