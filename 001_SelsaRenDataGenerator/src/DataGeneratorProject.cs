@@ -705,6 +705,7 @@ namespace SelsaRen.DataGenerator
                             DateTime startTime = DateTime.Now;
 
                             CacheSize = table.ComplexityLevel;
+                            Objects.Table.ActionOnError = table.InvalidData == "Skip row" ? Enums.InvalidData.SkipRow : Enums.InvalidData.StopGeneration;
 
                             this.Progress += 1;
                             var cgcType = table.Generator.GenerationCountType;

@@ -84,7 +84,7 @@ namespace SelsaRen.Generate.UI.Forms
             var common = GenerateCommon.Instance;
             if (!common.IsFromAddin)
                 return;
-            GlobalOptions.Instance.DatabaseOptions.UseScriptSource = false;
+            GlobalOptions.Instance.DatabaseOptions.UseScriptSource = ConnectionFormDx.Instance.ConnectToDbGenerate.UseScriptSource = false;
             ConnectionFormDx.Instance.ConnectToDbGenerate.ConnectionString = ConnectionManager.Instance.ConnectionString;
             ConnectionFormDx.Instance.ConnectToDbGenerate.ConnectionDirty = true;
             if (!ConnectionManager.Instance.StartProgressForm())
