@@ -231,6 +231,15 @@ CREATE TABLE People (
         }
 
         [Fact]
+        public void RandomColumnsOfATableDrawTheirOwnValues()
+        {
+            IGenerator num = m_table.Generator.Columns.First(c => c.ToString() == "Num").Generator;
+            IGenerator total = m_table.Generator.Columns.First(c => c.ToString() == "Total").Generator;
+            Assert.IsType<IntRandomGenerator>(num);
+            Assert.NotEqual(Values(num, 5), Values(total, 5));
+        }
+
+        [Fact]
         public void SpatialAndHierarchyValuesAreWellFormed()
         {
             var place = Gen<GeographyRandomGenerator>("Place", GT.GT_RANDOM);

@@ -154,9 +154,16 @@ CREATE TABLE dbo.[Order] (
             Assert.Equal(0, Run("/sp:" + m_script, "/ot:sql", "/on:" + Out("n"), "/r:20", "/aln:100", "/shf", "/lp"));
             Assert.All(Inserts(Out(@"n/Customer.sql")), insert => Assert.Matches(@"VALUES \(N'[^']+',NULL,NULL,CAST", insert));
 
-            Assert.Equal(0, Run("/sp:" + m_script, "/ot:json", "/on:" + Out("u"), "/r:30", "/unq", "/inc:dbo.Customer"));
-            var ages = JArray.Parse(File.ReadAllText(Out(@"u/Customer.json"))).Select(row => (string)row["Age"]).ToList();
-            Assert.Equal(30, ages.Distinct().Count());
+            // every column unique: the first-name data set runs out, so fewer rows than asked (an execution error),
+            // no value twice, and the orders' keys only those of the customers written
+            Assert.Equal((int)CliReturnCodes.ExecutionError, Run("/sp:" + m_script, "/ot:json", "/on:" + Out("u"), "/r:30", "/unq"));
+            var customers = JArray.Parse(File.ReadAllText(Out(@"u/Customer.json")));
+            Assert.InRange(customers.Count, 2, 29);
+            foreach (string column in new[] { "FirstName", "Email", "Age", "Joined" })
+                Assert.Equal(customers.Count, customers.Select(row => (string)row[column]).Distinct().Count());
+            var keys = JArray.Parse(File.ReadAllText(Out(@"u/Order.json"))).Select(row => (int)row["CustomerId"]).ToList();
+            Assert.Equal(keys.Count, keys.Distinct().Count());
+            Assert.All(keys, key => Assert.InRange(key, 1, customers.Count));
 
             Assert.Equal(0, Run("/sp:" + m_script, "/ot:csv", "/on:" + Out("t"), "/et:1"));
             Assert.True(File.ReadAllLines(Out(@"t/Customer.csv")).Length > 1);

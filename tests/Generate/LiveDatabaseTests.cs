@@ -37,6 +37,12 @@ CREATE TABLE dbo.[Order] (
   Paid bit NOT NULL,
   Token uniqueidentifier NOT NULL
 )
+GO
+CREATE SCHEMA sales
+GO
+CREATE TABLE sales.Tag (TagId int IDENTITY(1,1) PRIMARY KEY, Name nvarchar(40) NOT NULL UNIQUE)
+GO
+CREATE TRIGGER sales.trTag ON sales.Tag AFTER INSERT AS SELECT 1
 ";
         private readonly string m_dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         private readonly TdsServer m_server;
@@ -151,6 +157,21 @@ CREATE TABLE dbo.[Order] (
             Assert.Equal(new[] { 2, 3 }, values(query).Distinct().OrderBy(v => v));
             Assert.Equal(new[] { 1, 2, 3 }, values(table).Distinct().OrderBy(v => v));
             Assert.All(values(manual), id => Assert.InRange(id, 1, 3));
+        }
+
+        [Fact]
+        public void Triggers_of_the_live_schema_keep_their_schema()
+        {
+            Assert.Equal(0, Run(Server, "/d:Shop", "/u:tester", "/p:Secret#1", "/ot:sql", "/on:" + m_dir, "/r:2", "/dit", "/inc:sales.Tag"));
+            Assert.Contains("DISABLE TRIGGER [sales].[trTag] ON [sales].[Tag]", File.ReadAllText(Path.Combine(m_dir, "Tag.sql")));
+        }
+
+        [Fact]
+        public void A_failed_batch_leaves_the_table_as_it_was()
+        {
+            Column("INSERT INTO sales.Tag (Name) VALUES (N'Elizabeth')");
+            Assert.Equal((int)CliReturnCodes.ExecutionError, Run(Server, "/d:Shop", "/u:tester", "/p:Secret#1", "/ot:database", "/r:10", "/inc:sales.Tag"));
+            Assert.Equal(new object[] { "Elizabeth" }, Column("SELECT Name FROM sales.Tag"));
         }
 
         [Fact]

@@ -9,6 +9,7 @@ using SelsaRen.DataGenerator.Generators;
 using SelsaRen.DataGenerator.Objects;
 using SelsaRen.Generate.Console;
 using SelsaRen.Generate.Core;
+using SelsaRen.Generate.Core.GeneratingData;
 using SelsaRen.Generate.Core.HelperMethods;
 using SelsaRen.Generate.Core.ProjectsManagement;
 using SelsaRen.Generate.UI.Controls;
@@ -97,6 +98,7 @@ CREATE TABLE dbo.[Order] (
             Assert.True(row.Identity);
             Assert.Equal("Primary key", row.Keys);
             Assert.True(((CatalogObject)view.GetRow(3)).CheckConstraints);
+            Assert.Equal("Random", ((CatalogObject)view.GetRow(3)).Generator);
         }
 
         [Fact]
@@ -230,12 +232,38 @@ CREATE TABLE dbo.[Order] (
             var pane = new AxColumnGenerationSettingsDx();
             var kinds = pane.Controls.OfType<System.Windows.Forms.ComboBox>().Single();
             Assert.True(kinds.Items.Count > 8);
+            Assert.DoesNotContain(DataGeneratorProject.GeneratorType.GT_GRAPH, kinds.Items.Cast<object>());
             for (int i = 0; i < kinds.Items.Count; i++)
             {
                 kinds.SelectedIndex = i;
                 Assert.Equal(kinds.Items[i], code.GeneratorType);
                 Assert.NotNull(code.Generator);
                 Assert.Single(pane.Controls.OfType<System.Windows.Forms.Panel>().Single(p => !(p is System.Windows.Forms.FlowLayoutPanel)).Controls.Cast<System.Windows.Forms.Control>());
+            }
+        }
+
+        [Fact]
+        public void A_wrong_query_shows_the_servers_error_in_the_warnings()
+        {
+            string script = Path.Combine(m_dir, "server.sql");
+            File.WriteAllText(script, "CREATE DATABASE Shop\r\nGO\r\nUSE Shop\r\nGO\r\nCREATE TABLE dbo.Category (Name nvarchar(20))\r\n");
+            var store = new SqlServer.Store();
+            store.Load(script);
+            using (var server = new SqlServer.TdsServer(0, "tester", "Secret#1", store))
+            {
+                server.Start();
+                Table customer = TableNamed("dbo.Customer");
+                GenerateCommon.Instance.Table = customer;
+                Column name = customer.Generator.Columns.Single(c => c.BaseColumn.Name == "Name");
+                var query = (IQueryGenerator)GeneratorFactory.Instance.GetGenerator(name, DataGeneratorProject.GeneratorType.GT_QUERY);
+                query.Connection = new System.Data.SqlClient.SqlConnection("Data Source=127.0.0.1," + server.Port + ";Initial Catalog=Shop;User ID=tester;Password=Secret#1");
+                query.Query = "SELEC Name FROM dbo.Category";
+                name.Generator = query;
+
+                TestData.Instance.Generate(name);
+
+                Assert.Contains("The query is not valid", name.Warning.Msg);
+                Assert.Contains(name.Warning, WarningsManager.Instance.AllWarnings());
             }
         }
     }

@@ -107,7 +107,7 @@ namespace SelsaRen.Common.Scripting
                     Quote(fk.Key), string.Join(", ", fk.Select(f => Quote(f[2]))), name(Convert.ToInt32(first[3])), string.Join(", ", fk.Select(f => Quote(f[4]))));
             }
             foreach (object[] trigger in Query(connection, Triggers))
-                script.AppendFormat("CREATE TRIGGER {0} ON {1} FOR {2} AS SELECT 1\r\nGO\r\n", Quote(trigger[1]), name(Convert.ToInt32(trigger[0])), trigger[2]);
+                script.AppendFormat("CREATE TRIGGER {0} ON {1} FOR {2} AS SELECT 1\r\nGO\r\n", Quote(tables[Convert.ToInt32(trigger[0])][1]) + "." + Quote(trigger[1]), name(Convert.ToInt32(trigger[0])), trigger[2]);
             rows = Query(connection, Rows).Where(r => tables.ContainsKey(Convert.ToInt32(r[0])))
                 .ToDictionary(r => tables[Convert.ToInt32(r[0])][1] + "." + tables[Convert.ToInt32(r[0])][2], r => Convert.ToInt64(r[1]));
             return script.ToString();

@@ -20,6 +20,10 @@ namespace SelsaRen.DataGenerator.Generators
         protected bool m_shuffle;
         protected int m_realCount;
         protected int m_generatedCount;
+        private int m_srcIndex;
+
+        [NonSerialized]
+        private HashSet<T> m_given;
 
         public bool Loop
         {
@@ -71,19 +75,28 @@ namespace SelsaRen.DataGenerator.Generators
         private void Reset()
         {
             m_generatedCount = 0;
+            m_srcIndex = 0;
+            m_given = new HashSet<T>();
             FillSrcValues();
             int available = srcValues == null ? 0 : srcValues.Length;
-            m_realCount = m_loop && available > 0 ? count : Math.Min(count, available);
+            m_realCount = m_loop && !unique && available > 0 ? count : Math.Min(count, available);
         }
 
+        /// <summary>
+        /// The next values of the source; when Unique, each value once and the source read only once
+        /// </summary>
         private int FillValues(T[] values)
         {
-            int n = Math.Min(values.Length, m_realCount - m_generatedCount);
-            for (int i = 0; i < n; i++)
-                values[i] = GetValue(srcValues[(m_generatedCount + i) % srcValues.Length]);
-            m_generatedCount += Math.Max(n, 0);
-            ActualCount += Math.Max(n, 0);
-            return Math.Max(n, 0);
+            int n = 0;
+            while (n < values.Length && m_generatedCount + n < m_realCount && (!unique || m_srcIndex < srcValues.Length))
+            {
+                T value = GetValue(srcValues[m_srcIndex++ % srcValues.Length]);
+                if (!unique || m_given.Add(value))
+                    values[n++] = value;
+            }
+            m_generatedCount += n;
+            ActualCount += n;
+            return n;
         }
     }
 }

@@ -274,9 +274,19 @@ namespace SelsaRen.DataGenerator.Generators
     [Serializable]
     public abstract class BaseRandomGenerator : BaseGenerator, IRandomGenerator
     {
+        public BaseRandomGenerator()
+        {
+            RandomizeSeed();
+        }
+
         public void RandomizeSeed()
         {
             Seed = new Random().Next();
+        }
+
+        public override string ToString()
+        {
+            return "Random";
         }
     }
 

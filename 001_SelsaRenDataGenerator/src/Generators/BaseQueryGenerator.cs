@@ -102,6 +102,7 @@ namespace SelsaRen.DataGenerator.Generators
             {
                 HasWarning = true;
                 Log.d(string.Format("The query of a query generator failed: {0}", ex.Message), LogLevel.Warning, ex);
+                throw;
             }
             return ProcessShuffle(result);
         }

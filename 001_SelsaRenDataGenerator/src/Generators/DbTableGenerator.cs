@@ -124,8 +124,8 @@ namespace SelsaRen.DataGenerator.Generators
             bool live = outputType == BaseOutputGenerator.OutputGeneratorType.GT_OUTPUT_LIVE;
             List<Column> columns = OutputColumns(live || GlobalOptions.Instance.ScriptOptions.SetIdentityInsertOn);
             List<IGenerator> generators = columns.Select(c => c.Generator).ToList();
-            foreach (IGenerator generator in generators)
-                generator.Count = CountRows;
+            foreach (Column column in Columns.Where(c => c.Generator != null))
+                column.Generator.Count = CountRows;
             string[] names = columns.Select(c => c.ToString()).ToArray();
             string file = Path.Combine(path ?? string.Empty, BaseTable.Name.Replace(@"\", "").Replace("/", ""));
             if (!live)
@@ -158,7 +158,11 @@ namespace SelsaRen.DataGenerator.Generators
             }
             output.ProgresssListener = progressListener;
             output.GenerateOutput(projectSettings);
-            return output.GetDataWriter().RowsWritten;
+            int rows = output.GetDataWriter().RowsWritten;
+            // the rows the table got (fewer when a unique source runs out): foreign keys to it take these values
+            foreach (Column column in Columns.Where(c => c.Generator != null))
+                column.Generator.Count = rows;
+            return rows;
         }
 
         private static string Fresh(string file)

@@ -45,6 +45,7 @@ namespace SelsaRen.DataGenerator.Generators
         public override IEnumerator GetGeneratedDataWithoutNulls()
         {
             TableGenerator.Count = count;
+            TableGenerator.Unique = unique;
             TableGenerator.Seed = seed;
             TableGenerator.RandomizeByTimeStamp = RandomizeByTimeStamp;
             return TableGenerator.GetGeneratedDataWithoutNulls();

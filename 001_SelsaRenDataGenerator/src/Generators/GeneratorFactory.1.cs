@@ -62,7 +62,7 @@ namespace SelsaRen.DataGenerator.Generators
             BaseGenerator generator = null;
             Type generatorType;
             if (type == DataGeneratorProject.GeneratorType.GT_GRAPH)
-                generator = new EdgeColumnGenerator();
+                generator = c is EdgeColumn ? new EdgeColumnGenerator() : null;
             else if (Mapper(type) != null && Mapper(type).TryGetValue(nativeType, out generatorType))
                 generator = (BaseGenerator)Activator.CreateInstance(generatorType);
             c.GeneratorType = type;

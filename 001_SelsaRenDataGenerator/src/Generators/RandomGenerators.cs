@@ -119,7 +119,11 @@ namespace SelsaRen.DataGenerator.Generators
         protected override int FillValuesLocal(bool[] values, int cnt)
         {
             for (int i = 0; i < cnt; i++)
-                values[i] = randomGenerator.Next(2) == 1;
+            {
+                values[i] = Unique && check.Count > 0 ? !check.Contains(true) : randomGenerator.Next(2) == 1;
+                if (Unique)
+                    check.Add(values[i]);
+            }
             return cnt;
         }
 

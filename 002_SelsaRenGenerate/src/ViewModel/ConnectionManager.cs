@@ -648,7 +648,8 @@ namespace SelsaRen.Generate.ViewModel
                             gc.Tables[i].Generator.GenerationCountType = DataGenerator.Generators.DbTableGenerator.TableGenerationCountType.GENERATE_BY_TIME;
                             gc.Tables[i].Generator.CountTime = ts;
                         }
-                        if (GenerateProcessor.AllowNullApplied == true)
+                        gc.Tables[i].Unique = GenerateProcessor.UniqueApplied;
+                        if (GenerateProcessor.AllowNullApplied == true || GenerateProcessor.UniqueApplied)
                         {
                             gc.Tables[i].AllowNull = GenerateProcessor.AllowNullApplied;
                             gc.Tables[i].PercentageOfNull = GenerateProcessor.AllowNull;
