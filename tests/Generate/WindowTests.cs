@@ -259,11 +259,15 @@ CREATE TABLE dbo.[Order] (
                 query.Connection = new System.Data.SqlClient.SqlConnection("Data Source=127.0.0.1," + server.Port + ";Initial Catalog=Shop;User ID=tester;Password=Secret#1");
                 query.Query = "SELEC Name FROM dbo.Category";
                 name.Generator = query;
+                SelsaRen.Generate.UI.Controls.GeneratorsUI.GeneratorEditorDx.For(name);
 
                 TestData.Instance.Generate(name);
 
                 Assert.Contains("The query is not valid", name.Warning.Msg);
                 Assert.Contains(name.Warning, WarningsManager.Instance.AllWarnings());
+                // the export's check keeps the error and refuses
+                Assert.False(ExceptionHelper.AdditionalChecksIfFileGeneratorsAreOK());
+                Assert.Contains("The query is not valid", name.Warning.Msg);
             }
         }
     }

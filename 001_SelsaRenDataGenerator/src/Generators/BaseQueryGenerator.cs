@@ -46,6 +46,7 @@ namespace SelsaRen.DataGenerator.Generators
                 if (query != value)
                 {
                     query = value;
+                    HasWarning = false;
                     RaisePropertyChanged("Query");
                 }
             }

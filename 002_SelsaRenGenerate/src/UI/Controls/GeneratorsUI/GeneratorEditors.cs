@@ -84,6 +84,8 @@ namespace SelsaRen.Generate.UI.Controls.GeneratorsUI
             {
                 if (generator is IListGenerator)
                     ListHelper<object>.ReadyForGenerate(m_column, (IListGenerator)generator);
+                else if (generator is IQueryGenerator)
+                    StandardGenerators.Query.AxFromQueryDx.Instance.ReadyForGenerate(m_column, (IQueryGenerator)generator);
                 TestData.Instance.Generate(m_column, -2);
             }
             UIHelper.UpdateTreeview(m_column);
@@ -135,16 +137,20 @@ namespace SelsaRen.Generate.UI.Controls.GeneratorsUI.StandardGenerators.Query
         public static AxFromQueryDx Instance { get; private set; }
 
         /// <summary>
-        /// Whether the generator has a query (or an existing query file) to run
+        /// Whether the generator has a query (or an existing query file) to run, and its last run did not fail
+        /// (the failure's warning then stays)
         /// </summary>
         public bool ReadyForGenerate(Column column, IQueryGenerator generator)
         {
             bool hasQuery = !string.IsNullOrWhiteSpace(generator.Query) ||
                             (!string.IsNullOrEmpty(generator.QueryFile) && File.Exists(generator.QueryFile));
             string message = GuiStrings.FROM_QUERY_NO_VALID_QUERY;
-            column.Warning = hasQuery ? null : new LogEventArgs($"{column}: {message}", LogLevel.Error, null, GenerateCommon.Instance.Table, column);
-            ExceptionHelper.CheckAndAdd(hasQuery, $"{column.BaseColumn.ParentName}.{column.BaseColumn.Name}", message);
-            return hasQuery;
+            if (!hasQuery)
+                column.Warning = new LogEventArgs($"{column}: {message}", LogLevel.Error, null, GenerateCommon.Instance.Table, column);
+            else if (!generator.HasWarning)
+                column.Warning = null;
+            ExceptionHelper.CheckAndAdd(hasQuery && !generator.HasWarning, $"{column.BaseColumn.ParentName}.{column.BaseColumn.Name}", message);
+            return hasQuery && !generator.HasWarning;
         }
     }
 }
