@@ -270,5 +270,118 @@ CREATE TABLE dbo.[Order] (
                 Assert.Contains("The query is not valid", name.Warning.Msg);
             }
         }
+
+        private class EditorProbe : SelsaRen.Generate.UI.Controls.GeneratorsUI.GeneratorEditorDx
+        {
+            public EditorProbe(Column column) : base(column)
+            {
+            }
+
+            public void Changed(string property)
+            {
+                OnGeneratorChanged(property);
+            }
+        }
+
+        private static System.Collections.Generic.List<string> Preview(Column column, int rows)
+        {
+            var values = new System.Collections.Generic.List<string>();
+            var data = column.Generator.GetGeneratedData(rows);
+            while (data.MoveNext())
+                values.Add(Convert.ToString(data.Current, System.Globalization.CultureInfo.InvariantCulture));
+            return values;
+        }
+
+        [Fact]
+        public void Text_lists_and_sql_decimals_are_edited_in_the_editor()
+        {
+            Table customer = TableNamed("dbo.Customer");
+            GenerateCommon.Instance.Table = customer;
+            Column name = customer.Generator.Columns.Single(c => c.BaseColumn.Name == "Name");
+            name.Generator = GeneratorFactory.Instance.GetGenerator(name, DataGeneratorProject.GeneratorType.GT_LIST_REGEX);
+            var probe = new EditorProbe(name);
+            var values = System.ComponentModel.TypeDescriptor.GetProperties(name.Generator)["Values"];
+            Assert.IsType<SelsaRen.Generate.UI.Controls.GeneratorsUI.GeneratorEditorDx.StringListEditor>(values.GetEditor(typeof(System.Drawing.Design.UITypeEditor)));
+            // the grid sets the list the editor returns; the weights follow the values
+            values.SetValue(name.Generator, new System.Collections.Generic.List<string> { "A[0-9]", "B[0-9]" });
+            probe.Changed("Values");
+            Assert.Equal(2, ((SelsaRen.DataGenerator.Generators.WeightedRegexList.IWeightedRegexListGenerator)name.Generator).ValuesWeight.Count);
+            Assert.All(Preview(name, 10), v => Assert.Matches("^[AB][0-9]$", v));
+
+            Table order = TableNamed("dbo.Order");
+            Column amount = order.Generator.Columns.Single(c => c.BaseColumn.Name == "Amount");
+            amount.Generator = GeneratorFactory.Instance.GetGenerator(amount, DataGeneratorProject.GeneratorType.GT_INCREMENTAL);
+            var properties = System.ComponentModel.TypeDescriptor.GetProperties(amount.Generator);
+            Assert.False(properties["StartValue"].IsReadOnly);
+            properties["StartValue"].SetValue(amount.Generator, properties["StartValue"].Converter.ConvertFromString("1000"));
+            properties["Increment"].SetValue(amount.Generator, properties["Increment"].Converter.ConvertFromString("2.5"));
+            Assert.Equal(new[] { "1000", "1002.5", "1005.0" }, Preview(amount, 3));
+        }
+
+        [Fact]
+        public void Cross_column_editor_chooses_the_source_columns()
+        {
+            Table customer = TableNamed("dbo.Customer");
+            GenerateCommon.Instance.Table = customer;
+            Column code = customer.Generator.Columns.Single(c => c.BaseColumn.Name == "Code");
+            Column name = customer.Generator.Columns.Single(c => c.BaseColumn.Name == "Name");
+            GenerateCommon.Instance.SelectedColumn = code;
+            code.Generator = GeneratorFactory.Instance.GetGenerator(code, DataGeneratorProject.GeneratorType.GT_CROSS_COLUMN);
+            var editor = SelsaRen.Generate.UI.Controls.GeneratorsUI.GeneratorEditorDx.For(code);
+            var sources = editor.Controls.OfType<System.Windows.Forms.FlowLayoutPanel>().Single().Controls.OfType<System.Windows.Forms.ComboBox>().ToList();
+            Assert.Equal(2, sources.Count);
+            sources.ForEach(s => s.SelectedItem = "Name");
+
+            var names = Preview(name, 5);
+            Assert.Equal(names.Select(n => n.Substring(0, 1) + " " + n.Substring(0, 1)), Preview(code, 5));
+        }
+
+        [Fact]
+        public void Manual_foreign_key_takes_the_values_of_the_parent_picked()
+        {
+            Table customer = TableNamed("dbo.Customer");
+            GenerateCommon.Instance.Table = customer;
+            Column name = customer.Generator.Columns.Single(c => c.BaseColumn.Name == "Name");
+            Column code = customer.Generator.Columns.Single(c => c.BaseColumn.Name == "Code");
+            name.Generator = GeneratorFactory.Instance.GetGenerator(name, DataGeneratorProject.GeneratorType.GT_MANUAL_FK);
+            var editor = SelsaRen.Generate.UI.Controls.GeneratorsUI.GeneratorEditorDx.For(name);
+            var pickers = editor.Controls.OfType<System.Windows.Forms.FlowLayoutPanel>().Single().Controls.OfType<System.Windows.Forms.ComboBox>().ToList();
+            pickers[0].SelectedItem = customer;
+            pickers[1].SelectedItem = code;
+
+            Assert.Equal(DataGeneratorProject.GeneratorType.GT_MANUAL_FK, name.GeneratorType);
+            Assert.Equal(Preview(code, 5), Preview(name, 5));
+        }
+
+        [Fact]
+        public void User_defined_generator_is_applied_to_another_column()
+        {
+            Table customer = TableNamed("dbo.Customer");
+            GenerateCommon.Instance.Table = customer;
+            Column name = customer.Generator.Columns.Single(c => c.BaseColumn.Name == "Name");
+            name.Generator = GeneratorFactory.Instance.GetGenerator(name, DataGeneratorProject.GeneratorType.GT_REGEXP);
+            ((IRegExpGenerator)name.Generator).RegExp = "[A-Z]{2}";
+            string generatorName = "Two" + Guid.NewGuid().ToString("N");
+            ((BaseGenerator)name.Generator).SaveAsUserDefined(generatorName, "char", false, new System.Collections.Generic.List<string>());
+            Column code = customer.Generator.Columns.Single(c => c.BaseColumn.Name == "Code");
+            GenerateCommon.Instance.SelectedColumn = code;
+            var pane = new AxColumnGenerationSettingsDx();
+            var bar = pane.Controls.OfType<System.Windows.Forms.FlowLayoutPanel>().Single();
+            bar.Controls.OfType<System.Windows.Forms.ComboBox>().Single().SelectedItem = generatorName;
+            bar.Controls.OfType<System.Windows.Forms.Button>().First().PerformClick();
+            UserDefinedHelper.Delete(generatorName);
+
+            Assert.Equal("[A-Z]{2}", ((IRegExpGenerator)code.Generator).RegExp);
+            Assert.Equal(DataGeneratorProject.GeneratorType.GT_USERDEFINED, code.GeneratorType);
+        }
+
+        [Fact]
+        public void Excel_preview_holds_the_tables_rows()
+        {
+            string[] lines = new SelsaRen.DataGenerator.OutputGenerators.ExcelExportPreviewData(TableNamed("dbo.Order")).GetData().Trim().Split('\n');
+            Assert.Equal("OrderId\tCustomerId\tAmount", lines[0].Trim());
+            Assert.Equal(101, lines.Length);
+            Assert.Equal(new[] { "1", "1" }, lines[1].Split('\t').Take(2));
+        }
     }
 }

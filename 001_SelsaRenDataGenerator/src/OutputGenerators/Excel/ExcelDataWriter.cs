@@ -184,6 +184,17 @@ namespace SelsaRen.DataGenerator.OutputGenerators.Excel
 			base.WriteNextRow(row);
 		}
 
+		/// <summary>
+		/// The sheet's rows so far, a line each with the cells' values between tabs
+		/// </summary>
+		public string GetText()
+		{
+			var text = new System.Text.StringBuilder();
+			for (int row = 0; row < m_row; row++)
+				text.AppendLine(string.Join("\t", Enumerable.Range(0, ColumnNames.Length).Select(i => Convert.ToString(((CellRange)m_sheet.Cells[row, i]).Value))));
+			return text.ToString();
+		}
+
 		public override void
 			FlushBuffer()
 		{

@@ -45,7 +45,11 @@ namespace SelsaRen.DataGenerator.OutputGenerators.Excel
 
 		internal string GetData()
 		{
-			return "a";
+			var writer = (ExcelDataWriter)DataWriter;
+			List<IEnumerator> rows = PreviewData.Transfer(generators.ToList());
+			while (rows.All(r => r != null && r.MoveNext()))
+				writer.WriteNextRow(rows.Select(r => r.Current).ToArray());
+			return writer.GetText();
         }
 
 		private string m_table;

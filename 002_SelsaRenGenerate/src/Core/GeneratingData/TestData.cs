@@ -221,7 +221,7 @@ namespace SelsaRen.Generate.Core.GeneratingData
 					var scale = col.Scale;
 
 					decimal d;
-					decimal.TryParse(value, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.CultureInfo.InvariantCulture, out d);
+					decimal.TryParse(value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out d);
 					value = System.Math.Round(d, scale).ToString();
 
 					var delimiterChars = scale > 0 ? 1 : 0;
@@ -233,18 +233,6 @@ namespace SelsaRen.Generate.Core.GeneratingData
 						value = value.Substring(fromIndex - precision);
 						if (value.Length == scale + 1)
 							value = string.Format("0{0}", value);
-					}
-					else if (fromIndex < precision)
-					{
-						//precision difference -> leading numbers
-						var leadCount = precision - fromIndex;
-						var rand = new System.Random();
-
-						for (int iter_count = 0; iter_count < leadCount; iter_count++)
-						{
-							var min = iter_count < leadCount - 1 ? 0 : 1;
-							value = string.Format("{0}{1}", rand.Next(min, 9).ToString(), value);
-						}
 					}
 					row[index] = value;
 

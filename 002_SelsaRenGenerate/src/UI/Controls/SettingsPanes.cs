@@ -190,7 +190,7 @@ namespace SelsaRen.Generate.UI.Controls
         /// </summary>
         private Control UserDefinedBar()
         {
-            var bar = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 64 };
+            var bar = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 96 };
             var names = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 160 };
             Action fill = () =>
             {

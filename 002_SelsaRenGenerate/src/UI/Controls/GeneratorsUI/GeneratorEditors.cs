@@ -1,9 +1,17 @@
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
 using System.Data.SqlClient;
+using System.Data.SqlTypes;
+using System.Drawing.Design;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
+using SelsaRen.DataGenerator;
 using SelsaRen.DataGenerator.Generators;
+using SelsaRen.DataGenerator.Generators.WeightedRegexList;
 using SelsaRen.DataGenerator.Logging;
 using SelsaRen.DataGenerator.Objects;
 using SelsaRen.Generate.Core;
@@ -23,6 +31,13 @@ namespace SelsaRen.Generate.UI.Controls.GeneratorsUI
     public class GeneratorEditorDx : RandomCommonDx
     {
         private readonly Column m_column;
+
+        static GeneratorEditorDx()
+        {
+            // lists of text are edited a value a line, SQL decimals as text
+            TypeDescriptor.AddAttributes(typeof(List<string>), new EditorAttribute(typeof(StringListEditor), typeof(UITypeEditor)));
+            TypeDescriptor.AddAttributes(typeof(SqlDecimal), new TypeConverterAttribute(typeof(SqlDecimalConverter)));
+        }
 
         public GeneratorEditorDx(Column column)
         {
@@ -69,9 +84,12 @@ namespace SelsaRen.Generate.UI.Controls.GeneratorsUI
             Controls.Add(button);
         }
 
-        private void OnGeneratorChanged(string propertyName)
+        protected void OnGeneratorChanged(string propertyName)
         {
             IGenerator generator = m_column.Generator;
+            var weighted = generator as IWeightedRegexListGenerator;
+            if (weighted != null && propertyName == "Values")
+                KeepWeights(weighted);
             if (generator is BaseRandomGenerator)
                 OnPropertyChanged((BaseGenerator)generator, propertyName);
             else if (generator is ICSVGenerator)
@@ -90,6 +108,56 @@ namespace SelsaRen.Generate.UI.Controls.GeneratorsUI
             }
             UIHelper.UpdateTreeview(m_column);
             WarningsManager.Instance.Manage();
+        }
+
+        /// <summary>
+        /// A weight for each value of a weighted list, as AddElement gives them: the ones set stay, new values get the default
+        /// </summary>
+        private static void KeepWeights(IWeightedRegexListGenerator generator)
+        {
+            var values = new List<object>();
+            System.Collections.IEnumerator data = generator.GetListData();
+            while (data != null && data.MoveNext())
+                values.Add(data.Current);
+            List<int> weights = generator.ValuesWeight.ToList();
+            generator.ClearValues();
+            values.ForEach(generator.AddElement);
+            for (int i = 0; i < Math.Min(weights.Count, values.Count); i++)
+                generator.ValuesWeight[i] = weights[i];
+        }
+
+        /// <summary>
+        /// A list of text, a value a line, edited as a new list: the grid then sets the property and tells of the change
+        /// </summary>
+        internal class StringListEditor : UITypeEditor
+        {
+            private readonly UITypeEditor m_lines = (UITypeEditor)Activator.CreateInstance(Type.GetType("System.Windows.Forms.Design.StringCollectionEditor, System.Design, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a"), typeof(List<string>));
+
+            public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
+            {
+                return UITypeEditorEditStyle.Modal;
+            }
+
+            public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
+            {
+                return m_lines.EditValue(context, provider, new List<string>((List<string>)value ?? new List<string>()));
+            }
+        }
+
+        /// <summary>
+        /// SQL decimals (an incremental's start and step, a random's bounds) read from text
+        /// </summary>
+        internal class SqlDecimalConverter : TypeConverter
+        {
+            public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
+            {
+                return sourceType == typeof(string) || base.CanConvertFrom(context, sourceType);
+            }
+
+            public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
+            {
+                return value is string ? SqlDecimal.Parse((string)value) : base.ConvertFrom(context, culture, value);
+            }
         }
 
         /// <summary>
@@ -162,12 +230,46 @@ namespace SelsaRen.Generate.UI.Controls.GeneratorsUI.StandardGenerators.ManualFo
     /// </summary>
     public class AxManualForeignKeyGeneratorDx : GeneratorEditorDx
     {
+        private readonly Column m_column;
+
         public AxManualForeignKeyGeneratorDx(Column column) : base(column)
         {
+            m_column = column;
             var generator = column.Generator as SelsaRen.DataGenerator.Generators.Other.ManualForeignKeyGenerator;
             var source = generator == null ? null : generator.TableGenerator;
             if (source != null && source.Connection == null)
                 source.Connection = LiveConnection();
+            // the parent table and the column of it whose values the column takes
+            var tables = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 180 };
+            var columns = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 160 };
+            tables.Items.AddRange(GenerateCommon.Instance.Tables.ToArray());
+            tables.SelectedIndexChanged += (sender, e) =>
+            {
+                columns.Items.Clear();
+                columns.Items.AddRange(((SelsaRen.DataGenerator.Objects.Table)tables.SelectedItem).Generator.Columns.ToArray());
+            };
+            columns.SelectedIndexChanged += (sender, e) => SetParent((SelsaRen.DataGenerator.Objects.Table)tables.SelectedItem, (Column)columns.SelectedItem);
+            var parent = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 30 };
+            parent.Controls.Add(tables);
+            parent.Controls.Add(columns);
+            Controls.Add(parent);
+        }
+
+        /// <summary>
+        /// The column's values come from the parent's column: its rows in the connected database, else its generator
+        /// </summary>
+        public void SetParent(SelsaRen.DataGenerator.Objects.Table table, Column parent)
+        {
+            var source = GeneratorFactory.Instance.GetGenerator(m_column, DataGeneratorProject.GeneratorType.GT_TABLE) as ITableGenerator;
+            m_column.GeneratorType = DataGeneratorProject.GeneratorType.GT_MANUAL_FK;
+            if (source == null)
+                return;
+            source.TableName = table.BaseTable.QualifiedName;
+            source.ColumnName = "[" + table.BaseTable.Name + "].[" + parent.BaseColumn.Name + "]";
+            source.Connection = LiveConnection();
+            ((SelsaRen.DataGenerator.Generators.Other.ManualForeignKeyGenerator)m_column.Generator).TableGenerator = source;
+            Editor.Refresh();
+            OnGeneratorChanged(string.Empty);
         }
     }
 }
@@ -179,12 +281,42 @@ namespace SelsaRen.Generate.UI.Controls.GeneratorsUI.CrossColumnGenerators.ccSub
     /// </summary>
     public class CrossColumnEditorDx : GeneratorEditorDx
     {
+        private readonly CrossColumnGenerator m_generator;
+        private readonly FlowLayoutPanel m_sources = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 30 };
+
         protected CrossColumnEditorDx(CrossColumnGenerator generator, Control nullableView) : base(generator.SelectedColumn)
         {
+            m_generator = generator;
+            Controls.Add(m_sources);
+            ShowSources();
+            Editor.PropertyValueChanged += (sender, e) => ShowSources();
             if (nullableView != null)
             {
                 nullableView.Dock = DockStyle.Bottom;
                 Controls.Add(nullableView);
+            }
+        }
+
+        /// <summary>
+        /// For each column the formula takes, the table's columns that fit it
+        /// </summary>
+        private void ShowSources()
+        {
+            m_sources.Controls.Clear();
+            for (int i = 0; i < m_generator.ColumnCount; i++)
+            {
+                int index = i;
+                var names = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 160 };
+                names.Items.AddRange(CrossColumnDataSources.ReferencedColumns.ToArray());
+                names.SelectedItem = m_generator.GetColumnName(i);
+                names.SelectedIndexChanged += (sender, e) =>
+                {
+                    Column source = GenerateCommon.Instance.Table.Generator.Columns.First(c => c.ToString() == (string)names.SelectedItem);
+                    m_generator.SetColumnName(index, source.ToString(), source.Generator);
+                    Editor.Refresh();
+                    OnGeneratorChanged(string.Empty);
+                };
+                m_sources.Controls.Add(names);
             }
         }
     }
