@@ -1,5 +1,6 @@
 using System;
 using System.Data.SqlClient;
+using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using SelsaRen.Activation;
@@ -183,6 +184,9 @@ namespace SelsaRen.Generate
 	            SetIdentityInsertOn = false,
 	            ExportPath = GenerateCommon.Instance.DefaultExportFolder
                 };
+                // the folders the options point at
+                Directory.CreateDirectory(GenerateCommon.Instance.DefaultExportFolder);
+                Directory.CreateDirectory(GenerateCommon.Instance.UserDefinedDefaultPath);
             }
 
             if (GlobalOptions.Instance.CliSettings == null)

@@ -124,7 +124,7 @@ CREATE TABLE dbo.[Order] (
         [Fact]
         public void Xml_and_excel_with_the_excel_header()
         {
-            int code = Run("/sp:" + m_script, "/ot:xml", "/on:" + Out("x"), "/ot2:excel", "/on2:" + Out("x"), "/r:3", "/ieh", "/auth:Tester", "/inc:dbo.Customer");
+            int code = Run("/sp:" + m_script, "/ot:xml", "/on:" + Out("x"), "/ot2:excel", "/on2:" + Out("x"), "/r:3", "/ieh", "/auth:Tester", "/leg:Acme", "/inc:dbo.Customer");
 
             Assert.Equal(0, code);
             Assert.Equal(3, XDocument.Load(Out(@"x/Customer.xml")).Descendants("ROW").Count());
@@ -132,8 +132,23 @@ CREATE TABLE dbo.[Order] (
             using (var book = new XLWorkbook(Out(@"x/Customer.xlsx")))
             {
                 Assert.Equal("Tester", book.Properties.Author);
+                Assert.Equal("Acme", book.Properties.Company);
                 Assert.Contains(book.Worksheets.First().CellsUsed(), c => c.GetString() == "FirstName");
             }
+        }
+
+        [Fact]
+        public void Sql_export_to_one_file_as_the_options_say()
+        {
+            Assert.Equal(0, Run("/sp:" + m_script, "/ot:sql", "/on:" + Out("first"), "/r:1"));
+            GlobalOptions.Instance.ScriptOptions.ExportToOneFile = true;
+            Directory.CreateDirectory(GenerateCommon.Instance.GenerateLocalAppDirectory);
+            GenerateCommon.Instance.SerializeObject(GlobalOptions.Instance, GenerateCommon.Instance.OptionsDeployPath);
+
+            Assert.Equal(0, Run("/sp:" + m_script, "/ot:sql", "/on:" + Out("one"), "/r:2"));
+            string file = Directory.GetFiles(Out("one")).Single();
+            Assert.StartsWith("Populate_", Path.GetFileName(file));
+            Assert.Equal(4, Inserts(file).Length);
         }
 
         [Fact]

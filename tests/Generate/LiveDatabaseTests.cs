@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using SelsaRen.DataGenerator;
+using SelsaRen.Generate.ViewModel.Common;
 using SelsaRen.Generate.Console;
 using SelsaRen.Generate.UI.Cli;
 using SqlServer;
@@ -172,6 +173,17 @@ CREATE TRIGGER sales.trTag ON sales.Tag AFTER INSERT AS SELECT 1
             Column("INSERT INTO sales.Tag (Name) VALUES (N'Elizabeth')");
             Assert.Equal((int)CliReturnCodes.ExecutionError, Run(Server, "/d:Shop", "/u:tester", "/p:Secret#1", "/ot:database", "/r:10", "/inc:sales.Tag"));
             Assert.Equal(new object[] { "Elizabeth" }, Column("SELECT Name FROM sales.Tag"));
+        }
+
+        [Fact]
+        public void A_project_runs_on_its_own_server()
+        {
+            Assert.Equal(0, Run(Server, "/d:Shop", "/u:tester", "/p:Secret#1", "/ot:sql", "/on:" + m_dir, "/r:1"));
+            string project = Path.Combine(m_dir, "Shop.axgn");
+            GenerateCommon.Instance.SerializeObject(GenerateCommon.Instance.Project.CreateProject(), project);
+
+            Assert.Equal(0, Run("/pr:" + project, "/u:tester", "/p:Secret#1", "/ot:sql", "/on:" + Path.Combine(m_dir, "p"), "/r:2"));
+            Assert.Equal("127.0.0.1," + m_server.Port, GenerateCommon.Instance.Data.ServerName);
         }
 
         [Fact]

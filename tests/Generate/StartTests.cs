@@ -103,6 +103,26 @@ namespace SelsaRen.Tests.Generate
         }
 
         [Fact]
+        public void First_start_on_a_new_home_makes_the_folders_the_options_point_at()
+        {
+            string home = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            var start = new ProcessStartInfo("mono", "SelsaRen.Generate.exe /?")
+            {
+                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
+                UseShellExecute = false,
+                RedirectStandardOutput = true
+            };
+            start.EnvironmentVariables["HOME"] = home;
+            start.EnvironmentVariables["XDG_DATA_HOME"] = Path.Combine(home, "data");
+            using (var program = Process.Start(start))
+            {
+                program.StandardOutput.ReadToEnd();
+                program.WaitForExit();
+            }
+            Assert.True(Directory.Exists(Path.Combine(home, "SelsaRen", "SelsaRen Generate", "User defined")));
+        }
+
+        [Fact]
         public void Options_saved_on_closing_are_read_at_the_next_start()
         {
             string previous = Environment.GetEnvironmentVariable("XDG_DATA_HOME");

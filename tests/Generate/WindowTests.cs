@@ -209,6 +209,12 @@ CREATE TABLE dbo.[Order] (
             Alias.Load();
             Assert.Equal("127.0.0.1,1433", Alias.Aliases.Single(a => a.Name == "Test server").ServerName);
             Assert.Equal(Alias.FileName, GenerateCommon.Instance.AliasFileDeployPath);
+            // the connection dialog, built before, offers an alias added since when its list opens
+            var aliases = ConnectionFormDx.Instance.ConnectToDbGenerate.Controls.OfType<System.Windows.Forms.ComboBox>().Single();
+            Alias.Aliases.Add(new Alias { Name = "Later", ServerName = "127.0.0.1,1434" });
+            typeof(System.Windows.Forms.ComboBox).GetMethod("OnDropDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(aliases, new object[] { EventArgs.Empty });
+            aliases.SelectedItem = Alias.Aliases.Last();
+            Assert.Equal("127.0.0.1,1434", ConnectionFormDx.Instance.ConnectToDbGenerate.AxConnectToDb.ServerName);
 
             ComConsole.InitializeConsoleMode(new string[0]);
             try
@@ -382,6 +388,124 @@ CREATE TABLE dbo.[Order] (
             Assert.Equal("OrderId\tCustomerId\tAmount", lines[0].Trim());
             Assert.Equal(101, lines.Length);
             Assert.Equal(new[] { "1", "1" }, lines[1].Split('\t').Take(2));
+        }
+
+        [Fact]
+        public void A_wrong_password_stops_the_connection_and_the_window_goes_on()
+        {
+            string script = Path.Combine(m_dir, "server.sql");
+            File.WriteAllText(script, "CREATE DATABASE Shop\r\nGO\r\nUSE Shop\r\nGO\r\nCREATE TABLE dbo.Category (Name nvarchar(20))\r\n");
+            var store = new SqlServer.Store();
+            store.Load(script);
+            using (var server = new SqlServer.TdsServer(0, "tester", "Secret#1", store))
+            {
+                server.Start();
+                // the connection dialog's Connect with these fields
+                Func<string, bool> connect = password =>
+                {
+                    var dialog = ConnectionFormDx.Instance;
+                    dialog.ConnectToDbGenerate.UseScriptSource = false;
+                    dialog.ConnectToDbGenerate.ConnectionString = "Data Source=127.0.0.1," + server.Port + ";Initial Catalog=Shop;User ID=tester;Password=" + password;
+                    dialog.DialogResult = System.Windows.Forms.DialogResult.None;
+                    typeof(ConnectionFormDx).GetMethod("OnConnect", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { null, EventArgs.Empty });
+                    return dialog.DialogResult == System.Windows.Forms.DialogResult.OK;
+                };
+                ComConsole.InitializeConsoleMode(new string[0]);
+                try
+                {
+                    Assert.False(connect("wrong"));
+                    Assert.True(connect("Secret#1"));
+                }
+                finally
+                {
+                    ComConsole.UninitializeConsoleMode();
+                }
+                Assert.Equal(new[] { "dbo.Category" }, GenerateCommon.Instance.Tables.Select(t => t.ToString()));
+            }
+        }
+
+        [Fact]
+        public void Cancel_leaves_the_options_and_the_scripts_as_they_were()
+        {
+            GlobalOptions.Instance.CsvOptions = new CsvOptions { Delimiter = ',' };
+            var options = new OptionsFormDx();
+            options.Show();
+            GlobalOptions.Instance.CsvOptions.Delimiter = ';';
+            options.Close();
+            Assert.Equal(',', GlobalOptions.Instance.CsvOptions.Delimiter);
+
+            AdditionalScriptService.Instance.PreGenerationScript = "before.sql";
+            var scripts = new AdditionalScriptsFormDx();
+            scripts.Show();
+            AdditionalScriptService.Instance.PreGenerationScript = "other.sql";
+            scripts.Close();
+            Assert.Equal("before.sql", AdditionalScriptService.Instance.PreGenerationScript);
+            AdditionalScriptService.Instance.PreGenerationScript = null;
+        }
+
+        [Fact]
+        public void Each_way_of_checking_tables_updates_the_order_and_the_status_line()
+        {
+            Table order = TableNamed("dbo.Order");
+            var status = m_form.Controls.OfType<System.Windows.Forms.StatusStrip>().Single().Items[0];
+            Func<string, System.Windows.Forms.ToolStripItem> menu = text => m_form.Controls.OfType<System.Windows.Forms.MenuStrip>().Single().Items
+                .OfType<System.Windows.Forms.ToolStripMenuItem>().SelectMany(m => m.DropDownItems.Cast<System.Windows.Forms.ToolStripItem>()).Single(i => i.Text == text);
+
+            // as the window started by the SSMS add-in checks its one table
+            ConnectionManager.Instance.LoadProjectFromSSMS("dbo.Customer");
+            Assert.DoesNotContain(order, GenerateCommon.Instance.Data.SortedTables);
+            Assert.EndsWith("2 tables, 1 checked", status.Text);
+
+            menu(SelsaRen.Generate.Properties.GuiStrings.CHECK_ALL).PerformClick();
+            Assert.Contains(order, GenerateCommon.Instance.Data.SortedTables);
+            Assert.EndsWith("2 tables, 2 checked", status.Text);
+
+            menu(SelsaRen.Generate.Properties.GuiStrings.UNCHECK_ALL).PerformClick();
+            Assert.Empty(GenerateCommon.Instance.Data.SortedTables);
+            Assert.EndsWith("2 tables, 0 checked", status.Text);
+        }
+
+        [Fact]
+        public void Recent_projects_are_read_at_the_start_and_each_opened_one_is_added()
+        {
+            string first = Path.Combine(m_dir, "First.axgn");
+            string second = Path.Combine(m_dir, "Second.axgn");
+            GenerateCommon.Instance.Project.Save(first);
+            GenerateCommon.Instance.Project.Save(second);
+            Directory.CreateDirectory(GenerateCommon.Instance.GenerateLocalAppDirectory);
+            new RecentFilesManagement().RecentProjects.Add(first);
+            GenerateCommon.Instance.SerializeObject(RecentFilesManagement.Instance, GenerateCommon.Instance.RecentFilesDeployPath);
+            new RecentFilesManagement();
+
+            using (var restarted = new MainForm())
+            {
+                Assert.NotEqual(IntPtr.Zero, restarted.Handle);
+                Assert.Equal(new[] { first }, RecentFilesManagement.Instance.RecentProjects.Cast<dynamic>().Select(r => (string)r.FilePath));
+                typeof(MainForm).GetMethod("LoadProjectFile", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(restarted, new object[] { second });
+            }
+            new RecentFilesManagement();
+            GenerateCommon.Instance.DeserializeObject(RecentFilesManagement.Instance, GenerateCommon.Instance.RecentFilesDeployPath);
+            Assert.Equal(new[] { first, second }, RecentFilesManagement.Instance.RecentProjects.Cast<dynamic>().Select(r => (string)r.FilePath).OrderBy(f => f));
+        }
+
+        [Fact]
+        public void Warnings_that_no_longer_hold_leave_the_table_and_the_list()
+        {
+            Table customer = TableNamed("dbo.Customer");
+            Table order = TableNamed("dbo.Order");
+            Column amount = order.Generator.Columns.Single(c => c.BaseColumn.Name == "Amount");
+            customer.Checked = false;
+            WarningsManager.Instance.Violation.ValidateColumns(order, amount);
+            Assert.Contains(order.Warnings, w => w.Msg.Contains("[dbo].[Customer]"));
+            customer.Checked = true;
+            WarningsManager.Instance.Violation.ValidateColumns(order, amount);
+            Assert.DoesNotContain(order.Warnings, w => w.Msg.Contains("[dbo].[Customer]"));
+            Assert.DoesNotContain(WarningsManager.Instance.AllWarnings(), w => w.Msg.Contains("[dbo].[Customer]"));
+
+            customer.BaseTable.Triggers.Add(new SelsaRen.Common.Scripting.SqlTrigger { Name = "trDel", IsDelete = true });
+            WarningsManager.Instance.Violation.DeleteTriggers(true, customer);
+            WarningsManager.Instance.Violation.DeleteTriggers(false, customer);
+            Assert.DoesNotContain(customer.Warnings, w => w.Msg.Contains("trDel"));
         }
     }
 }

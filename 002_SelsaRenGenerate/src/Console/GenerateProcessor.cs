@@ -170,6 +170,7 @@ namespace SelsaRen.Generate.Console
                 Print(CliStrings.AutomateTestModeIsActive);
 
             Load(switches);
+            DataGenerator.OutputGenerators.Sql.SqlFileOutputGenerator.ExportToOneFileName = UI.Controls.AxOutputOptionsDx.FillTemplate(ProjectOptions.Instance.SqlScriptOutputTemplate);
             GenerateCommon common = GenerateCommon.Instance;
             if (common.Data == null || common.Tables == null)
                 throw new CliException((int)CliReturnCodes.GeneralError, CliStrings.CANNOT_LOAD_TABLES);
@@ -362,6 +363,7 @@ namespace SelsaRen.Generate.Console
             if (switches.LegalText.IsApplied)
                 script.Legal = options.ExcelOptions.Legal = switches.LegalText.Value;
             options.ExcelOptions.UseAuthor |= switches.AuthorName.IsApplied;
+            options.ExcelOptions.UseLegal |= switches.LegalText.IsApplied;
         }
 
         /// <summary>
@@ -387,7 +389,8 @@ namespace SelsaRen.Generate.Console
                     throw new CliException((int)CliReturnCodes.MissingArgument, CliStrings.MissingPassword);
                 if (switches.Password.IsApplied && !switches.Username.IsApplied)
                     throw new CliException((int)CliReturnCodes.MissingArgument, CliStrings.MissingUsername);
-                ProjectOptions.ServerName = switches.ServerName.Value;
+                // a project keeps its server unless /s names another
+                ProjectOptions.ServerName = switches.ServerName.IsApplied || !switches.ProjectFile.IsApplied ? switches.ServerName.Value : null;
                 ProjectOptions.Database = switches.Database.Value ?? string.Empty;
                 ProjectOptions.Username = switches.Username.Value ?? string.Empty;
                 ProjectOptions.Password = switches.Password.Value ?? string.Empty;
@@ -474,11 +477,12 @@ namespace SelsaRen.Generate.Console
                 builder.InitialCatalog = ProjectOptions.Database;
             if (!ProjectOptions.TrustedConnection)
             {
-                builder.DataSource = ProjectOptions.ServerName;
+                builder.DataSource = ProjectOptions.ServerName ?? builder.DataSource;
                 builder.IntegratedSecurity = false;
                 builder.UserID = ProjectOptions.Username;
                 builder.Password = ProjectOptions.Password;
             }
+            ProjectOptions.ServerName = builder.DataSource;
             ConnectionManager.Instance.ConnectionString = builder.ConnectionString;
             Print(GuiStrings.READING_TABLES_FROM_DATABASE, builder.InitialCatalog);
             ConnectionManager.Instance.LoadTables(new SqlDbConnection(new SqlConnection(builder.ConnectionString)));

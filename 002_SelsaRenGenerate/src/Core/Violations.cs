@@ -38,6 +38,7 @@ namespace SelsaRen.Generate.Core
         {
             if (t.Warnings.Any(x => x.Msg == args.Msg && x.Level == args.Level))
             {
+                args = t.Warnings.First(x => x.Msg == args.Msg && x.Level == args.Level);
                 t.Warnings.Remove(args);
                 WarningsManager.Instance.Remove(args);
             }
@@ -181,6 +182,7 @@ namespace SelsaRen.Generate.Core
                 }
                 else
 				{
+					item = table.Warnings.FirstOrDefault(w => w.Msg == item.Msg) ?? item;
 					table.Warnings.Remove(item);
                     WarningsManager.Instance.Remove(item);
                 }

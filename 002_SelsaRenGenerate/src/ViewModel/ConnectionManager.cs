@@ -181,9 +181,10 @@ namespace SelsaRen.Generate.ViewModel
                     connection = new SqlDbConnection(new SqlConnection(ConnectionString));
                 }
 
-                if (!useScriptSource)
+                if (!useScriptSource && !ConnectToDb(connection.SqlConnectionObj))
                 {
-                    ConnectToDb(connection.SqlConnectionObj);
+                    IsConnected = false;
+                    return;
                 }
 
                 /// Load database
@@ -854,13 +855,15 @@ namespace SelsaRen.Generate.ViewModel
         /// <summary>
         /// Connects to database to check how many tables database contains.
         /// </summary>
-        private void ConnectToDb(SqlConnection connection)
+        private bool ConnectToDb(SqlConnection connection)
         {
             var params2Check = ConnectionFormDx.Instance.ConnectToDbGenerate.CheckSQLConnection(connection);
             if (!params2Check.Item1)
             {
                 cpi.ProgressUpdate.ReportError(GuiStrings.CONNECTION_ERROR);
                 ConnectionFormDx.Instance.ConnectToDbGenerate.ConnectionDirty = true;
+                GenerateCommon.Instance.Project.CancelProgress();
+                return false;
             }
             AxConnectToDbGenerateDx.DbName = m_databaseName = GenerateCommon.Instance.DatabaseName = params2Check.Item3;
             AxConnectToDbGenerateDx.Instance.ServerName = params2Check.Item2;
@@ -875,7 +878,7 @@ namespace SelsaRen.Generate.ViewModel
                     MetroMessage.Warning(ConnectionFormDx.Instance
                         , string.Format(string.Format(ResourceStrings.ConnectionFailedMsg),
                             ConnectionFormDx.Instance.ConnectToDbGenerate.ServerName), MessageBoxButtons.OK);
-                    return;
+                    return false;
                 }
                 int result = (int)cmd.ExecuteScalar();
                 string loadingDatabase = string.Format(GuiStrings.LOADING_DATABASE,
@@ -886,6 +889,7 @@ namespace SelsaRen.Generate.ViewModel
             {
                 ConnectionFormDx.Instance.ConnectToDbGenerate.ConnectionDirty = true;
                 GenerateCommon.Instance.Project.CancelProgress();
+                return false;
             }
             catch (Exception ex)
             {
@@ -895,12 +899,14 @@ namespace SelsaRen.Generate.ViewModel
                 }
                 ConnectionFormDx.Instance.ConnectToDbGenerate.ConnectionDirty = true;
                 GenerateCommon.Instance.Project.CancelProgress();
+                return false;
             }
             finally
             {
                 if (connection.State != System.Data.ConnectionState.Closed)
                     connection.Close();
             }
+            return true;
         }
 
         /// <summary>

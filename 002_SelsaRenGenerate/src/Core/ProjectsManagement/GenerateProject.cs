@@ -489,7 +489,7 @@ namespace SelsaRen.Generate.Core.ProjectsManagement
 
         private static bool s_isAlreadyOpenedSaveFileDialog;
 
-        private void AddFileToRecent(string fileName)
+        internal void AddFileToRecent(string fileName)
         {
             bool isAlreadyInList = false;
             foreach (var recentFile in RecentFilesManagement.Instance.RecentProjects)

@@ -35,7 +35,17 @@ namespace SelsaRen.Generate.UI.Controls
             scriptRow.Controls.Add(m_browse);
             var aliases = new ComboBox { Dock = DockStyle.Top, DropDownStyle = ComboBoxStyle.DropDownList };
             aliases.Items.AddRange(Alias.Aliases.ToArray());
-            aliases.SelectedIndexChanged += (sender, e) => AxConnectToDb.ServerName = ((Alias)aliases.SelectedItem).ServerName;
+            // the aliases as they are now (alias management may have changed them)
+            aliases.DropDown += (sender, e) =>
+            {
+                aliases.Items.Clear();
+                aliases.Items.AddRange(Alias.Aliases.ToArray());
+            };
+            aliases.SelectedIndexChanged += (sender, e) =>
+            {
+                if (aliases.SelectedItem != null)
+                    AxConnectToDb.ServerName = ((Alias)aliases.SelectedItem).ServerName;
+            };
             Controls.Add(scriptRow);
             Controls.Add(m_useScript);
             Controls.Add(AxConnectToDb);

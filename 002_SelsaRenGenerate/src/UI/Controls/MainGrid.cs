@@ -107,6 +107,7 @@ namespace SelsaRen.Generate.UI.Controls
                     GridView.UnselectRow(handle);
             }
             GridView.EndUpdate();
+            CheckedTablesChanged();
         }
 
         private void SyncCheckStateToDataSource()
@@ -115,9 +116,18 @@ namespace SelsaRen.Generate.UI.Controls
             var rows = Enumerable.Range(0, GridView.RowCount).Select(h => new { Row = GridView.GetRow(h) as CatalogObject, Selected = selected.Contains(h) }).Where(r => r.Row != null).ToList();
             foreach (var table in rows.GroupBy(r => r.Row.Table))
                 table.Key.Checked = table.Any(r => r.Selected);
+            CheckedTablesChanged();
+        }
+
+        /// <summary>
+        /// After the checked tables change: the generation order of the checked ones, and the status line
+        /// </summary>
+        private static void CheckedTablesChanged()
+        {
             var data = GenerateCommon.Instance.Data;
             if (data != null)
                 data.SortedTables = data.getSortedList();
+            Forms.MainForm.Instance?.UpdateLabels();
         }
 
         /// <summary>

@@ -344,6 +344,14 @@ namespace SelsaRen.Generate.UI.Controls
         /// </summary>
         public string SetupTemplateString(string template)
         {
+            return FillTemplate(template);
+        }
+
+        /// <summary>
+        /// The same, without the pane (the command line's one-file SQL export)
+        /// </summary>
+        public static string FillTemplate(string template)
+        {
             DateTime now = DateTime.Now;
             return (template ?? string.Empty)
                 .Replace("%Database%", GenerateCommon.Instance.DatabaseName)

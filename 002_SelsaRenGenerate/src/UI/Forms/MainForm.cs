@@ -67,6 +67,7 @@ namespace SelsaRen.Generate.UI.Forms
             Controls.Add(CreateMenu());
             Controls.Add(status);
             RestoreSizeAndPosition();
+            GenerateCommon.Instance.DeserializeObject(RecentFilesManagement.Instance, GenerateCommon.Instance.RecentFilesDeployPath);
             UpdateLabels();
             Load += (sender, e) =>
             {
@@ -250,6 +251,8 @@ namespace SelsaRen.Generate.UI.Forms
         {
             GenerateCommon.Instance.ProjectFullPath = file;
             GenerateCommon.Instance.Project.StartDeserialization(file);
+            GenerateCommon.Instance.Project.AddFileToRecent(file);
+            GenerateCommon.Instance.SerializeObject(RecentFilesManagement.Instance, GenerateCommon.Instance.RecentFilesDeployPath);
             UpdateLabels();
             WarningsManager.Instance.Manage();
         }

@@ -41,7 +41,14 @@ namespace SelsaRen.Generate.UI.Forms
             buttons.Controls.Add(ok);
             Controls.Add(buttons);
             CancelButton = cancel;
+            FormClosed += (sender, e) =>
+            {
+                if (DialogResult != DialogResult.OK)
+                    m_restore.ForEach(restore => restore());
+            };
         }
+
+        private readonly List<Action> m_restore = new List<Action>();
 
         /// <summary>
         /// Takes what the dialog shows; false keeps it open
@@ -51,8 +58,17 @@ namespace SelsaRen.Generate.UI.Forms
             return true;
         }
 
-        protected static PropertyGrid Grid(object settings)
+        /// <summary>
+        /// The settings edited in place; unless the dialog ends with OK, they get back the values they have now
+        /// </summary>
+        protected PropertyGrid Grid(object settings)
         {
+            foreach (System.Reflection.PropertyInfo property in (settings ?? new object()).GetType().GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance)
+                .Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0))
+            {
+                object value = property.GetValue(settings);
+                m_restore.Add(() => property.SetValue(settings, value));
+            }
             return new PropertyGrid { Dock = DockStyle.Fill, SelectedObject = settings, ToolbarVisible = false };
         }
     }
@@ -90,7 +106,7 @@ namespace SelsaRen.Generate.UI.Forms
             tabs.BringToFront();
         }
 
-        private static void AddTab(TabControl tabs, string title, object settings)
+        private void AddTab(TabControl tabs, string title, object settings)
         {
             var page = new TabPage(title);
             page.Controls.Add(Grid(settings));
