@@ -862,7 +862,6 @@ namespace SelsaRen.Generate.ViewModel
             {
                 cpi.ProgressUpdate.ReportError(GuiStrings.CONNECTION_ERROR);
                 ConnectionFormDx.Instance.ConnectToDbGenerate.ConnectionDirty = true;
-                GenerateCommon.Instance.Project.CancelProgress();
                 return false;
             }
             AxConnectToDbGenerateDx.DbName = m_databaseName = GenerateCommon.Instance.DatabaseName = params2Check.Item3;
