@@ -85,8 +85,10 @@ namespace SelsaRen.Tests.Generate
                 server.Start();
                 var args = Arguments(new Selection { Server = "127.0.0.1," + server.Port, Database = "Shop", User = "tester", Password = "Secret#1", Table = "dbo.Invoice" });
                 MethodInfo main = typeof(Addin).Assembly.GetType("SelsaRen.Generate.Program").GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
-                // as in a new process: no window of an earlier test
+                // as in a new process: no window and no command-line switches of an earlier test
                 typeof(MainForm).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+                foreach (var property in typeof(SelsaRen.Generate.Console.GenerateProcessor).GetProperties(BindingFlags.Public | BindingFlags.Static))
+                    property.SetValue(null, property.PropertyType == typeof(string[]) ? new string[0] : property.PropertyType.IsValueType ? Activator.CreateInstance(property.PropertyType) : null);
                 int code = -1;
                 var thread = new Thread(() => code = (int)main.Invoke(null, new object[] { args }));
                 thread.SetApartmentState(ApartmentState.STA);

@@ -280,7 +280,8 @@ namespace SelsaRen.DataGenerator.OutputGenerators.Json
         private string
             FormattedValue(string value)
         {
-            if (double.TryParse(value, out double double_val))
+            // a number with a leading zero is no JSON number: it stays text
+            if (double.TryParse(value, out double double_val) && !System.Text.RegularExpressions.Regex.IsMatch(value, "^-?0[0-9]"))
                 return value;
 
             if (bool.TryParse(value, out bool bool_val))
