@@ -207,34 +207,33 @@ namespace SqlServer
             {
                 SqliteConnection connection = m_databases[database];
                 Run(connection, "PRAGMA ignore_check_constraints = " + (checks ? "0" : "1"));
-                int inserted = 0;
-                // a batch goes in whole or not at all, as SQL Server rolls back a failed bulk load batch
-                SqliteTransaction transaction = connection.BeginTransaction();
                 try
                 {
-                    foreach (object[] row in rows)
+                    // a batch goes in whole or not at all, as SQL Server rolls back a failed bulk load batch
+                    using (SqliteTransaction transaction = connection.BeginTransaction())
                     {
-                        using (var command = new SqliteCommand(string.Format("INSERT INTO {0} ({1}) VALUES ({2})", Name(table.Owner, table.Name),
-                            string.Join(", ", names.Select(n => "[" + n + "]")), string.Join(", ", names.Select((n, i) => "@p" + i))), connection, transaction))
+                        foreach (object[] row in rows)
                         {
-                            for (int i = 0; i < names.Count; i++)
-                                command.Parameters.AddWithValue("@p" + i, row[i]);
-                            command.ExecuteNonQuery();
-                            inserted++;
+                            using (var command = new SqliteCommand(string.Format("INSERT INTO {0} ({1}) VALUES ({2})", Name(table.Owner, table.Name),
+                                string.Join(", ", names.Select(n => "[" + n + "]")), string.Join(", ", names.Select((n, i) => "@p" + i))), connection, transaction))
+                            {
+                                for (int i = 0; i < names.Count; i++)
+                                    command.Parameters.AddWithValue("@p" + i, row[i]);
+                                command.ExecuteNonQuery();
+                            }
                         }
+                        transaction.Commit();
                     }
-                    transaction.Commit();
                 }
                 catch (SqliteException e)
                 {
-                    transaction.Rollback();
                     throw new StoreException(547, string.Format("The statement conflicted with a constraint of table \"{0}.{1}\": {2} (the batch of {3} rows is rolled back)", table.Owner, table.Name, e.Message, rows.Count));
                 }
                 finally
                 {
                     Run(connection, "PRAGMA ignore_check_constraints = 0");
                 }
-                return inserted;
+                return rows.Count;
             }
         }
 

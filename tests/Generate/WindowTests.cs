@@ -248,16 +248,25 @@ CREATE TABLE dbo.[Order] (
             }
         }
 
-        [Fact]
-        public void A_wrong_query_shows_the_servers_error_in_the_warnings()
+        /// <summary>
+        /// The SQL Server stand-in with a Shop database of one table, for the login tester / Secret#1
+        /// </summary>
+        private SqlServer.TdsServer StartServer()
         {
             string script = Path.Combine(m_dir, "server.sql");
             File.WriteAllText(script, "CREATE DATABASE Shop\r\nGO\r\nUSE Shop\r\nGO\r\nCREATE TABLE dbo.Category (Name nvarchar(20))\r\n");
             var store = new SqlServer.Store();
             store.Load(script);
-            using (var server = new SqlServer.TdsServer(0, "tester", "Secret#1", store))
+            var server = new SqlServer.TdsServer(0, "tester", "Secret#1", store);
+            server.Start();
+            return server;
+        }
+
+        [Fact]
+        public void A_wrong_query_shows_the_servers_error_in_the_warnings()
+        {
+            using (SqlServer.TdsServer server = StartServer())
             {
-                server.Start();
                 Table customer = TableNamed("dbo.Customer");
                 GenerateCommon.Instance.Table = customer;
                 Column name = customer.Generator.Columns.Single(c => c.BaseColumn.Name == "Name");
@@ -393,13 +402,8 @@ CREATE TABLE dbo.[Order] (
         [Fact]
         public void A_wrong_password_stops_the_connection_and_the_window_goes_on()
         {
-            string script = Path.Combine(m_dir, "server.sql");
-            File.WriteAllText(script, "CREATE DATABASE Shop\r\nGO\r\nUSE Shop\r\nGO\r\nCREATE TABLE dbo.Category (Name nvarchar(20))\r\n");
-            var store = new SqlServer.Store();
-            store.Load(script);
-            using (var server = new SqlServer.TdsServer(0, "tester", "Secret#1", store))
+            using (SqlServer.TdsServer server = StartServer())
             {
-                server.Start();
                 // the connection dialog's Connect with these fields
                 Func<string, bool> connect = password =>
                 {

@@ -88,7 +88,7 @@ namespace SelsaRen.DataGenerator.OutputGenerators.Json
 		/// Formatted value for a Json export
 		/// <para>Whether it is a number, bool it will not add quote (")</para>
 		/// </summary>
-		private string 
+		internal static string 
 			FormattedValue(string value)
 		{
 			// a number with a leading zero is no JSON number: it stays text

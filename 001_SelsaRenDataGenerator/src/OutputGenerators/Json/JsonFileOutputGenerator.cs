@@ -259,7 +259,7 @@ namespace SelsaRen.DataGenerator.OutputGenerators.Json
             {
                 // add all fields to an object
                 for (int i = 0; i < row.Length; i++)
-                    @object.Append($"\"{columnNames[i]}\":{FormattedValue(row[i].ToString())},");
+                    @object.Append($"\"{columnNames[i]}\":{JsonFileDataWriter.FormattedValue(row[i].ToString())},");
 
                 // remove comma after last row
                 @object.Remove(@object.ToString().Length - 1, 1);
@@ -271,24 +271,6 @@ namespace SelsaRen.DataGenerator.OutputGenerators.Json
             {
                 return string.Empty;
             }
-        }
-
-        /// <summary>
-        /// Formatted value for a Json export
-        /// <para>Whether it is a number, bool it will not add quote (")</para>
-        /// </summary>
-        private string
-            FormattedValue(string value)
-        {
-            // a number with a leading zero is no JSON number: it stays text
-            if (double.TryParse(value, out double double_val) && !System.Text.RegularExpressions.Regex.IsMatch(value, "^-?0[0-9]"))
-                return value;
-
-            if (bool.TryParse(value, out bool bool_val))
-                return value.ToLower();
-
-            string escaped = value.Replace("\\", "\\\\").Replace("\"", "\\\"");
-            return $"\"{escaped}\"";
         }
 	}
 }

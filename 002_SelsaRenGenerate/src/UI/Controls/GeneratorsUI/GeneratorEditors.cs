@@ -217,8 +217,9 @@ namespace SelsaRen.Generate.UI.Controls.GeneratorsUI.StandardGenerators.Query
                 column.Warning = new LogEventArgs($"{column}: {message}", LogLevel.Error, null, GenerateCommon.Instance.Table, column);
             else if (!generator.HasWarning)
                 column.Warning = null;
-            ExceptionHelper.CheckAndAdd(hasQuery && !generator.HasWarning, $"{column.BaseColumn.ParentName}.{column.BaseColumn.Name}", message);
-            return hasQuery && !generator.HasWarning;
+            bool ready = hasQuery && !generator.HasWarning;
+            ExceptionHelper.CheckAndAdd(ready, $"{column.BaseColumn.ParentName}.{column.BaseColumn.Name}", message);
+            return ready;
         }
     }
 }
