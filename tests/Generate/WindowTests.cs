@@ -308,6 +308,29 @@ CREATE TABLE dbo.[Order] (
         }
 
         [Fact]
+        public void A_regular_expression_starts_from_the_columns_default_and_one_expression_drives_the_values()
+        {
+            Table customer = TableNamed("dbo.Customer");
+            GenerateCommon.Instance.Table = customer;
+            Column name = customer.Generator.Columns.Single(c => c.BaseColumn.Name == "Name");
+            KindBox(name).SelectedItem = DataGeneratorProject.GeneratorType.GT_REGEXP;
+            Assert.Null(name.Warning);
+            Assert.Equal(5, Preview(name, 5).Count(v => v.Length > 0));
+
+            var probe = new EditorProbe(name);
+            var regex = (IRegExpGenerator)name.Generator;
+            regex.RegexText = "";
+            probe.Changed("RegexText");
+            Assert.Equal(name + ": " + SelsaRen.Generate.Properties.GuiStrings.FROM_REG_EXP_EMPTY_EXPRESSION, name.Warning.Msg);
+            Assert.False(ExceptionHelper.AdditionalChecksIfFileGeneratorsAreOK());
+            regex.RegexText = "[A-Z]{4}";
+            probe.Changed("RegexText");
+            Assert.Null(name.Warning);
+            Assert.True(ExceptionHelper.AdditionalChecksIfFileGeneratorsAreOK());
+            Assert.All(Preview(name, 5), v => Assert.Matches("^[A-Z]{4}$", v));
+        }
+
+        [Fact]
         public void Text_lists_and_sql_decimals_are_edited_in_the_editor()
         {
             Table customer = TableNamed("dbo.Customer");
@@ -351,6 +374,74 @@ CREATE TABLE dbo.[Order] (
             Assert.Equal(names.Select(n => n.Substring(0, 1) + " " + n.Substring(0, 1)), Preview(code, 5));
         }
 
+        /// <summary>
+        /// The kind box of the column's pane, as selecting the column shows it
+        /// </summary>
+        private static System.Windows.Forms.ComboBox KindBox(Column column)
+        {
+            GenerateCommon.Instance.SelectedColumn = column;
+            return new AxColumnGenerationSettingsDx().Controls.OfType<System.Windows.Forms.ComboBox>().Single();
+        }
+
+        private static System.Collections.Generic.List<System.Windows.Forms.ComboBox> Pickers(Column column)
+        {
+            return SelsaRen.Generate.UI.Controls.GeneratorsUI.GeneratorEditorDx.For(column).Controls.OfType<System.Windows.Forms.FlowLayoutPanel>().Single().Controls.OfType<System.Windows.Forms.ComboBox>().ToList();
+        }
+
+        [Fact]
+        public void A_reopened_project_keeps_its_cross_column_and_manual_foreign_key_generators()
+        {
+            Table customer = TableNamed("dbo.Customer");
+            GenerateCommon.Instance.Table = customer;
+            Func<string, Column> column = n => TableNamed(n.Split(':')[0]).Generator.Columns.Single(c => c.BaseColumn.Name == n.Split(':')[1]);
+            KindBox(column("dbo.Customer:Name")).SelectedItem = DataGeneratorProject.GeneratorType.GT_CROSS_COLUMN;
+            var sources = Pickers(column("dbo.Customer:Name"));
+            sources[0].SelectedItem = "Code";
+            sources[1].SelectedItem = "CustomerId";
+            KindBox(column("dbo.Customer:Age")).SelectedItem = DataGeneratorProject.GeneratorType.GT_MANUAL_FK;
+            var parent = Pickers(column("dbo.Customer:Age"));
+            parent[0].SelectedItem = TableNamed("dbo.Order");
+            parent[1].SelectedItem = column("dbo.Order:OrderId");
+            string file = Path.Combine(m_dir, "Shop.axgn");
+            GenerateCommon.Instance.Project.Save(file);
+
+            GenerateCommon.Instance.Project.StartDeserialization(file);
+
+            GenerateCommon.Instance.Table = TableNamed("dbo.Customer");
+            GenerateCommon.Instance.SelectedColumn = column("dbo.Customer:Name");
+            Assert.Equal(new[] { "Code", "CustomerId" }, Pickers(column("dbo.Customer:Name")).Select(p => p.SelectedItem));
+            Assert.Equal(new object[] { TableNamed("dbo.Order"), column("dbo.Order:OrderId") }, Pickers(column("dbo.Customer:Age")).Select(p => p.SelectedItem));
+            Assert.Equal(Preview(column("dbo.Order:OrderId"), 5), Preview(column("dbo.Customer:Age"), 5));
+            // the initials follow the source column's generator of now
+            var codes = (IListGenerator)GeneratorFactory.Instance.GetGenerator(column("dbo.Customer:Code"), DataGeneratorProject.GeneratorType.GT_LIST);
+            new[] { "A1", "B2", "C3" }.ToList().ForEach(codes.AddElement);
+            column("dbo.Customer:Code").Generator = codes;
+            Assert.All(Preview(column("dbo.Customer:Name"), 5), v => Assert.Matches("^[ABC] [1-9]$", v));
+            GenerateCommon.Instance.Data.GenerateOutput(m_dir, SelsaRen.DataGenerator.OutputGenerators.BaseOutputGenerator.OutputGeneratorType.GT_OUTPUT_SQL);
+            Assert.Equal(2, Directory.GetFiles(m_dir, "*.sql").Length - 1);
+        }
+
+        [Fact]
+        public void The_kind_box_shows_the_kind_of_the_columns_generator()
+        {
+            Func<string, Column> column = n => TableNamed("dbo.Customer").Generator.Columns.Single(c => c.BaseColumn.Name == n);
+            GenerateCommon.Instance.Table = TableNamed("dbo.Customer");
+            Assert.Equal(DataGeneratorProject.GeneratorType.GT_INCREMENTAL, KindBox(column("CustomerId")).SelectedItem);
+            Assert.Equal(DataGeneratorProject.GeneratorType.GT_RANDOM, KindBox(column("Age")).SelectedItem);
+            // the check constraint's probe leaves the chosen kind
+            KindBox(column("Age")).SelectedItem = DataGeneratorProject.GeneratorType.GT_LIST;
+            TestData.Instance.Generate(column("Age"));
+            Assert.Equal(DataGeneratorProject.GeneratorType.GT_LIST, KindBox(column("Age")).SelectedItem);
+            string file = Path.Combine(m_dir, "Shop.axgn");
+            GenerateCommon.Instance.Project.Save(file);
+
+            GenerateCommon.Instance.Project.StartDeserialization(file);
+
+            GenerateCommon.Instance.Table = TableNamed("dbo.Customer");
+            Assert.Equal(DataGeneratorProject.GeneratorType.GT_LIST, KindBox(column("Age")).SelectedItem);
+            Assert.Equal(DataGeneratorProject.GeneratorType.GT_RANDOM, KindBox(column("Code")).SelectedItem);
+        }
+
         [Fact]
         public void Manual_foreign_key_takes_the_values_of_the_parent_picked()
         {
@@ -387,7 +478,9 @@ CREATE TABLE dbo.[Order] (
             UserDefinedHelper.Delete(generatorName);
 
             Assert.Equal("[A-Z]{2}", ((IRegExpGenerator)code.Generator).RegExp);
-            Assert.Equal(DataGeneratorProject.GeneratorType.GT_USERDEFINED, code.GeneratorType);
+            Assert.Equal(DataGeneratorProject.GeneratorType.GT_USERDEFINED, pane.Controls.OfType<System.Windows.Forms.ComboBox>().Single().SelectedItem);
+            // fitted to the column as a chosen kind is: Code is unique
+            Assert.True(code.Generator.Unique);
         }
 
         [Fact]

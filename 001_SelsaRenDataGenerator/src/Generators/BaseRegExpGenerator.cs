@@ -26,7 +26,7 @@ namespace SelsaRen.DataGenerator.Generators
         private char separator = ',';
 
         public CounterData CounterData { get; set; }
-        public SuffixCounter CounterType { get; set; }
+        public SuffixCounter CounterType { get; set; } = SuffixCounter.None;
 
         public BaseRegExpGenerator()
             : base()
@@ -90,16 +90,18 @@ namespace SelsaRen.DataGenerator.Generators
             }
         }
 
-        private string m_regexText;
+        /// <summary>
+        /// The expression as the editor names it: the same one the values are generated from
+        /// </summary>
         public string RegexText
         {
             get
             {
-                return m_regexText;
+                return RegExp;
             }
             set
             {
-                m_regexText = value;
+                RegExp = value;
                 RaisePropertyChanged("RegexText");
             }
         }

@@ -366,6 +366,9 @@ namespace SelsaRen.DataGenerator.Generators
             }
             set
             {
+                // a generator saved without a connection keeps none
+                if (string.IsNullOrEmpty(value))
+                    return;
                 SelsaRen.Common.Db.CurrentSession session = new SelsaRen.Common.Db.CurrentSession();
                 session.AsXml = value;
 

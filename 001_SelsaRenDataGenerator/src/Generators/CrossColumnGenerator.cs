@@ -35,6 +35,7 @@ namespace SelsaRen.DataGenerator.Generators
 
         protected string formulaTemplate;
         protected string formula;
+        [System.Xml.Serialization.XmlIgnore]
         public List<string> columnNames = new List<string>();
 
         protected CrossColumnGeneratorType generatorSubType;
@@ -123,6 +124,25 @@ namespace SelsaRen.DataGenerator.Generators
             get
             {
                 return this.columnCount;
+            }
+        }
+
+        /// <summary>
+        /// The source columns' names, as a project file keeps them: read back after the sub type has sized the list
+        /// </summary>
+        [System.ComponentModel.Browsable(false)]
+        public string[] ColumnNames
+        {
+            get
+            {
+                return this.columnNames.ToArray();
+            }
+            set
+            {
+                for (int i = 0; i < value.Length && i < this.columnNames.Count; i++)
+                {
+                    this.columnNames[i] = value[i];
+                }
             }
         }
 
@@ -218,6 +238,17 @@ namespace SelsaRen.DataGenerator.Generators
         internal object[][] GetTableData()
         {
             List<object[]> arrayResult = new List<object[]>();
+
+            // the source columns' generators as they are now (also after the project is opened again)
+            var table = ForeignKeyHelper.Tables == null || SelectedColumn == null ? null : ForeignKeyHelper.Tables.FirstOrDefault(t => t.BaseTable == SelectedColumn.BaseColumn.Parent);
+            for (int i = 0; table != null && i < this.columnNames.Count; i++)
+            {
+                var source = table.Generator.Columns.FirstOrDefault(c => c.ToString() == this.columnNames[i]);
+                if (source != null)
+                {
+                    this.columnGens[i] = source.Generator;
+                }
+            }
 
             if (this.columnGens.Any(g => null == g))
             {

@@ -44,6 +44,7 @@ namespace SelsaRen.DataGenerator.Generators
 
         public override IEnumerator GetGeneratedDataWithoutNulls()
         {
+            TableGenerator.SelectedColumn = SelectedColumn;
             TableGenerator.Count = count;
             TableGenerator.Unique = unique;
             TableGenerator.Seed = seed;

@@ -65,7 +65,6 @@ namespace SelsaRen.DataGenerator.Generators
                 generator = c is EdgeColumn ? new EdgeColumnGenerator() : null;
             else if (Mapper(type) != null && Mapper(type).TryGetValue(nativeType, out generatorType))
                 generator = (BaseGenerator)Activator.CreateInstance(generatorType);
-            c.GeneratorType = type;
             if (generator == null)
                 return null;
             generator.SelectedColumn = c;
@@ -114,6 +113,7 @@ namespace SelsaRen.DataGenerator.Generators
             {
                 SqlColumn column = c.BaseColumn;
                 IGenerator generator = null;
+                var kind = DataGeneratorProject.GeneratorType.GT_INCREMENTAL;
                 if (column.IsComputed || column.IsTimestamp || ((Sql2016Column)column).GeneratedAlwaysType > 0)
                 {
                     c.GeneratorType = DataGeneratorProject.GeneratorType.GT_SERVERASSIGNED;
@@ -130,6 +130,7 @@ namespace SelsaRen.DataGenerator.Generators
                         try
                         {
                             generator = SetupByConstrains(c, c.CheckConstraint, connection);
+                            kind = generator is IRegExpGenerator ? DataGeneratorProject.GeneratorType.GT_REGEXP : DataGeneratorProject.GeneratorType.GT_RANDOM;
                         }
                         catch (Exception e)
                         {
@@ -139,12 +140,14 @@ namespace SelsaRen.DataGenerator.Generators
                     if (generator == null)
                     {
                         IPredefinedGenerator predefined = PredefinedConditions.CheckConditions(c);
-                        generator = predefined != null && predefined.Area != Areas.None ? predefined : GetGenerator(c, DataGeneratorProject.GeneratorType.GT_RANDOM);
+                        kind = predefined != null && predefined.Area != Areas.None ? DataGeneratorProject.GeneratorType.GT_PREDEFINED : DataGeneratorProject.GeneratorType.GT_RANDOM;
+                        generator = kind == DataGeneratorProject.GeneratorType.GT_PREDEFINED ? predefined : GetGenerator(c, kind);
                     }
                 }
                 if (generator != null)
                 {
                     c.Generator = generator;
+                    c.GeneratorType = kind;
                     generator.SetValuesFromParent(generator, table, column.IsNullable, c.IsUnique || column.InPrimaryKey);
                 }
             }

@@ -464,6 +464,7 @@ namespace SelsaRen.Generate.ViewModel
                                     if (table.Generator.Columns[i].BaseGenerator is ManualForeignKeyGenerator)
                                     {
                                         gc.Tables[index].Generator.Columns[i].BaseGenerator = table.Generator.Columns[i].BaseGenerator;
+                                        gc.Tables[index].Generator.Columns[i].GeneratorType = table.Generator.Columns[i].GeneratorType;
                                         AdditionalChecks(gc.Tables[index].Generator.Columns[i], table.Generator.Columns[i]);
                                     }
                                     else if (!(gc.Tables[index].Generator.Columns[i].BaseGenerator is ForeignKeyGenerator))
@@ -472,6 +473,7 @@ namespace SelsaRen.Generate.ViewModel
                                             || ((table.Generator.Columns[i].BaseGenerator as ForeignKeyGenerator).FK != null))
                                         {
                                             gc.Tables[index].Generator.Columns[i].BaseGenerator = table.Generator.Columns[i].BaseGenerator;
+                                            gc.Tables[index].Generator.Columns[i].GeneratorType = table.Generator.Columns[i].GeneratorType;
                                         }
                                         AdditionalChecks(gc.Tables[index].Generator.Columns[i], table.Generator.Columns[i]);
                                     }

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 
 namespace SelsaRen.DataGenerator.Generators.Other
 {
@@ -15,6 +16,16 @@ namespace SelsaRen.DataGenerator.Generators.Other
         public ManualForeignKeyGenerator(ITableGenerator tableGenerator)
             : base(null, tableGenerator)
         {
+        }
+
+        /// <summary>
+        /// The parent's table and column (the table generator), as a project file keeps them
+        /// </summary>
+        [Browsable(false)]
+        public BaseGenerator ParentSource
+        {
+            get { return TableGenerator as BaseGenerator; }
+            set { TableGenerator = (ITableGenerator)value; }
         }
 
         public override string ToString()

@@ -44,6 +44,10 @@ namespace SelsaRen.Generate.Core.HelperMethods
                         var queryGenerator = column.Generator as IQueryGenerator;
                         ready = ready || !(AxFromQueryDx.Instance.ReadyForGenerate(column, queryGenerator));
                     }
+                    else if (column.Generator is IRegExpGenerator)
+                    {
+                        ready = ready || !(RegularExpressionHelper.ReadyForGenerate(column, column.Generator));
+                    }
                 }
             }
             return !ready;

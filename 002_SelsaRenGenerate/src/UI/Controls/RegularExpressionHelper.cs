@@ -36,9 +36,9 @@ namespace SelsaRen.Generate.UI.Controls
 
             if (viewModel.SelectedColumn != null)
             {
-                ReadyForGenerate(viewModel.SelectedColumn, generator);
-
-                TestData.Instance.Generate(viewModel.SelectedColumn, -2);
+                // an expression that is not ready keeps its warning
+                if (ReadyForGenerate(viewModel.SelectedColumn, generator))
+                    TestData.Instance.Generate(viewModel.SelectedColumn, -2);
             }
         }
 
@@ -91,7 +91,7 @@ namespace SelsaRen.Generate.UI.Controls
                 validateGenerator = logLevel != LogLevel.Warning;
             }
 
-            ExceptionHelper.CheckAndAdd(validateGenerator, exceptionMessageItem, exceptionMessage, null);
+            ExceptionHelper.CheckAndAdd(validateGenerator, exceptionMessageItem, exceptionMessage, column);
 
             return validateGenerator;
         }

@@ -171,7 +171,6 @@ namespace SelsaRen.Generate.UI.Controls
                 if (type == current || GeneratorFactory.Instance.GetGenerator(m_column, type) != null)
                     m_generators.Items.Add(type);
             }
-            m_column.GeneratorType = current;
             m_generators.FormattingEnabled = true;
             m_generators.Format += (sender, e) =>
             {
@@ -206,6 +205,13 @@ namespace SelsaRen.Generate.UI.Controls
                     return;
                 m_column.Generator = UserDefinedHelper.GetGenerator((string)names.SelectedItem);
                 m_column.GeneratorType = DataGeneratorProject.GeneratorType.GT_USERDEFINED;
+                AxTableGenerationSettingsDx.ApplyToColumn(GenerateCommon.Instance.Table, m_column);
+                // the kind box shows the user-defined kind without choosing a new generator
+                m_generators.SelectedIndexChanged -= OnGeneratorChosen;
+                if (!m_generators.Items.Contains(m_column.GeneratorType))
+                    m_generators.Items.Add(m_column.GeneratorType);
+                m_generators.SelectedItem = m_column.GeneratorType;
+                m_generators.SelectedIndexChanged += OnGeneratorChosen;
                 OnGeneratorSet();
             });
             AddButton(bar, GuiStrings.SAVE_AS_USER_DEFINED, () => SaveUserDefined(false, fill));
@@ -283,6 +289,9 @@ namespace SelsaRen.Generate.UI.Controls
         {
             var type = (DataGeneratorProject.GeneratorType)m_generators.SelectedItem;
             m_column.Generator = GeneratorFactory.Instance.GetGenerator(m_column, type);
+            m_column.GeneratorType = type;
+            if (m_column.Generator is IRegExpGenerator)
+                ((IRegExpGenerator)m_column.Generator).RegExp = StandardGenerators.RegularExpression.DefaultHelper.GetDefaultExpression(m_column);
             AxTableGenerationSettingsDx.ApplyToColumn(GenerateCommon.Instance.Table, m_column);
             OnGeneratorSet();
         }

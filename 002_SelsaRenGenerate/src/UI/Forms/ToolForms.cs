@@ -353,6 +353,7 @@ namespace SelsaRen.Generate.UI.Forms
         internal static void MapColumn(Table table, Column column, string file, char delimiter, int columnNumber, bool skipFirstRow)
         {
             column.Generator = GeneratorFactory.Instance.GetGenerator(column, DataGeneratorProject.GeneratorType.GT_CSV);
+            column.GeneratorType = DataGeneratorProject.GeneratorType.GT_CSV;
             var csv = (ICSVGenerator)column.Generator;
             csv.FileName = file;
             csv.Delimeter = delimiter;

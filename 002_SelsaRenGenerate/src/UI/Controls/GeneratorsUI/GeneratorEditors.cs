@@ -249,6 +249,12 @@ namespace SelsaRen.Generate.UI.Controls.GeneratorsUI.StandardGenerators.ManualFo
                 columns.Items.Clear();
                 columns.Items.AddRange(((SelsaRen.DataGenerator.Objects.Table)tables.SelectedItem).Generator.Columns.ToArray());
             };
+            // the parent kept by the generator (a reopened project) is shown chosen
+            if (source != null && source.ColumnName != null)
+            {
+                tables.SelectedItem = GenerateCommon.Instance.Tables.FirstOrDefault(t => t.BaseTable.QualifiedName == source.TableName);
+                columns.SelectedItem = columns.Items.Cast<Column>().FirstOrDefault(c => "[" + c.BaseColumn.ParentName + "].[" + c + "]" == source.ColumnName);
+            }
             columns.SelectedIndexChanged += (sender, e) => SetParent((SelsaRen.DataGenerator.Objects.Table)tables.SelectedItem, (Column)columns.SelectedItem);
             var parent = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 30 };
             parent.Controls.Add(tables);
