@@ -357,6 +357,64 @@ CREATE TABLE dbo.[Order] (
         }
 
         [Fact]
+        public void Ranges_get_their_weights_and_weights_and_row_counts_refresh_at_once()
+        {
+            Table customer = TableNamed("dbo.Customer");
+            GenerateCommon.Instance.Table = customer;
+            Column age = customer.Generator.Columns.Single(c => c.BaseColumn.Name == "Age");
+            // the table's number of rows, as a typed number is taken when the field is left: more than Age's unique values
+            customer.Unique = true;
+            customer.CountRows = 10;
+            using (var shown = new System.Windows.Forms.Form())
+            {
+                var pane = new AxTableGenerationSettingsDx();
+                shown.Controls.Add(pane);
+                shown.Show();
+                Assert.Null(age.Warning);
+                pane.Controls.OfType<System.Windows.Forms.TableLayoutPanel>().Single().Controls.OfType<System.Windows.Forms.NumericUpDown>().First().Value = 500;
+            }
+            Assert.Equal(500, customer.CountRows);
+            Assert.NotNull(age.Warning);
+
+            KindBox(age).SelectedItem = DataGeneratorProject.GeneratorType.GT_RANGED_LIST;
+            var probe = new EditorProbe(age);
+            var properties = System.ComponentModel.TypeDescriptor.GetProperties(age.Generator);
+            properties["ValuesFrom"].SetValue(age.Generator, new System.Collections.Generic.List<string> { "18", "50" });
+            probe.Changed("ValuesFrom");
+            properties["ValuesTo"].SetValue(age.Generator, new System.Collections.Generic.List<string> { "20", "60" });
+            probe.Changed("ValuesTo");
+            Assert.Equal(new[] { 10, 10 }, ((SelsaRen.DataGenerator.Generators.RangedList.IRangedList)age.Generator).ValuesWeight);
+            Assert.Contains(Preview(age, 20), v => int.Parse(v) <= 20);
+            // the weights are edited as a new list, so the grid tells of the change
+            Assert.IsType<SelsaRen.Generate.UI.Controls.GeneratorsUI.GeneratorEditorDx.NumberListEditor>(properties["ValuesWeight"].GetEditor(typeof(System.Drawing.Design.UITypeEditor)));
+            properties["ValuesWeight"].SetValue(age.Generator, new System.Collections.Generic.List<int> { 0, 10 });
+            Assert.All(Preview(age, 20), v => Assert.InRange(int.Parse(v), 50, 60));
+        }
+
+        [Fact]
+        public void A_second_script_shows_its_own_tables_checked_and_the_preview_names_the_table_shown()
+        {
+            string library = Path.Combine(m_dir, "Library.sql");
+            File.WriteAllText(library, "CREATE TABLE dbo.Member (MemberId int PRIMARY KEY, Name nvarchar(20))\r\nGO\r\n" +
+                "CREATE TABLE dbo.Book (BookId int PRIMARY KEY, Title nvarchar(20), Pages int)\r\nGO\r\n" +
+                "CREATE TABLE dbo.Loan (LoanId int PRIMARY KEY, BookId int REFERENCES dbo.Book(BookId), Fee money)\r\n");
+            TableNamed("dbo.Order").Checked = false;
+            m_form.Grid.SyncCheckStateFromDataSource();
+            GlobalOptions.Instance.DatabaseOptions.ScriptSourcePath = library;
+            GenerateCommon.Instance.ConnectionFormType = ConnectionFormType.Edit;
+            new ConnectionManager();
+            Assert.True(ConnectionManager.Instance.StartProgressForm());
+
+            var view = m_form.Grid.GridView;
+            Assert.Equal(8, view.RowCount);
+            Assert.Equal(8, view.GetSelectedRows().Length);
+            Func<string, int> rowOf = table => Enumerable.Range(0, view.RowCount).First(h => ((CatalogObject)view.GetRow(h)).Table.ToString() == table);
+            view.FocusedRowHandle = rowOf("dbo.Book");
+            view.FocusedRowHandle = rowOf("dbo.Loan");
+            Assert.Equal("dbo.Loan (3 columns)", AxPreviewDx.Instance.TestDataPreviewTitle);
+        }
+
+        [Fact]
         public void Cross_column_editor_chooses_the_source_columns()
         {
             Table customer = TableNamed("dbo.Customer");

@@ -1001,6 +1001,8 @@ namespace SelsaRen.Generate.ViewModel
                 Core.Objects.Database.Instance.SetValuesFromProject(GenerateProject.SerProject.Db);
             }
 
+            // the ticks show the loaded tables' check state, not the rows of the database shown before
+            MainForm.Instance.Grid.SyncCheckStateFromDataSource();
             MainForm.Instance.Grid.GridView.ExpandGroupLevel(0);
         }
 

@@ -111,6 +111,8 @@ namespace SelsaRen.Generate.ViewModel
                 (v as Control).Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             }
 
+            // the preview shows the column's table
+            AxPreviewDx.Instance.TestDataPreviewTitle = String.Format("{0} ({1} columns)", common.Table.ToString(), common.Table.Generator.Columns.Count.ToString("n0"));
             AxPreviewDx.Instance.ColumnName = MainForm.Instance.Grid.GridView.GetFocusedRowCellValue("ColumnName").ToString();
             AxPreviewDx.Instance.GvPreview.GridControl.RefreshDataSource();
 

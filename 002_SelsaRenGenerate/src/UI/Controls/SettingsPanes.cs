@@ -48,7 +48,9 @@ namespace SelsaRen.Generate.UI.Controls
 
         protected void AddNumber(string label, object source, string property, int maximum)
         {
-            AddField(label, source, property, new NumericUpDown { Maximum = maximum }, "Value");
+            var number = (NumericUpDown)AddField(label, source, property, new NumericUpDown { Maximum = maximum }, "Value");
+            // a typed number is taken when the field is left, after its validation
+            number.ValueChanged += (sender, e) => Changed?.Invoke(this, EventArgs.Empty);
         }
 
         protected void AddCheck(string label, object source, string property)

@@ -234,6 +234,8 @@ namespace SelsaRen.Generate.UI.Forms
             GenerateCommon.Instance.ConnectionFormType = GenerateCommon.Instance.Tables == null ? ViewModel.Common.ConnectionFormType.New : ViewModel.Common.ConnectionFormType.Edit;
             if (ConnectionFormDx.Instance.ShowDialog(this) == DialogResult.OK)
             {
+                // a new project is not the file opened before
+                GenerateCommon.Instance.ProjectFullPath = null;
                 Grid.SelectDatabase();
                 UpdateLabels();
                 WarningsManager.Instance.Manage();

@@ -36,6 +36,7 @@ namespace SelsaRen.Generate.UI.Controls.GeneratorsUI
         {
             // lists of text are edited a value a line, SQL decimals as text
             TypeDescriptor.AddAttributes(typeof(List<string>), new EditorAttribute(typeof(StringListEditor), typeof(UITypeEditor)));
+            TypeDescriptor.AddAttributes(typeof(List<int>), new EditorAttribute(typeof(NumberListEditor), typeof(UITypeEditor)));
             TypeDescriptor.AddAttributes(typeof(SqlDecimal), new TypeConverterAttribute(typeof(SqlDecimalConverter)));
         }
 
@@ -90,6 +91,9 @@ namespace SelsaRen.Generate.UI.Controls.GeneratorsUI
             var weighted = generator as IWeightedRegexListGenerator;
             if (weighted != null && propertyName == "Values")
                 KeepWeights(weighted);
+            var ranged = generator as SelsaRen.DataGenerator.Generators.RangedList.IRangedList;
+            if (ranged != null && (propertyName == "ValuesFrom" || propertyName == "ValuesTo"))
+                KeepWeights(ranged);
             if (generator is BaseRandomGenerator)
                 OnPropertyChanged((BaseGenerator)generator, propertyName);
             else if (generator is ICSVGenerator)
@@ -127,6 +131,22 @@ namespace SelsaRen.Generate.UI.Controls.GeneratorsUI
         }
 
         /// <summary>
+        /// A weight for each range of a ranged list, once it has as many ends as starts: as AddElement gives them
+        /// </summary>
+        private static void KeepWeights(SelsaRen.DataGenerator.Generators.RangedList.IRangedList generator)
+        {
+            List<string> from = generator.ValuesFrom, to = generator.ValuesTo;
+            if (from == null || to == null || from.Count != to.Count || from.Count == generator.ValuesWeight.Count)
+                return;
+            List<int> weights = generator.ValuesWeight.ToList();
+            generator.ClearValues();
+            for (int i = 0; i < from.Count; i++)
+                generator.AddElement(from[i], to[i]);
+            for (int i = 0; i < Math.Min(weights.Count, from.Count); i++)
+                generator.ValuesWeight[i] = weights[i];
+        }
+
+        /// <summary>
         /// A list of text, a value a line, edited as a new list: the grid then sets the property and tells of the change
         /// </summary>
         internal class StringListEditor : UITypeEditor
@@ -141,6 +161,18 @@ namespace SelsaRen.Generate.UI.Controls.GeneratorsUI
             public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
             {
                 return m_lines.EditValue(context, provider, new List<string>((List<string>)value ?? new List<string>()));
+            }
+        }
+
+        /// <summary>
+        /// A list of whole numbers (weights), a value a line, edited as a new list
+        /// </summary>
+        internal class NumberListEditor : StringListEditor
+        {
+            public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
+            {
+                var lines = (List<string>)base.EditValue(context, provider, ((List<int>)value ?? new List<int>()).ConvertAll(n => n.ToString(CultureInfo.CurrentCulture)));
+                return lines.Where(l => !string.IsNullOrWhiteSpace(l)).Select(l => int.Parse(l, CultureInfo.CurrentCulture)).ToList();
             }
         }
 
