@@ -354,6 +354,11 @@ CREATE TABLE dbo.[Order] (
             properties["StartValue"].SetValue(amount.Generator, properties["StartValue"].Converter.ConvertFromString("1000"));
             properties["Increment"].SetValue(amount.Generator, properties["Increment"].Converter.ConvertFromString("2.5"));
             Assert.Equal(new[] { "1000", "1002.5", "1005.0" }, Preview(amount, 3));
+            // the preview keeps a decimal's sign
+            properties["StartValue"].SetValue(amount.Generator, properties["StartValue"].Converter.ConvertFromString("-99999999.50"));
+            GenerateCommon.Instance.Table = order;
+            TestData.Instance.Generate(order);
+            Assert.Equal(new[] { "-99999999.50", "-99999997.00" }, AxPreviewDx.Instance.PreviewTable.Rows.Cast<System.Data.DataRow>().Take(2).Select(r => r[2]));
         }
 
         [Fact]

@@ -222,7 +222,8 @@ namespace SelsaRen.Generate.Core.GeneratingData
 
 					decimal d;
 					decimal.TryParse(value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out d);
-					value = System.Math.Round(d, scale).ToString();
+					// the digits are counted without the sign, which the value keeps
+					value = System.Math.Round(System.Math.Abs(d), scale).ToString();
 
 					var delimiterChars = scale > 0 ? 1 : 0;
 
@@ -234,7 +235,7 @@ namespace SelsaRen.Generate.Core.GeneratingData
 						if (value.Length == scale + 1)
 							value = string.Format("0{0}", value);
 					}
-					row[index] = value;
+					row[index] = d < 0 ? "-" + value : value;
 
 				}
 				catch
