@@ -112,7 +112,7 @@ namespace SelsaRen.Generate.ViewModel
             }
 
             // the preview shows the column's table
-            AxPreviewDx.Instance.TestDataPreviewTitle = String.Format("{0} ({1} columns)", common.Table.ToString(), common.Table.Generator.Columns.Count.ToString("n0"));
+            ShowPreviewTitle(common.Table);
             AxPreviewDx.Instance.ColumnName = MainForm.Instance.Grid.GridView.GetFocusedRowCellValue("ColumnName").ToString();
             AxPreviewDx.Instance.GvPreview.GridControl.RefreshDataSource();
 
@@ -145,10 +145,18 @@ namespace SelsaRen.Generate.ViewModel
             xcScroll.Controls.Add(tableGenerationSettingsUserControl);
             main.AddControlToPanel(xcScroll);
 
-            AxPreviewDx.Instance.TestDataPreviewTitle = String.Format("{0} ({1} columns)", common.Table.ToString(), common.Table.Generator.Columns.Count.ToString("n0"));
+            ShowPreviewTitle(common.Table);
             AxPreviewTestDataPaneDx.Instance.GetExportPreview(common.Table);
         }
 
+
+        /// <summary>
+        /// The preview's caption: the table shown and its number of columns
+        /// </summary>
+        private static void ShowPreviewTitle(SelsaRen.DataGenerator.Objects.Table table)
+        {
+            AxPreviewDx.Instance.TestDataPreviewTitle = String.Format("{0} ({1} columns)", table.ToString(), table.Generator.Columns.Count.ToString("n0"));
+        }
 
         /// <summary>
         /// Called when [select database].
