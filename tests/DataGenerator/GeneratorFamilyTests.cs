@@ -98,6 +98,29 @@ CREATE TABLE People (
         }
 
         [Fact]
+        public void ZeroWeightsEndTheFill()
+        {
+            // every weight 0: the ranges count as equal
+            var ranged = Gen<IGenerator>("Num", GT.GT_RANGED_LIST);
+            dynamic r = ranged;
+            r.ValuesFrom = new List<string> { "1", "100" };
+            r.ValuesTo = new List<string> { "5", "200" };
+            r.ValuesWeight = new List<int> { 0, 0 };
+            List<int> values = Values(ranged, 100).Select(Convert.ToInt32).ToList();
+            Assert.Equal(100, values.Count);
+            Assert.Contains(values, v => v <= 5);
+            Assert.Contains(values, v => v >= 100);
+
+            // the row left over after rounding goes to a value with a weight
+            var weighted = Gen<VarCharWeightedRegexList>("Name", GT.GT_LIST_REGEX);
+            weighted.Values = new List<string> { "A", "B", "C", "D" };
+            weighted.ValuesWeight = new List<int> { 10, 10, 10, 0 };
+            List<object> picked = Values(weighted, 100);
+            Assert.Equal(100, picked.Count);
+            Assert.DoesNotContain("D", picked);
+        }
+
+        [Fact]
         public void RegularExpressionsMakeMatchingValuesAndFlagBadPatterns()
         {
             var regexp = Gen<VarCharRegExpGenerator>("Name", GT.GT_REGEXP);

@@ -397,6 +397,93 @@ CREATE TABLE dbo.[Order] (
         }
 
         [Fact]
+        public void An_empty_list_shows_its_warning_when_chosen_and_the_export_refuses_it()
+        {
+            Table customer = TableNamed("dbo.Customer");
+            GenerateCommon.Instance.Table = customer;
+            Column name = customer.Generator.Columns.Single(c => c.BaseColumn.Name == "Name");
+            KindBox(name).SelectedItem = DataGeneratorProject.GeneratorType.GT_LIST;
+            Assert.Equal(name + ": " + SelsaRen.Generate.Properties.GuiStrings.FROM_LIST_EMPTY, name.Warning.Msg);
+            Assert.Contains(name.Warning, WarningsManager.Instance.AllWarnings());
+            Assert.False(ExceptionHelper.AdditionalChecksIfFileGeneratorsAreOK());
+
+            ((IListGenerator)name.Generator).AddElement("Ann");
+            new EditorProbe(name).Changed("Values");
+            Assert.Null(name.Warning);
+            Assert.True(ExceptionHelper.AdditionalChecksIfFileGeneratorsAreOK());
+        }
+
+        [Fact]
+        public void Warnings_follow_the_columns_generator()
+        {
+            Table customer = TableNamed("dbo.Customer");
+            GenerateCommon.Instance.Table = customer;
+            Func<string, Column> column = n => customer.Generator.Columns.Single(c => c.BaseColumn.Name == n);
+            // a query without a server to run it
+            KindBox(column("Name")).SelectedItem = DataGeneratorProject.GeneratorType.GT_QUERY;
+            ((IQueryGenerator)column("Name").Generator).Query = "SELECT Name FROM dbo.Customer";
+            new EditorProbe(column("Name")).Changed("Query");
+            Assert.Equal(column("Name") + ": " + SelsaRen.Generate.Properties.GuiStrings.FROM_QUERY_NO_VALID_QUERY, column("Name").Warning.Msg);
+            KindBox(column("Name")).SelectedItem = DataGeneratorProject.GeneratorType.GT_PREDEFINED;
+            Assert.Null(column("Name").Warning);
+            Assert.True(ExceptionHelper.AdditionalChecksIfFileGeneratorsAreOK());
+
+            // the check constraint's warning goes when the values keep to it
+            KindBox(column("Age")).SelectedItem = DataGeneratorProject.GeneratorType.GT_INCREMENTAL;
+            Assert.Contains("Check constraint", column("Age").Warning.Msg);
+            var properties = System.ComponentModel.TypeDescriptor.GetProperties(column("Age").Generator);
+            properties["StartValue"].SetValue(column("Age").Generator, properties["StartValue"].Converter.ConvertFromString("18"));
+            properties["MaxValue"].SetValue(column("Age").Generator, properties["MaxValue"].Converter.ConvertFromString("99"));
+            new EditorProbe(column("Age")).Changed("MaxValue");
+            Assert.Null(column("Age").Warning);
+
+            // three values cannot fill the unique column's rows
+            KindBox(column("Code")).SelectedItem = DataGeneratorProject.GeneratorType.GT_LIST;
+            new[] { "AA", "BB", "CC" }.ToList().ForEach(((IListGenerator)column("Code").Generator).AddElement);
+            new EditorProbe(column("Code")).Changed("Values");
+            Assert.Contains("cannot hold as many unique values", column("Code").Warning.Msg);
+        }
+
+        [Fact]
+        public void The_preview_and_the_referencing_tables_follow_a_new_row_count()
+        {
+            Func<string, int, System.Collections.Generic.List<SelsaRen.DataGenerator.Logging.LogEventArgs>> rows = (table, count) =>
+            {
+                GenerateCommon.Instance.Table = TableNamed(table);
+                using (var shown = new System.Windows.Forms.Form())
+                {
+                    var pane = new AxTableGenerationSettingsDx();
+                    shown.Controls.Add(pane);
+                    shown.Show();
+                    pane.Controls.OfType<System.Windows.Forms.TableLayoutPanel>().Single().Controls.OfType<System.Windows.Forms.NumericUpDown>().First().Value = count;
+                }
+                return TableNamed("dbo.Order").Warnings;
+            };
+            rows("dbo.Order", 3);
+            TreeViewViewModel.OnSelectTable(GenerateCommon.Instance);
+            rows("dbo.Order", 100);
+            Assert.Equal(100, AxPreviewDx.Instance.PreviewTable.Rows.Count);
+
+            Assert.Contains(rows("dbo.Customer", 3), w => w.Msg.Contains("which will have 3 rows"));
+            Assert.Single(rows("dbo.Customer", 5), w => w.Msg.Contains("[dbo].[Customer]"));
+            Assert.DoesNotContain(rows("dbo.Customer", 100), w => w.Msg.Contains("[dbo].[Customer]"));
+        }
+
+        [Fact]
+        public void Lists_of_any_type_are_edited_as_a_new_list()
+        {
+            Column amount = TableNamed("dbo.Order").Generator.Columns.Single(c => c.BaseColumn.Name == "Amount");
+            amount.Generator = GeneratorFactory.Instance.GetGenerator(amount, DataGeneratorProject.GeneratorType.GT_LIST);
+            new EditorProbe(amount);
+            var values = System.ComponentModel.TypeDescriptor.GetProperties(amount.Generator)["Values"];
+            var editor = (System.Drawing.Design.UITypeEditor)values.GetEditor(typeof(System.Drawing.Design.UITypeEditor));
+            Assert.IsType<SelsaRen.Generate.UI.Controls.GeneratorsUI.GeneratorEditorDx.ListCopyEditor>(editor);
+            // without a window to edit in, the copy comes back as it was: the grid sets it as a new value
+            object list = values.GetValue(amount.Generator);
+            Assert.NotSame(list, editor.EditValue(null, null, list));
+        }
+
+        [Fact]
         public void A_second_script_shows_its_own_tables_checked_and_the_preview_names_the_table_shown()
         {
             string library = Path.Combine(m_dir, "Library.sql");

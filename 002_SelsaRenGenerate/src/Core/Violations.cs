@@ -44,7 +44,7 @@ namespace SelsaRen.Generate.Core
             }
         }
 
-        private void ValidateTableErrors(Table t)
+        internal void ValidateTableErrors(Table t)
         {            
             foreach (var foreignKey in t.BaseTable.ForeignKeys)
             {
@@ -72,11 +72,15 @@ namespace SelsaRen.Generate.Core
                             
                             if (rowCount < t.CountRows)
                             {
+                                // the warning of the parent's earlier number of rows gives way to this one
+                                LogEventArgs earlier = t.Warnings.FirstOrDefault(x => x.InnerException is TableException && x.Msg.Contains(tref.QualifiedName) && x.Msg != args.Msg);
+                                if (earlier != null)
+                                    RemoveWarningInTable(t, earlier);
                                 AddWarningInTable(t, args);
                             }
                             else
                             {
-                                args = t.Warnings.Where(x => x.InnerException is TableException && x.Level == LogLevel.Warning).FirstOrDefault();
+                                args = t.Warnings.Where(x => x.InnerException is TableException && x.Level == LogLevel.Warning && x.Msg.Contains(tref.QualifiedName)).FirstOrDefault();
                                 if (args != null)
                                 {
                                     RemoveWarningInTable(t, args);

@@ -100,11 +100,13 @@ namespace SelsaRen.DataGenerator.Generators.RangedList
       int fillCount = Math.Min(valuesToFill.Length, realCount - generatedCount);
       int weightedIndex = 0, fillIndex = 0;
       Random updRandom = new Random(Seed);
-      double totalWeight = ValuesWeight.Sum();
+      // with every weight 0, the weights count as equal
+      List<int> weights = ValuesWeight.Any(weight => weight > 0) ? ValuesWeight : ValuesWeight.ConvertAll(weight => 1);
+      double totalWeight = weights.Sum();
 
       while (fillIndex < fillCount)
       {
-        double values = Math.Round(fillCount / (totalWeight / ValuesWeight[weightedIndex]));
+        double values = Math.Round(fillCount / (totalWeight / weights[weightedIndex]));
 
         for (int index1 = 0; index1 < values && fillIndex < fillCount; fillIndex++, index1++)
         {
@@ -112,9 +114,11 @@ namespace SelsaRen.DataGenerator.Generators.RangedList
         }
         weightedIndex++;
 
-        if (weightedIndex >= ValuesWeight.Count)
+        if (weightedIndex >= weights.Count)
         {
-          weightedIndex = ValuesWeight.Count - 1;
+          // the rows left over after rounding all go to the last range that has a weight
+          weightedIndex = weights.FindLastIndex(weight => weight > 0);
+          totalWeight = weights[weightedIndex];
         }
       }
 

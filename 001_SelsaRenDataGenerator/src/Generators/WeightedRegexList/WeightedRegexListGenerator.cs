@@ -164,11 +164,13 @@ namespace SelsaRen.DataGenerator.Generators.WeightedRegexList
 
             int tmpIdx = 0;
             int valuesGenerated = 0;
-            int valuesSum = ValuesWeight.Sum();
+            // with every weight 0, the weights count as equal
+            List<int> weights = ValuesWeight.Any(weight => weight > 0) ? ValuesWeight : ValuesWeight.ConvertAll(weight => 1);
+            int valuesSum = weights.Sum();
 
             while (valuesGenerated < generateToCount)
             {
-                double times = Math.Round((double)generateToCount / (valuesSum / (double)ValuesWeight[tmpIdx]));
+                double times = Math.Round((double)generateToCount / (valuesSum / (double)weights[tmpIdx]));
                 int last = 0;
 
                 Xeger regexGen = new Xeger(values[tmpIdx].ToString(), new Random(Seed), ref m_isIncorrectSyntax);
@@ -184,9 +186,11 @@ namespace SelsaRen.DataGenerator.Generators.WeightedRegexList
 
                 tmpIdx++;
 
-                if (tmpIdx >= ValuesWeight.Count)
+                if (tmpIdx >= weights.Count)
                 {
-                    tmpIdx = ValuesWeight.Count - 1;
+                    // the rows left over after rounding all go to the last value that has a weight
+                    tmpIdx = weights.FindLastIndex(weight => weight > 0);
+                    valuesSum = weights[tmpIdx];
                 }
             }
 

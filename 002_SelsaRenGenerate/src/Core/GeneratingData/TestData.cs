@@ -602,7 +602,7 @@ namespace SelsaRen.Generate.Core.GeneratingData
 								{
 									var count = 0;
 									var foreignKeyGenerator = column.Generator as SelsaRen.DataGenerator.Generators.ForeignKeyGenerator;
-									count = foreignKeyGenerator.TableGenerator.Count > 100 ? 100 : foreignKeyGenerator.TableGenerator.Count;
+									count = foreignKeyGenerator.Count > 100 ? 100 : foreignKeyGenerator.Count;
 									var iterator = ForeignKeyHelper.GetTopKeyData(foreignKeyGenerator, count);
 									if (iterator != null)
 										enumerator = iterator;
@@ -685,6 +685,9 @@ namespace SelsaRen.Generate.Core.GeneratingData
 							column.Warning = new SelsaRen.DataGenerator.Logging.LogEventArgs(checkConst, LogLevel.Warning, null, GenerateCommon.Instance.Table, column);
 							return;
 						}
+						// a check that holds again takes its warning away
+						if (column.Warning != null && column.Warning.Msg.Contains(column.CheckConstraint.Body))
+							column.Warning = null;
 					}
 					catch (System.NotSupportedException ex)
 					{

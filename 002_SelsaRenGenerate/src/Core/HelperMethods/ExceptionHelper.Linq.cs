@@ -48,6 +48,10 @@ namespace SelsaRen.Generate.Core.HelperMethods
                     {
                         ready = ready || !(RegularExpressionHelper.ReadyForGenerate(column, column.Generator));
                     }
+                    else if (column.Generator is IListGenerator)
+                    {
+                        ready = ready || !(ListHelper<object>.ReadyForGenerate(column, (IListGenerator)column.Generator));
+                    }
                 }
             }
             return !ready;

@@ -9,6 +9,7 @@ using SelsaRen.DataGenerator.Generators;
 using SelsaRen.DataGenerator.Objects;
 using SelsaRen.Generate.Core;
 using SelsaRen.Generate.Core.GeneratingData;
+using SelsaRen.Generate.Core.HelperMethods;
 using SelsaRen.Generate.Properties;
 using SelsaRen.Generate.ViewModel.Common;
 using Database = SelsaRen.Generate.Core.Objects.Database;
@@ -128,6 +129,9 @@ namespace SelsaRen.Generate.UI.Controls
             Changed += (sender, e) =>
             {
                 ApplyToColumns(table);
+                // the tables that reference this one are checked against its rows at once
+                foreach (DependencyCatalog child in DependencyChecker.GetChildObjects(table))
+                    WarningsManager.Instance.Violation.ValidateTableErrors(child.Table);
                 TestData.Instance.Generate(table);
                 WarningsManager.Instance.Manage();
             };
@@ -207,7 +211,6 @@ namespace SelsaRen.Generate.UI.Controls
                     return;
                 m_column.Generator = UserDefinedHelper.GetGenerator((string)names.SelectedItem);
                 m_column.GeneratorType = DataGeneratorProject.GeneratorType.GT_USERDEFINED;
-                AxTableGenerationSettingsDx.ApplyToColumn(GenerateCommon.Instance.Table, m_column);
                 // the kind box shows the user-defined kind without choosing a new generator
                 m_generators.SelectedIndexChanged -= OnGeneratorChosen;
                 if (!m_generators.Items.Contains(m_column.GeneratorType))
@@ -294,16 +297,20 @@ namespace SelsaRen.Generate.UI.Controls
             m_column.GeneratorType = type;
             if (m_column.Generator is IRegExpGenerator)
                 ((IRegExpGenerator)m_column.Generator).RegExp = StandardGenerators.RegularExpression.DefaultHelper.GetDefaultExpression(m_column);
-            AxTableGenerationSettingsDx.ApplyToColumn(GenerateCommon.Instance.Table, m_column);
             OnGeneratorSet();
         }
 
+        /// <summary>
+        /// The warnings follow the new generator: the old one's go, the rules and the generator's editor check the new one
+        /// as they check each change of it (which refreshes the preview and the warnings)
+        /// </summary>
         private void OnGeneratorSet()
         {
+            ExceptionHelper.CheckAndAdd(true, $"{m_column.BaseColumn.ParentName}.{m_column.BaseColumn.Name}", null, m_column);
+            AxTableGenerationSettingsDx.ApplyToColumn(GenerateCommon.Instance.Table, m_column);
             ShowEditor();
-            UIHelper.UpdateTreeview(m_column);
-            TestData.Instance.Generate(m_column, -2);
-            WarningsManager.Instance.Manage();
+            foreach (GeneratorsUI.GeneratorEditorDx editor in m_editor.Controls.OfType<GeneratorsUI.GeneratorEditorDx>())
+                editor.OnGeneratorChanged(string.Empty);
         }
     }
 

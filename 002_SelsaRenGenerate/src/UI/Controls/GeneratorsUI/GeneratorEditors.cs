@@ -40,9 +40,19 @@ namespace SelsaRen.Generate.UI.Controls.GeneratorsUI
             TypeDescriptor.AddAttributes(typeof(SqlDecimal), new TypeConverterAttribute(typeof(SqlDecimalConverter)));
         }
 
+        /// <summary>
+        /// The list types given an editor: text and numbers a value a line, any other list as a copy
+        /// </summary>
+        private static readonly HashSet<Type> s_listTypes = new HashSet<Type> { typeof(List<string>), typeof(List<int>) };
+
         public GeneratorEditorDx(Column column)
         {
             m_column = column;
+            foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(column.Generator))
+            {
+                if (property.PropertyType.IsGenericType && property.PropertyType.GetGenericTypeDefinition() == typeof(List<>) && s_listTypes.Add(property.PropertyType))
+                    TypeDescriptor.AddAttributes(property.PropertyType, new EditorAttribute(typeof(ListCopyEditor), typeof(UITypeEditor)));
+            }
             Editor = new PropertyGrid { Dock = DockStyle.Fill, SelectedObject = column.Generator, ToolbarVisible = false, HelpVisible = true };
             Editor.PropertyValueChanged += (sender, e) => OnGeneratorChanged(e.ChangedItem.PropertyDescriptor == null ? string.Empty : e.ChangedItem.PropertyDescriptor.Name);
             Controls.Add(Editor);
@@ -85,7 +95,7 @@ namespace SelsaRen.Generate.UI.Controls.GeneratorsUI
             Controls.Add(button);
         }
 
-        protected void OnGeneratorChanged(string propertyName)
+        protected internal void OnGeneratorChanged(string propertyName)
         {
             IGenerator generator = m_column.Generator;
             var weighted = generator as IWeightedRegexListGenerator;
@@ -165,6 +175,23 @@ namespace SelsaRen.Generate.UI.Controls.GeneratorsUI
         }
 
         /// <summary>
+        /// A list of any other type, edited in the collection editor as a copy: the grid then sets it and tells of the change
+        /// </summary>
+        internal class ListCopyEditor : UITypeEditor
+        {
+            public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
+            {
+                return UITypeEditorEditStyle.Modal;
+            }
+
+            public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
+            {
+                var items = (UITypeEditor)Activator.CreateInstance(Type.GetType("System.ComponentModel.Design.CollectionEditor, System.Design, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a"), value.GetType());
+                return items.EditValue(context, provider, Activator.CreateInstance(value.GetType(), value));
+            }
+        }
+
+        /// <summary>
         /// A list of whole numbers (weights), a value a line, edited as a new list
         /// </summary>
         internal class NumberListEditor : StringListEditor
@@ -237,13 +264,13 @@ namespace SelsaRen.Generate.UI.Controls.GeneratorsUI.StandardGenerators.Query
         public static AxFromQueryDx Instance { get; private set; }
 
         /// <summary>
-        /// Whether the generator has a query (or an existing query file) to run, and its last run did not fail
+        /// Whether the generator has a connection and a query (or an existing query file) to run, and its last run did not fail
         /// (the failure's warning then stays)
         /// </summary>
         public bool ReadyForGenerate(Column column, IQueryGenerator generator)
         {
-            bool hasQuery = !string.IsNullOrWhiteSpace(generator.Query) ||
-                            (!string.IsNullOrEmpty(generator.QueryFile) && File.Exists(generator.QueryFile));
+            bool hasQuery = generator.Connection != null && (!string.IsNullOrWhiteSpace(generator.Query) ||
+                            (!string.IsNullOrEmpty(generator.QueryFile) && File.Exists(generator.QueryFile)));
             string message = GuiStrings.FROM_QUERY_NO_VALID_QUERY;
             if (!hasQuery)
                 column.Warning = new LogEventArgs($"{column}: {message}", LogLevel.Error, null, GenerateCommon.Instance.Table, column);
