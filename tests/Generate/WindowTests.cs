@@ -463,6 +463,8 @@ CREATE TABLE dbo.[Order] (
             TreeViewViewModel.OnSelectTable(GenerateCommon.Instance);
             rows("dbo.Order", 100);
             Assert.Equal(100, AxPreviewDx.Instance.PreviewTable.Rows.Count);
+            string sql = AxPreviewTestDataPaneDx.Instance.Controls.OfType<System.Windows.Forms.TabControl>().Single().TabPages[1].Controls[0].Text;
+            Assert.Equal(100, System.Text.RegularExpressions.Regex.Matches(sql, "INSERT INTO").Count);
 
             Assert.Contains(rows("dbo.Customer", 3), w => w.Msg.Contains("which will have 3 rows"));
             Assert.Single(rows("dbo.Customer", 5), w => w.Msg.Contains("[dbo].[Customer]"));

@@ -133,6 +133,7 @@ namespace SelsaRen.Generate.UI.Controls
                 foreach (DependencyCatalog child in DependencyChecker.GetChildObjects(table))
                     WarningsManager.Instance.Violation.ValidateTableErrors(child.Table);
                 TestData.Instance.Generate(table);
+                AxPreviewTestDataPaneDx.Instance.GetExportPreview(table);
                 WarningsManager.Instance.Manage();
             };
         }
