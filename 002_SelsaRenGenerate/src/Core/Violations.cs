@@ -70,21 +70,16 @@ namespace SelsaRen.Generate.Core
                                 string.Format(GuiStrings.WARNING_4, t.BaseTable.QualifiedName, tref.QualifiedName, rowCount, t.CountRows), LogLevel.Warning,
                                 new TableException(), t, null);
                             
+                            // this parent's warning goes when the parent has rows enough, or gives way to the one of its new number of rows
+                            LogEventArgs earlier = t.Warnings.FirstOrDefault(x => x.InnerException is TableException && x.Level == LogLevel.Warning && x.Msg.Contains(tref.QualifiedName));
+                            if (earlier != null && (rowCount >= t.CountRows || earlier.Msg != args.Msg))
+                            {
+                                RemoveWarningInTable(t, earlier);
+                            }
+
                             if (rowCount < t.CountRows)
                             {
-                                // the warning of the parent's earlier number of rows gives way to this one
-                                LogEventArgs earlier = t.Warnings.FirstOrDefault(x => x.InnerException is TableException && x.Msg.Contains(tref.QualifiedName) && x.Msg != args.Msg);
-                                if (earlier != null)
-                                    RemoveWarningInTable(t, earlier);
                                 AddWarningInTable(t, args);
-                            }
-                            else
-                            {
-                                args = t.Warnings.Where(x => x.InnerException is TableException && x.Level == LogLevel.Warning && x.Msg.Contains(tref.QualifiedName)).FirstOrDefault();
-                                if (args != null)
-                                {
-                                    RemoveWarningInTable(t, args);
-                                }                                
                             }
 
                             args = new LogEventArgs(string.Format(GuiStrings.WARNING_5, t.BaseTable.QualifiedName, tref.QualifiedName), LogLevel.Warning, null, t, null);
