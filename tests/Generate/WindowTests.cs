@@ -414,6 +414,21 @@ CREATE TABLE dbo.[Order] (
         }
 
         [Fact]
+        public void A_new_project_leaves_the_column_errors_of_the_last_one_behind()
+        {
+            GenerateCommon.Instance.Table = TableNamed("dbo.Customer");
+            KindBox(TableNamed("dbo.Customer").Generator.Columns.Single(c => c.BaseColumn.Name == "Name")).SelectedItem = DataGeneratorProject.GeneratorType.GT_LIST;
+            Assert.NotEmpty(ExceptionHelper.IncorrectColumns);
+
+            // Project > New project on the same script
+            GenerateCommon.Instance.ConnectionFormType = ConnectionFormType.Edit;
+            new ConnectionManager();
+            Assert.True(ConnectionManager.Instance.StartProgressForm());
+            Assert.Empty(ExceptionHelper.IncorrectColumns);
+            Assert.False(ExceptionHelper.HasErrors());
+        }
+
+        [Fact]
         public void Warnings_follow_the_columns_generator()
         {
             Table customer = TableNamed("dbo.Customer");

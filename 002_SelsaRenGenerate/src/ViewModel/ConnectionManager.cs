@@ -237,6 +237,7 @@ namespace SelsaRen.Generate.ViewModel
             GenerateCommon gc = GenerateCommon.Instance;
             gc.Table = null;
             gc.Data = null;
+            Core.HelperMethods.ExceptionHelper.IncorrectColumns = null;
             IScripting scripter;
             if (!useScriptSource)
             {
