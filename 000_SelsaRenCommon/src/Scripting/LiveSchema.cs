@@ -48,7 +48,7 @@ namespace SelsaRen.Common.Scripting
         private static string Type(object[] column)
         {
             string type = (string)column[3];
-            if (column[4] != null)
+            if (column[4] != null && type != "xml" && type != "text" && type != "ntext" && type != "image")
             {
                 int length = Convert.ToInt32(column[4], CultureInfo.InvariantCulture);
                 return type + "(" + (length < 0 ? "max" : length.ToString(CultureInfo.InvariantCulture)) + ")";
@@ -106,8 +106,8 @@ namespace SelsaRen.Common.Scripting
                 script.AppendFormat("ALTER TABLE {0} ADD CONSTRAINT {1} FOREIGN KEY ({2}) REFERENCES {3} ({4})\r\nGO\r\n", name(Convert.ToInt32(first[1])),
                     Quote(fk.Key), string.Join(", ", fk.Select(f => Quote(f[2]))), name(Convert.ToInt32(first[3])), string.Join(", ", fk.Select(f => Quote(f[4]))));
             }
-            foreach (object[] trigger in Query(connection, Triggers))
-                script.AppendFormat("CREATE TRIGGER {0} ON {1} FOR {2} AS SELECT 1\r\nGO\r\n", Quote(tables[Convert.ToInt32(trigger[0])][1]) + "." + Quote(trigger[1]), name(Convert.ToInt32(trigger[0])), trigger[2]);
+            foreach (var trigger in Query(connection, Triggers).Where(t => tables.ContainsKey(Convert.ToInt32(t[0]))).GroupBy(t => new { Parent = Convert.ToInt32(t[0]), Name = (string)t[1] }))
+                script.AppendFormat("CREATE TRIGGER {0} ON {1} FOR {2} AS SELECT 1\r\nGO\r\n", Quote(tables[trigger.Key.Parent][1]) + "." + Quote(trigger.Key.Name), name(trigger.Key.Parent), string.Join(", ", trigger.Select(t => (string)t[2])));
             rows = Query(connection, Rows).Where(r => tables.ContainsKey(Convert.ToInt32(r[0])))
                 .ToDictionary(r => tables[Convert.ToInt32(r[0])][1] + "." + tables[Convert.ToInt32(r[0])][2], r => Convert.ToInt64(r[1]));
             return script.ToString();
