@@ -59,7 +59,7 @@ namespace SelsaRen.Common.Scripting
     /// </summary>
     internal static class SqlLexer
     {
-        private static readonly Regex s_go = new Regex(@"^[ \t]*GO(?:[ \t]+\d+)?[ \t]*;?[ \t]*$", RegexOptions.IgnoreCase | RegexOptions.Multiline);
+        private static readonly Regex s_go = new Regex(@"^[ \t]*GO(?:[ \t]+\d+)?[ \t]*;?[ \t]*\r?$", RegexOptions.IgnoreCase | RegexOptions.Multiline);
         private static readonly string[] s_symbols = { "<>", "!=", ">=", "<=", "!<", "!>", "::", "+=", "-=", "*=", "/=" };
 
         public static IEnumerable<string> SplitBatches(string script)
