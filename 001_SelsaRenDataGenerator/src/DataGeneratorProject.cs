@@ -603,11 +603,17 @@ namespace SelsaRen.DataGenerator
                                 catch (System.InvalidOperationException)
                                 {
                                     MetroMessages.Warning("Please close all connections and then try again", MessageBoxButtons.OK);
+                                    if (options.DisableDeleteTriggers)
+                                        foreach (Table t in SortedTables)
+                                            SetupTriggers(t.Generator, isDisable: false, stringParam: path, outputType: outputType, databaseOptions: options);
                                     return 0;
                                 }
                                 catch
                                 {
                                     MetroMessages.Warning("Timeout expired\r\n\r\nThe timeout period elapsed prior to completion of the operation or the server is not responding", MessageBoxButtons.OK);
+                                    if (options.DisableDeleteTriggers)
+                                        foreach (Table t in SortedTables)
+                                            SetupTriggers(t.Generator, isDisable: false, stringParam: path, outputType: outputType, databaseOptions: options);
                                     return 0;
                                 }
 
@@ -1238,6 +1244,10 @@ namespace SelsaRen.DataGenerator
             {
                 Log.d(e.ToString(), LogLevel.Warning, e);
                 return e;
+            }
+            finally
+            {
+                connection.Dispose();
             }
 
             if (actionType == Actions.ExecutingPreProcessingScript)
