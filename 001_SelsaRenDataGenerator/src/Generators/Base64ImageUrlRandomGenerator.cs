@@ -119,7 +119,7 @@ namespace SelsaRen.DataGenerator.Generators
         {
             for (int i = 0; i < cnt; i++)
             {
-                int currentWidth = 40, currentHeight = 20;
+                int currentWidth = imageWidth, currentHeight = imageHeight;
                 Color c;
                 Tuple<int, int, Color> tempTuple = null;
                 do
@@ -158,6 +158,7 @@ namespace SelsaRen.DataGenerator.Generators
                     bitmap.Save(memStream, ImageFormat.Png);
                     tempStr.Append(Convert.ToBase64String(memStream.ToArray()));
                 }
+                bitmap.Dispose();
                 values[i] = tempStr.ToString();
 
                 if (Unique)
