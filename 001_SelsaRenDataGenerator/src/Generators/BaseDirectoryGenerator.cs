@@ -19,6 +19,8 @@ namespace SelsaRen.DataGenerator.Generators
         private bool m_loop = true;
         private string[] m_files;
         private int m_generated;
+        [NonSerialized]
+        private int m_count;
 
         public string DirectoryPath
         {
@@ -81,6 +83,7 @@ namespace SelsaRen.DataGenerator.Generators
 
         public override IEnumerator GetGeneratedDataWithoutNulls()
         {
+            m_count = count;
             Reset();
             return new CachedEnumerator<object>(FillValues, Reset);
         }
@@ -95,7 +98,7 @@ namespace SelsaRen.DataGenerator.Generators
 
         private int FillValues(object[] values)
         {
-            int left = (m_loop && m_files.Length > 0 ? count : Math.Min(count, m_files.Length)) - m_generated;
+            int left = (m_loop && m_files.Length > 0 ? m_count : Math.Min(m_count, m_files.Length)) - m_generated;
             int n = Math.Max(0, Math.Min(values.Length, left));
             for (int i = 0; i < n; i++)
                 values[i] = GetGeneratedObject(File.ReadAllBytes(m_files[(m_generated + i) % m_files.Length]));
