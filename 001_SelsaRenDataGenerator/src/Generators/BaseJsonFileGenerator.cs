@@ -98,7 +98,7 @@ namespace SelsaRen.DataGenerator.Generators
                     foreach (var token in tokens)
                     {
                         var value = token as JValue;
-                        if (value != null)
+                        if (value != null && value.Value != null)
                         {
                             list.Add(value.Value.ToString());
                         }
@@ -123,7 +123,8 @@ namespace SelsaRen.DataGenerator.Generators
                         if (pattern.IsMatch(value))
                         {
                             reader.Read();
-                            list.Add(reader.Value.ToString());
+                            if (reader.Value != null)
+                                list.Add(reader.Value.ToString());
                         }
                     }
                 }
