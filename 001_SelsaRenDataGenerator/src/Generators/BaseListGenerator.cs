@@ -83,11 +83,12 @@ namespace SelsaRen.DataGenerator.Generators
         {
             get
             {
-                return m_values.Select((v, i) => Tuple.Create(new List<string> { Convert.ToString(v, CultureInfo.InvariantCulture) },
+                return m_values.Select((v, i) => Tuple.Create(new List<string> { Format(v) },
                     new List<int> { (int)Weight(i) }, i)).ToList();
             }
             set
             {
+                ValuesWeight = value.SelectMany(t => t.Item1.Select((s, k) => k < t.Item2.Count ? t.Item2[k] : DefaultWeight)).ToList();
                 Values = value.SelectMany(t => t.Item1).Select(s => Parse(s)).ToList();
             }
         }
@@ -121,6 +122,16 @@ namespace SelsaRen.DataGenerator.Generators
         private double Weight(int i)
         {
             return i < ValuesWeight.Count ? ValuesWeight[i] : DefaultWeight;
+        }
+
+        private static string Format(T v)
+        {
+            object o = v;
+            if (o is byte[])
+                return BitConverter.ToString((byte[])o).Replace("-", "");
+            if (o is XmlDocument)
+                return ((XmlDocument)o).OuterXml;
+            return Convert.ToString(o, CultureInfo.InvariantCulture);
         }
 
         /// <summary>
