@@ -107,6 +107,8 @@ namespace SelsaRen.DataGenerator.Generators
         }
 
         private HashSet<string> check;
+        [NonSerialized]
+        private List<string> counterFormattedData;
         public const int TRY_COUNT = 100;
 
         protected int generatedCount;
@@ -203,7 +205,10 @@ namespace SelsaRen.DataGenerator.Generators
                 for (int i = 1; i < dollarSplit.Length; i++)
                 {
                     BaseListGenerator<string> fileGenerator;
-                    fullString = dollarSplit[i].Split(new[] { '"', '"' })[1];
+                    string[] quoteSplit = dollarSplit[i].Split(new[] { '"', '"' });
+                    if (quoteSplit.Length < 2)
+                        continue;
+                    fullString = quoteSplit[1];
                     int columnIdx = -1;
                     if (fullString.EndsWith("]") && fullString.Split(new[] { '[', ']' }).Length > 1)
                     {
@@ -276,8 +281,12 @@ namespace SelsaRen.DataGenerator.Generators
             formatedData = null;
             if (this.CounterData != null)
             {
-                IEnumerator counterEnumerator = GetGeneratedSequentialData(this.CounterData, count);
-                formatedData = getFormattedData(counterEnumerator);
+                if (counterFormattedData == null)
+                {
+                    IEnumerator counterEnumerator = GetGeneratedSequentialData(this.CounterData, realCount);
+                    counterFormattedData = getFormattedData(counterEnumerator);
+                }
+                formatedData = counterFormattedData;
             }
             while (shuffledIndex < count)
             {
@@ -301,6 +310,7 @@ namespace SelsaRen.DataGenerator.Generators
                         if (string.IsNullOrEmpty(regExp) && !string.IsNullOrEmpty(CounterValue))
                         {
                             generatedString = string.Empty;
+                            break;
                         }
                         else
                         {
@@ -320,9 +330,9 @@ namespace SelsaRen.DataGenerator.Generators
                             break;
                         }
                     }
-                    if (formatedData != null && formatedData.Count > 0)
+                    if (formatedData != null && generatedCount + shuffledIndex < formatedData.Count)
                     {
-                        check1 += formatedData.ElementAt(shuffledIndex);
+                        check1 += formatedData.ElementAt(generatedCount + shuffledIndex);
                     }
                     for (int i = 0; i < refStrings.Count; i++)
                     {
@@ -348,9 +358,8 @@ namespace SelsaRen.DataGenerator.Generators
                     }
                     outerTry++;
                 } while (outerTry <= TRY_COUNT && ((Unique && check.Contains(check1))));
-                if (outerTry > TRY_COUNT)
+                if (innerTry == 4 || (outerTry > TRY_COUNT && Unique && check.Contains(check1)))
                 {
-                    shuffledIndex--;
                     break;
                 }
 
@@ -619,6 +628,7 @@ namespace SelsaRen.DataGenerator.Generators
         {
             generatedCount = 0;
             check = new HashSet<string>();
+            counterFormattedData = null;
             if (!string.IsNullOrEmpty(regExp))
             {
                 if (regExp.Contains("#"))
