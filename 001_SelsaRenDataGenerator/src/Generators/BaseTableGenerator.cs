@@ -346,15 +346,17 @@ namespace SelsaRen.DataGenerator.Generators
 
                 SqlCredential credential = connection.Credential;
 
-                bool isTrusted = credential == null;
+                SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder(connection.ConnectionString);
 
-                string userId = string.Empty;
-                string password = string.Empty;
+                bool isTrusted = credential == null && builder.IntegratedSecurity;
+
+                string userId = builder.UserID;
+                string password = builder.Password;
                 
                 if (credential != null)
                 {
                     userId = credential.UserId;
-                    password = credential.Password.ToString();
+                    password = new System.Net.NetworkCredential(string.Empty, credential.Password).Password;
                 }
 
                 SelsaRen.Common.Db.CurrentSession session = new SelsaRen.Common.Db.
