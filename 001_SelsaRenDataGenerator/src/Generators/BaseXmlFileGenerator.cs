@@ -89,17 +89,21 @@ namespace SelsaRen.DataGenerator.Generators
 
             bool reachedEnd = false;
 
+            int[] nodeDepths = new int[xmlPath.Length];
+            bool isOnNextNode = false;
+
             using (var xmlReader = XmlReader.Create(FileName))
             {
                 while (!reachedEnd)
                 {
                     string currentnode = xmlPath[currentNodeLevel];
 
-                    if (xmlReader.ReadToFollowing(currentnode))
+                    if (ReadToFollowingInPath(xmlReader, currentnode, currentNodeLevel == 0 ? -1 : nodeDepths[currentNodeLevel - 1], ref isOnNextNode))
                     {
+                        nodeDepths[currentNodeLevel] = xmlReader.Depth;
                         if (currentNodeLevel == lastNodeLevel)
                         {
-                            bool foundNodeValue = false;
+                            bool foundNodeValue = xmlReader.IsEmptyElement;
                             while (!foundNodeValue && xmlReader.Read())
                             {
                                 switch (xmlReader.NodeType)
@@ -131,6 +135,25 @@ namespace SelsaRen.DataGenerator.Generators
             }
 
             return list;
+        }
+
+        private static bool ReadToFollowingInPath(XmlReader xmlReader, string name, int parentDepth, ref bool isOnNextNode)
+        {
+            while (isOnNextNode || xmlReader.Read())
+            {
+                isOnNextNode = false;
+                if (parentDepth >= 0 && xmlReader.Depth <= parentDepth)
+                {
+                    isOnNextNode = xmlReader.NodeType == XmlNodeType.Element;
+                    return false;
+                }
+                if (xmlReader.NodeType == XmlNodeType.Element && xmlReader.Name == name
+                    && (parentDepth < 0 || xmlReader.Depth == parentDepth + 1))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         protected override void FillSrcValues()
