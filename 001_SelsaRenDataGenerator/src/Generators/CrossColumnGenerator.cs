@@ -608,7 +608,7 @@ namespace SelsaRen.DataGenerator.Generators
                 }
                 else
                 {
-                    result = ((System.Data.SqlTypes.SqlDecimal)left).Value + Convert.ToDecimal(right);
+                    result = (left is decimal ? (decimal)left : ((System.Data.SqlTypes.SqlDecimal)left).Value) + Convert.ToDecimal(right);
                 }
             }
             return result;
@@ -643,7 +643,7 @@ namespace SelsaRen.DataGenerator.Generators
                 }
                 else
                 {
-                    result = ((System.Data.SqlTypes.SqlDecimal)left).Value - Convert.ToDecimal(right);
+                    result = (left is decimal ? (decimal)left : ((System.Data.SqlTypes.SqlDecimal)left).Value) - Convert.ToDecimal(right);
                 }
             }
             return result;
@@ -691,7 +691,7 @@ namespace SelsaRen.DataGenerator.Generators
                     }
                     else
                     {
-                        result = ((System.Data.SqlTypes.SqlDecimal)left).Value / Convert.ToDecimal(right);
+                        result = (left is decimal || left is double ? Convert.ToDecimal(left) : ((System.Data.SqlTypes.SqlDecimal)left).Value) / Convert.ToDecimal(right);
                     }
                 }
                 catch (DivideByZeroException)
