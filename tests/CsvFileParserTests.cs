@@ -16,7 +16,7 @@ namespace SelsaRen.Tests
 
             Assert.Equal(3, rows.Length);
             Assert.Equal(new[] { "1", "Smith; John", "say \"hi\"" }, rows[1]);
-            Assert.Equal(new[] { "2", "Ann" }, rows[2]);
+            Assert.Equal(new[] { "2", "Ann", "" }, rows[2]);
             File.Delete(file);
         }
     }

@@ -54,7 +54,11 @@ namespace SelsaRen.DataGenerator.Generators.DataSource.File
                                 while (i < originalLine.Length && originalLine[i] != delimeter)
                                     i++;
                                 if (i < originalLine.Length)
+                                {
                                     i++;
+                                    if (i == originalLine.Length)
+                                        list.Add(string.Empty);
+                                }
                             }
                             rows.Add(list.ToArray());
                         }
