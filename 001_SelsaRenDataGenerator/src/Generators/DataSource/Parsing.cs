@@ -14,6 +14,7 @@ namespace SelsaRen.DataGenerator.Generators.DataSource
             if (userTypeMaxSize.Contains("max")) { maxStringLength_ = 8000; }
             else if (userTypeMaxSize.Contains("text")) { maxStringLength_ = targetColumn.BaseColumn.Length; }
             else if (userTypeMaxSize.Contains("char")) { maxStringLength_ = targetColumn.BaseColumn.Precision; }
+            else { maxStringLength_ = int.MaxValue; }
             item = CheckIfDateTime(item);
             string retval = "";
             foreach (var e in item.ToString().Take(maxStringLength_))
