@@ -13,6 +13,7 @@ namespace SelsaRen.DataGenerator.Generators.DataSource.Сomposite
 
         int m_count = Int32.MaxValue;
         List<IEnumerator> m_sourcesData = new List<IEnumerator>();
+        List<int> m_sourcesCount = new List<int>();
         List<IEnumerator> m_defaultsData = new List<IEnumerator>();
         private List<List<object>> m_data = new List<List<object>>();
 
@@ -30,6 +31,7 @@ namespace SelsaRen.DataGenerator.Generators.DataSource.Сomposite
                         {
                             m_sourcesData.Add(null);
                             m_data.Add(new List<object>());
+                            m_sourcesCount.Add(Int32.MaxValue);
                         }
                     }
                     if (m_sources != null)
@@ -37,7 +39,7 @@ namespace SelsaRen.DataGenerator.Generators.DataSource.Сomposite
                         bool[] dataChanged = new bool[m_sources.Count];
                         for (int i = 0; i < m_sources.Count; i++)
                         {
-                            dataChanged[i] = !ReferenceEquals(m_sources[i], value[i]);
+                            dataChanged[i] = i >= value.Count || !ReferenceEquals(m_sources[i], value[i]);
                             if (m_sources[i] != null)
                             {
                                 m_sources[i].OnGeneration -= SrcOnGeneration;
@@ -46,7 +48,20 @@ namespace SelsaRen.DataGenerator.Generators.DataSource.Сomposite
                             {
                                 m_sourcesData[i] = null;
                                 m_data[i].Clear();
+                                m_sourcesCount[i] = Int32.MaxValue;
                             }
+                        }
+                        while (m_sourcesData.Count < value.Count)
+                        {
+                            m_sourcesData.Add(null);
+                            m_data.Add(new List<object>());
+                            m_sourcesCount.Add(Int32.MaxValue);
+                        }
+                        if (m_sourcesData.Count > value.Count)
+                        {
+                            m_sourcesData.RemoveRange(value.Count, m_sourcesData.Count - value.Count);
+                            m_data.RemoveRange(value.Count, m_data.Count - value.Count);
+                            m_sourcesCount.RemoveRange(value.Count, m_sourcesCount.Count - value.Count);
                         }
                     }
                     m_sources = value;
@@ -81,7 +96,8 @@ namespace SelsaRen.DataGenerator.Generators.DataSource.Сomposite
                     throw new NotSupportedException();
                 }
                 nEnum.OnGeneration += ValueOnGeneration;
-                m_count = Math.Min(m_count, e.Count);
+                m_sourcesCount[index] = e.Count;
+                m_count = m_sourcesCount.Min();
             }
         }
         void ValueOnGeneration(object sender, GenerationValueEventArgs e)
