@@ -83,9 +83,11 @@ namespace SelsaRen.DataGenerator.Generators
       realCount = count;
       if (Unique)
       {
-        if (count > (maxValue - minValue).TotalDays + 1)
+        DateTime min = minValue < sqlMin ? sqlMin : minValue;
+        DateTime max = maxValue > sqlMax ? sqlMax : maxValue;
+        if (count > (max - min).TotalDays + 1)
         {
-          realCount = (int)(maxValue - minValue).TotalDays + 1;
+          realCount = (int)(max - min).TotalDays + 1;
         }
       }
     }
