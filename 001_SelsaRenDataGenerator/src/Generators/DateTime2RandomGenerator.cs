@@ -60,19 +60,26 @@ namespace SelsaRen.DataGenerator.Generators
 
       for (int i = 0; i < cnt; i++)
       {
-        TimeSpan randomSpan = new TimeSpan(randomGenerator.Next(0, ts.Days), randomGenerator.Next(0, ts.Hours), randomGenerator.Next(0, ts.Minutes), randomGenerator.Next(0, ts.Seconds), randomGenerator.Next(0, ts.Milliseconds));
-        values[i] = min + randomSpan;
+        values[i] = min + RandomSpan(ts);
         if (Unique)
         {
           while (check.Contains(values[i]) || values[i] > max)
           {
-            randomSpan = new TimeSpan(randomGenerator.Next(0, ts.Days + 1), randomGenerator.Next(0, ts.Hours + 1), randomGenerator.Next(0, ts.Minutes + 1), randomGenerator.Next(0, ts.Seconds + 1), randomGenerator.Next(0, ts.Milliseconds + 1));
-            values[i] = min + randomSpan;
+            values[i] = min + RandomSpan(ts);
           }
           check.Add(values[i]);
         }
       }
       return cnt;
+    }
+
+    /// <summary>
+    /// A random span of whole days and milliseconds within ts
+    /// </summary>
+    private TimeSpan RandomSpan(TimeSpan ts)
+    {
+      int days = randomGenerator.Next(0, ts.Days + 1);
+      return TimeSpan.FromDays(days) + TimeSpan.FromMilliseconds(randomGenerator.Next(0, days == ts.Days ? (int)(ts - TimeSpan.FromDays(ts.Days)).TotalMilliseconds + 1 : 86400000));
     }
 
     /// <summary>
