@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Data.SqlTypes;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -260,6 +261,10 @@ CREATE TABLE People (
             IGenerator total = m_table.Generator.Columns.First(c => c.ToString() == "Total").Generator;
             Assert.IsType<IntRandomGenerator>(num);
             Assert.NotEqual(Values(num, 5), Values(total, 5));
+
+            // a range above zero keeps to its bounds
+            var price = new DecimalRandomGenerator { MinValue = 10, MaxValue = 20 };
+            Assert.All(Values(price, 50), v => Assert.InRange(((SqlDecimal)v).Value, 10m, 20m));
         }
 
         [Fact]

@@ -48,7 +48,7 @@ namespace SelsaRen.DataGenerator.Generators
       {
         middle = 0;
       }
-      double medianVal = (Math.Abs(maxValue.ToDouble()) + Math.Abs(minValue.ToDouble())) / 2;
+      double medianVal = (maxValue.ToDouble() - minValue.ToDouble()) / 2;
       for (int i = 0; i < cnt; i++)
       {
         double rnum = randomGenerator.NextDouble() - 0.5;
