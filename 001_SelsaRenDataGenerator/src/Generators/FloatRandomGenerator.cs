@@ -90,8 +90,13 @@ namespace SelsaRen.DataGenerator.Generators
         }
         if (Unique)
         {
+          int attempts = 0;
           while (check.Contains(values[i]))
           {
+            if (++attempts > 10 * (check.Count + 1))
+            {
+              return i;
+            }
             values[i] = (float)Math.Round(MinValue + randomGenerator.NextDouble() * middle, Decimals);
             if (values[i] < MinValue)
             {
@@ -193,9 +198,14 @@ namespace SelsaRen.DataGenerator.Generators
         }
         if (Unique)
         {
+          int attempts = 0;
           while (check.Contains(values[i]))
           {
-            values[i] = MinValue + randomGenerator.NextDouble() * middle;
+            if (++attempts > 10 * (check.Count + 1))
+            {
+              return i;
+            }
+            values[i] = Math.Round(MinValue + randomGenerator.NextDouble() * middle, Decimals);
             if (values[i] < MinValue)
             {
               values[i] = Math.Round(m_minValue, Decimals);
