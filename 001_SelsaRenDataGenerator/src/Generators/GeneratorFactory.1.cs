@@ -239,7 +239,7 @@ namespace SelsaRen.DataGenerator.Generators
                 object min = generator.GetType().GetProperty("MinValue")?.GetValue(generator);
                 object max = generator.GetType().GetProperty("MaxValue")?.GetValue(generator);
                 if (min != null && max != null && IsIntegerType(column.BaseColumn.NativeTypeName) && !(generator is DecimalRandomGenerator))
-                    count = Convert.ToInt64(max, CultureInfo.InvariantCulture) - Convert.ToInt64(min, CultureInfo.InvariantCulture) + 1;
+                    count = (long)Math.Min(Convert.ToDecimal(max, CultureInfo.InvariantCulture) - Convert.ToDecimal(min, CultureInfo.InvariantCulture) + 1, int.MaxValue);
             }
             if (withNull && column.BaseColumn != null && column.BaseColumn.IsNullable)
                 count++;
