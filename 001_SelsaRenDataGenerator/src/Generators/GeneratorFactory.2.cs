@@ -149,9 +149,18 @@ namespace SelsaRen.DataGenerator.Generators
 
             string stminVal = "";
             string stmaxVal = "";
+            var isPrefix = !regex.TrimStart().StartsWith("[");
             foreach (var numStr in myStrs)
             {
                 var num = numStr.Trim();
+
+                if (isPrefix)
+                {
+                    isPrefix = false;
+                    stminVal += num;
+                    stmaxVal += num;
+                    continue;
+                }
 
                 if (!num.IsInAscSequence())
                     return false;
