@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using SelsaRen.DataGenerator;
 using SelsaRen.DataGenerator.Exceptions;
+using SelsaRen.DataGenerator.Generators;
 using SelsaRen.DataGenerator.Objects;
 using SelsaRen.DataGenerator.OutputGenerators;
 using Xunit;
@@ -145,6 +146,23 @@ CREATE TABLE [dbo].[Customer] (
             Assert.Equal("GO", lines[3]);
             Assert.Equal(3, lines.Count(l => l == "GO"));
             Assert.DoesNotContain(lines, l => l.StartsWith("BEGIN TRAN") || l.StartsWith("--") || l.StartsWith("Print"));
+        }
+
+        [Fact]
+        public void ACheckBetweenTwoColumnsFlagsTheValuesThatBreakIt()
+        {
+            string file = Path.Combine(m_dir, "stock.sql");
+            File.WriteAllText(file, "CREATE TABLE Stock (Low int NOT NULL, High int NOT NULL CHECK (High >= Low), Cap smallint NOT NULL, Fill smallint NOT NULL CHECK (Fill <= Cap))");
+            Table stock = DataGeneratorProject.GetDataFromScript(file).Tables[0];
+            Func<string, Column> column = name => stock.Generator.Columns.Single(c => c.BaseColumn.Name == name);
+
+            // random values on both sides break the check somewhere
+            Assert.Contains("Check constraint", GeneratorFactory.CheckSqlConstraint(column("High"), null, stock));
+            Assert.Contains("Check constraint", GeneratorFactory.CheckSqlConstraint(column("Fill"), null, stock));
+            // every High above every Low keeps to it
+            ((IntRandomGenerator)column("Low").Generator).MaxValue = 10;
+            ((IntRandomGenerator)column("High").Generator).MinValue = 11;
+            Assert.Equal(string.Empty, GeneratorFactory.CheckSqlConstraint(column("High"), null, stock));
         }
 
         [Fact]

@@ -17,6 +17,17 @@ namespace SelsaRen.DataGenerator.Generators
     public partial class GeneratorFactory
     {
         /// <summary>
+        /// Whether a value breaks a check that compares its column with another column: greater or equal and less or
+        /// equal as they read, any other comparison where the two values are equal
+        /// </summary>
+        private static bool BreaksComparison(Column column, object currentValue, object parentValue)
+        {
+            string constraintBody = ((SqlColumnConstraint)column.CheckConstraint).Body;
+            int order = Comparer.Default.Compare(currentValue, parentValue);
+            return constraintBody.Contains(">=") ? order < 0 : constraintBody.Contains("<=") ? order > 0 : order == 0;
+        }
+
+        /// <summary>
         /// Checking constraint for an update if there is a general generator
         /// </summary>
         /// <param name="column">Column</param>
@@ -61,7 +72,7 @@ namespace SelsaRen.DataGenerator.Generators
                                     {
                                         if (((SqlColumnConstraint)column.CheckConstraint).Body.Contains(">="))
                                         {
-                                            if (tableFieldVal.Any(enmerator =>
+                                            if (!tableFieldVal.Any(enmerator =>
                                                 enmerator.Any(value =>
                                                 {
                                                     columnGeneratedDataOnFormula.MoveNext();
@@ -94,7 +105,7 @@ namespace SelsaRen.DataGenerator.Generators
                                         if (((SqlColumnConstraint)column.CheckConstraint).Body.Contains(
                                             ">="))
                                         {
-                                            if (tableFieldVal.Any(enmerator =>
+                                            if (!tableFieldVal.Any(enmerator =>
                                                 enmerator.Any(value =>
                                                 {
                                                     object dateValue = Convert.ChangeType(value, typeof(DateTime));
@@ -358,10 +369,9 @@ namespace SelsaRen.DataGenerator.Generators
 
                             if (currentData != null && parentData != null)
                             {
-                                while (currentData.MoveNext())
+                                while (currentData.MoveNext() && parentData.MoveNext())
                                 {
-                                    parentData.MoveNext();
-                                    if (((int)currentData.Current) == ((int)parentData.Current))
+                                    if (BreaksComparison(column, currentData.Current, parentData.Current))
                                     {
                                         validationMessage = CheckConstraintMessage(column, currentData.Current.ToString());
                                         return validationMessage;
@@ -378,10 +388,9 @@ namespace SelsaRen.DataGenerator.Generators
 
                             if (currentData != null && parentData != null)
                             {
-                                while (currentData.MoveNext())
+                                while (currentData.MoveNext() && parentData.MoveNext())
                                 {
-                                    parentData.MoveNext();
-                                    if (((int)currentData.Current) == ((int)parentData.Current))
+                                    if (BreaksComparison(column, currentData.Current, parentData.Current))
                                     {
                                         validationMessage = CheckConstraintMessage(column, currentData.Current.ToString());
                                         return validationMessage;
@@ -398,10 +407,9 @@ namespace SelsaRen.DataGenerator.Generators
 
                             if (currentData != null && parentData != null)
                             {
-                                while (currentData.MoveNext())
+                                while (currentData.MoveNext() && parentData.MoveNext())
                                 {
-                                    parentData.MoveNext();
-                                    if (((int)currentData.Current) == ((int)parentData.Current))
+                                    if (BreaksComparison(column, currentData.Current, parentData.Current))
                                     {
                                         validationMessage = CheckConstraintMessage(column, currentData.Current.ToString());
                                         return validationMessage;
@@ -418,10 +426,9 @@ namespace SelsaRen.DataGenerator.Generators
 
                             if (currentData != null && parentData != null)
                             {
-                                while (currentData.MoveNext())
+                                while (currentData.MoveNext() && parentData.MoveNext())
                                 {
-                                    parentData.MoveNext();
-                                    if (((int)currentData.Current) == ((int)parentData.Current))
+                                    if (BreaksComparison(column, currentData.Current, parentData.Current))
                                     {
                                         validationMessage = CheckConstraintMessage(column, currentData.Current.ToString());
                                         return validationMessage;
@@ -438,10 +445,9 @@ namespace SelsaRen.DataGenerator.Generators
 
                             if (currentData != null && parentData != null)
                             {
-                                while (currentData.MoveNext())
+                                while (currentData.MoveNext() && parentData.MoveNext())
                                 {
-                                    parentData.MoveNext();
-                                    if (((int)currentData.Current) == ((int)parentData.Current))
+                                    if (BreaksComparison(column, currentData.Current, parentData.Current))
                                     {
                                         validationMessage = CheckConstraintMessage(column, currentData.Current.ToString());
                                         return validationMessage;
@@ -458,10 +464,9 @@ namespace SelsaRen.DataGenerator.Generators
 
                             if (currentData != null && parentData != null)
                             {
-                                while (currentData.MoveNext())
+                                while (currentData.MoveNext() && parentData.MoveNext())
                                 {
-                                    parentData.MoveNext();
-                                    if (((short)currentData.Current) == ((short)parentData.Current))
+                                    if (BreaksComparison(column, currentData.Current, parentData.Current))
                                     {
                                         validationMessage = CheckConstraintMessage(column, currentData.Current.ToString());
                                         return validationMessage;
@@ -478,10 +483,9 @@ namespace SelsaRen.DataGenerator.Generators
 
                             if (currentData != null && parentData != null)
                             {
-                                while (currentData.MoveNext())
+                                while (currentData.MoveNext() && parentData.MoveNext())
                                 {
-                                    parentData.MoveNext();
-                                    if (((short)currentData.Current) == ((short)parentData.Current))
+                                    if (BreaksComparison(column, currentData.Current, parentData.Current))
                                     {
                                         validationMessage = CheckConstraintMessage(column, currentData.Current.ToString());
                                         return validationMessage;
@@ -498,10 +502,9 @@ namespace SelsaRen.DataGenerator.Generators
 
                             if (currentData != null && parentData != null)
                             {
-                                while (currentData.MoveNext())
+                                while (currentData.MoveNext() && parentData.MoveNext())
                                 {
-                                    parentData.MoveNext();
-                                    if (((short)currentData.Current) == ((short)parentData.Current))
+                                    if (BreaksComparison(column, currentData.Current, parentData.Current))
                                     {
                                         validationMessage = CheckConstraintMessage(column, currentData.Current.ToString());
                                         return validationMessage;
@@ -518,10 +521,9 @@ namespace SelsaRen.DataGenerator.Generators
 
                             if (currentData != null && parentData != null)
                             {
-                                while (currentData.MoveNext())
+                                while (currentData.MoveNext() && parentData.MoveNext())
                                 {
-                                    parentData.MoveNext();
-                                    if (((short)currentData.Current) == ((short)parentData.Current))
+                                    if (BreaksComparison(column, currentData.Current, parentData.Current))
                                     {
                                         validationMessage = CheckConstraintMessage(column, currentData.Current.ToString());
                                         return validationMessage;
@@ -538,10 +540,9 @@ namespace SelsaRen.DataGenerator.Generators
 
                             if (currentData != null && parentData != null)
                             {
-                                while (currentData.MoveNext())
+                                while (currentData.MoveNext() && parentData.MoveNext())
                                 {
-                                    parentData.MoveNext();
-                                    if (((short)currentData.Current) == ((short)parentData.Current))
+                                    if (BreaksComparison(column, currentData.Current, parentData.Current))
                                     {
                                         validationMessage = CheckConstraintMessage(column, currentData.Current.ToString());
                                         return validationMessage;
@@ -559,10 +560,9 @@ namespace SelsaRen.DataGenerator.Generators
 
                             if (currentData != null && parentData != null)
                             {
-                                while (currentData.MoveNext())
+                                while (currentData.MoveNext() && parentData.MoveNext())
                                 {
-                                    parentData.MoveNext();
-                                    if (((double)currentData.Current) == ((double)parentData.Current))
+                                    if (BreaksComparison(column, currentData.Current, parentData.Current))
                                     {
                                         validationMessage = CheckConstraintMessage(column, currentData.Current.ToString());
                                         return validationMessage;
@@ -579,10 +579,9 @@ namespace SelsaRen.DataGenerator.Generators
 
                             if (currentData != null && parentData != null)
                             {
-                                while (currentData.MoveNext())
+                                while (currentData.MoveNext() && parentData.MoveNext())
                                 {
-                                    parentData.MoveNext();
-                                    if (((double)currentData.Current) == ((double)parentData.Current))
+                                    if (BreaksComparison(column, currentData.Current, parentData.Current))
                                     {
                                         validationMessage = CheckConstraintMessage(column, currentData.Current.ToString());
                                         return validationMessage;
@@ -599,10 +598,9 @@ namespace SelsaRen.DataGenerator.Generators
 
                             if (currentData != null && parentData != null)
                             {
-                                while (currentData.MoveNext())
+                                while (currentData.MoveNext() && parentData.MoveNext())
                                 {
-                                    parentData.MoveNext();
-                                    if (((double)currentData.Current) == ((double)parentData.Current))
+                                    if (BreaksComparison(column, currentData.Current, parentData.Current))
                                     {
                                         validationMessage = CheckConstraintMessage(column, currentData.Current.ToString());
                                         return validationMessage;
@@ -619,10 +617,9 @@ namespace SelsaRen.DataGenerator.Generators
 
                             if (currentData != null && parentData != null)
                             {
-                                while (currentData.MoveNext())
+                                while (currentData.MoveNext() && parentData.MoveNext())
                                 {
-                                    parentData.MoveNext();
-                                    if (((double)currentData.Current) == ((double)parentData.Current))
+                                    if (BreaksComparison(column, currentData.Current, parentData.Current))
                                     {
                                         validationMessage = CheckConstraintMessage(column, currentData.Current.ToString());
                                         return validationMessage;
@@ -639,10 +636,9 @@ namespace SelsaRen.DataGenerator.Generators
 
                             if (currentData != null && parentData != null)
                             {
-                                while (currentData.MoveNext())
+                                while (currentData.MoveNext() && parentData.MoveNext())
                                 {
-                                    parentData.MoveNext();
-                                    if (((double)currentData.Current) == ((double)parentData.Current))
+                                    if (BreaksComparison(column, currentData.Current, parentData.Current))
                                     {
                                         validationMessage = CheckConstraintMessage(column, currentData.Current.ToString());
                                         return validationMessage;
@@ -659,10 +655,9 @@ namespace SelsaRen.DataGenerator.Generators
 
                             if (currentData != null && parentData != null)
                             {
-                                while (currentData.MoveNext())
+                                while (currentData.MoveNext() && parentData.MoveNext())
                                 {
-                                    parentData.MoveNext();
-                                    if (((double)currentData.Current) == ((double)parentData.Current))
+                                    if (BreaksComparison(column, currentData.Current, parentData.Current))
                                     {
                                         validationMessage = CheckConstraintMessage(column, currentData.Current.ToString());
                                         return validationMessage;
@@ -679,10 +674,9 @@ namespace SelsaRen.DataGenerator.Generators
 
                             if (currentData != null && parentData != null)
                             {
-                                while (currentData.MoveNext())
+                                while (currentData.MoveNext() && parentData.MoveNext())
                                 {
-                                    parentData.MoveNext();
-                                    if (((double)currentData.Current) == ((double)parentData.Current))
+                                    if (BreaksComparison(column, currentData.Current, parentData.Current))
                                     {
                                         validationMessage = CheckConstraintMessage(column, currentData.Current.ToString());
                                         return validationMessage;
@@ -699,10 +693,9 @@ namespace SelsaRen.DataGenerator.Generators
 
                             if (currentData != null && parentData != null)
                             {
-                                while (currentData.MoveNext())
+                                while (currentData.MoveNext() && parentData.MoveNext())
                                 {
-                                    parentData.MoveNext();
-                                    if (((double)currentData.Current) == ((double)parentData.Current))
+                                    if (BreaksComparison(column, currentData.Current, parentData.Current))
                                     {
                                         validationMessage = CheckConstraintMessage(column, currentData.Current.ToString());
                                         return validationMessage;
@@ -720,10 +713,9 @@ namespace SelsaRen.DataGenerator.Generators
 
                             if (currentData != null && parentData != null)
                             {
-                                while (currentData.MoveNext())
+                                while (currentData.MoveNext() && parentData.MoveNext())
                                 {
-                                    parentData.MoveNext();
-                                    if (((double)currentData.Current) == ((double)parentData.Current))
+                                    if (BreaksComparison(column, currentData.Current, parentData.Current))
                                     {
                                         validationMessage = CheckConstraintMessage(column, currentData.Current.ToString());
                                         return validationMessage;
@@ -740,10 +732,9 @@ namespace SelsaRen.DataGenerator.Generators
 
                             if (currentData != null && parentData != null)
                             {
-                                while (currentData.MoveNext())
+                                while (currentData.MoveNext() && parentData.MoveNext())
                                 {
-                                    parentData.MoveNext();
-                                    if (((double)currentData.Current) == ((double)parentData.Current))
+                                    if (BreaksComparison(column, currentData.Current, parentData.Current))
                                     {
                                         validationMessage = CheckConstraintMessage(column, currentData.Current.ToString());
                                         return validationMessage;
@@ -760,10 +751,9 @@ namespace SelsaRen.DataGenerator.Generators
 
                             if (currentData != null && parentData != null)
                             {
-                                while (currentData.MoveNext())
+                                while (currentData.MoveNext() && parentData.MoveNext())
                                 {
-                                    parentData.MoveNext();
-                                    if (((double)currentData.Current) == ((double)parentData.Current))
+                                    if (BreaksComparison(column, currentData.Current, parentData.Current))
                                     {
                                         validationMessage = CheckConstraintMessage(column, currentData.Current.ToString());
                                         return validationMessage;
@@ -780,10 +770,9 @@ namespace SelsaRen.DataGenerator.Generators
 
                             if (currentData != null && parentData != null)
                             {
-                                while (currentData.MoveNext())
+                                while (currentData.MoveNext() && parentData.MoveNext())
                                 {
-                                    parentData.MoveNext();
-                                    if (((double)currentData.Current) == ((double)parentData.Current))
+                                    if (BreaksComparison(column, currentData.Current, parentData.Current))
                                     {
                                         validationMessage = CheckConstraintMessage(column, currentData.Current.ToString());
                                         return validationMessage;
@@ -800,10 +789,9 @@ namespace SelsaRen.DataGenerator.Generators
 
                             if (currentData != null && parentData != null)
                             {
-                                while (currentData.MoveNext())
+                                while (currentData.MoveNext() && parentData.MoveNext())
                                 {
-                                    parentData.MoveNext();
-                                    if (((double)currentData.Current) == ((double)parentData.Current))
+                                    if (BreaksComparison(column, currentData.Current, parentData.Current))
                                     {
                                         validationMessage = CheckConstraintMessage(column, currentData.Current.ToString());
                                         return validationMessage;
@@ -820,10 +808,9 @@ namespace SelsaRen.DataGenerator.Generators
 
                             if (currentData != null && parentData != null)
                             {
-                                while (currentData.MoveNext())
+                                while (currentData.MoveNext() && parentData.MoveNext())
                                 {
-                                    parentData.MoveNext();
-                                    if (((double)currentData.Current) == ((double)parentData.Current))
+                                    if (BreaksComparison(column, currentData.Current, parentData.Current))
                                     {
                                         validationMessage = CheckConstraintMessage(column, currentData.Current.ToString());
                                         return validationMessage;
@@ -840,10 +827,9 @@ namespace SelsaRen.DataGenerator.Generators
 
                             if (currentData != null && parentData != null)
                             {
-                                while (currentData.MoveNext())
+                                while (currentData.MoveNext() && parentData.MoveNext())
                                 {
-                                    parentData.MoveNext();
-                                    if (((double)currentData.Current) == ((double)parentData.Current))
+                                    if (BreaksComparison(column, currentData.Current, parentData.Current))
                                     {
                                         validationMessage = CheckConstraintMessage(column, currentData.Current.ToString());
                                         return validationMessage;
@@ -1375,7 +1361,7 @@ namespace SelsaRen.DataGenerator.Generators
                          while (currentData != null && currentData.MoveNext())
                          {
                              object value = currentData.Current;
-                             if (regularExpression.Any(val => !val.Contains(value.ToString())))
+                             if (regularExpression.All(val => !val.Contains(value.ToString())))
                              {
                                  validationMessage = CheckConstraintMessage(column, "Directory(" + value + ")");
                                  return validationMessage;
