@@ -40,9 +40,9 @@ namespace SelsaRen.DataGenerator.Generators
             refColumn = null;
             for (var i = 0; i < node.Childs.Count; i++)
             {
-                if (node.Childs[0].Childs.Count == 0)
+                if (node.Childs[i].Childs.Count == 0)
                 {
-                    if (string.Format("[{0}]", c.ToString()) == node.Childs[0].Value)
+                    if (string.Format("[{0}]", c.ToString()) == node.Childs[i].Value)
                     {
                         refColumn = GetReferenceColumnStatic(node, c, table);
                         return true;
@@ -50,13 +50,13 @@ namespace SelsaRen.DataGenerator.Generators
                 }
                 else
                 {
-                    if (string.Format("[{0}]", c.ToString()) == node.Childs[0].Childs[0].Value)
+                    if (string.Format("[{0}]", c.ToString()) == node.Childs[i].Childs[0].Value)
                     {
-                        refColumn = GetReferenceColumnStatic(node.Childs[0], c, table);
+                        refColumn = GetReferenceColumnStatic(node.Childs[i], c, table);
                         return true;
                     }
-                    else
-                        return IsAppropriateColumnStatic(c, node.Childs[0].Childs[0], table, out refColumn);
+                    else if (IsAppropriateColumnStatic(c, node.Childs[i].Childs[0], table, out refColumn))
+                        return true;
                 }
             }
             return false;
@@ -113,13 +113,13 @@ namespace SelsaRen.DataGenerator.Generators
                     if (regWithParanthesis.IsMatch(match.ToString()))
                     {
                         Regex r = new Regex(@"((\d+\|)+\d+\))|\[\d+\-\d+\]");
-                        MatchCollection x = r.Matches(regex);
+                        MatchCollection x = r.Matches(match.ToString());
                         if (x.Count == 2)
                         {
                             string[] y = x[0].ToString().Split(new char[] { '(', ')', '|' },
                                                                   StringSplitOptions.RemoveEmptyEntries);
-                            sMinVal += y.Min();
-                            sMaxVal += y.Max();
+                            sMinVal += y.OrderBy(s => int.Parse(s)).First();
+                            sMaxVal += y.OrderBy(s => int.Parse(s)).Last();
                             string z, q;
                             isSuccess = getRangeMinMax(x[1].ToString(), out z, out q) && isSuccess;
                             if (!isSuccess)
@@ -134,8 +134,8 @@ namespace SelsaRen.DataGenerator.Generators
                         if (regWithParanthesisOnly.IsMatch(match.ToString()))
                         {
                             string[] y = match.ToString().Split(new char[] {'(', ')', '|'}, StringSplitOptions.RemoveEmptyEntries);
-                            sMinVal = y.Min();
-                            sMaxVal = y.Max();
+                            sMinVal = y.OrderBy(s => int.Parse(s)).First();
+                            sMaxVal = y.OrderBy(s => int.Parse(s)).Last();
                         }
                         else
                         {
@@ -387,7 +387,7 @@ namespace SelsaRen.DataGenerator.Generators
             Regex reg2 = new Regex(pattern2);
             Regex reg3 = new Regex(pattern3);
             Regex reg4 = new Regex(pattern4);
-            if (reg1.IsMatch(regex))
+            if (reg1.IsMatch(regex) && regex.Split(new char[] { '[', ']', '-' }, StringSplitOptions.RemoveEmptyEntries).Length > 2)
             {
                 var items = regex.Split(new char[] { '[', ']', '-' }, StringSplitOptions.RemoveEmptyEntries);
                 minVal = items[0];
@@ -464,9 +464,9 @@ namespace SelsaRen.DataGenerator.Generators
                     isSuccess = getMinMaxInt(x1.ToString(), out n1, out n2);
 
                     string d1, d2;
-                    isSuccess = getMinMaxInt(x2.ToString(), out d1, out d2);
-                    isSuccess = decimal.TryParse(n1 + "." + d1, out minVal);
-                    isSuccess = decimal.TryParse(n2 + "." + d2, out maxVal);
+                    isSuccess = getMinMaxInt(x2.ToString(), out d1, out d2) && isSuccess;
+                    isSuccess = decimal.TryParse(n1 + "." + d1, out minVal) && isSuccess;
+                    isSuccess = decimal.TryParse(n2 + "." + d2, out maxVal) && isSuccess;
                 }
             }
             return isSuccess;
@@ -478,12 +478,12 @@ namespace SelsaRen.DataGenerator.Generators
             bool isSuccess = true;
             string[] dformat = regex.Split(new string[] { ")/(", ")-(", ") (" },
                                           StringSplitOptions.RemoveEmptyEntries);
-            int minMonth = 1;
-            int maxMonth = 0;
-            int minDay = 1;
-            int maxDay = 0;
-            int minYr = 1;
-            int maxYr = 0;
+            int minMonth = 12;
+            int maxMonth = 1;
+            int minDay = 31;
+            int maxDay = 1;
+            int minYr = 9999;
+            int maxYr = 1;
             int hhMin, mmMin, ssMin, hhMax, mmMax, ssMax;
             hhMin = mmMin = ssMin = hhMax = mmMax = ssMax = 0;
 
@@ -694,14 +694,14 @@ namespace SelsaRen.DataGenerator.Generators
                     {
                         isSuccess = parseNumberRangeFormat(hhRanges[0], out minHH, out maxHH) && isSuccess;
                     }
-                    isSuccess = getRangeMinMax(isAMPM[1], out minValue, out maxValue);
+                    isSuccess = getRangeMinMax(isAMPM[1], out minValue, out maxValue) && isSuccess;
                     if (isSuccess)
                     {
                         int.TryParse(minValue, out minMM);
                         int.TryParse(maxValue, out maxMM);
                     }
 
-                    isSuccess = getRangeMinMax(isAMPM[2].Split(new Char[] { ' ' })[0], out minValue, out maxValue);
+                    isSuccess = getRangeMinMax(isAMPM[2].Split(new Char[] { ' ' })[0], out minValue, out maxValue) && isSuccess;
                     if (isSuccess)
                     {
                         int.TryParse(minValue, out minSS);
@@ -731,13 +731,13 @@ namespace SelsaRen.DataGenerator.Generators
                     {
                         isSuccess = parseNumberRangeFormat(hhRanges[0], out minHH, out maxHH) && isSuccess;
                     }
-                    isSuccess = getRangeMinMax(isAMPM[1], out minValue, out maxValue);
+                    isSuccess = getRangeMinMax(isAMPM[1], out minValue, out maxValue) && isSuccess;
                     if (isSuccess)
                     {
                         int.TryParse(minValue, out minMM);
                         int.TryParse(maxValue, out maxMM);
                     }
-                    isSuccess = getRangeMinMax(isAMPM[2], out minValue, out maxValue);
+                    isSuccess = getRangeMinMax(isAMPM[2], out minValue, out maxValue) && isSuccess;
                     if (isSuccess)
                     {
                         int.TryParse(minValue, out minSS);
