@@ -274,7 +274,9 @@ CREATE TABLE People (
             Assert.All(Values(place, 5), v => Assert.Matches(@"^POINT \(-?[0-9.]+ -?[0-9.]+\)$", v.ToString()));
 
             var shape = Gen<IGenerator>("Shape", GT.GT_INCREMENTAL);
-            Assert.All(Values(shape, 3), v => Assert.StartsWith("POINT", v.ToString()));
+            List<object> points = Values(shape, 3);
+            Assert.All(points, v => Assert.StartsWith("POINT", v.ToString()));
+            Assert.Equal(3, points.Select(v => v.ToString()).Distinct().Count());
 
             var node = Gen<IGenerator>("Node", GT.GT_INCREMENTAL);
             Assert.All(Values(node, 3), v => Assert.Matches("^(/[0-9]+)+/$", v.ToString()));

@@ -16,7 +16,7 @@ namespace SelsaRen.DataGenerator.Generators
 		public GeometryIncrementalGenerator()
 		{
 			Increment = new SizeF(.1F, 0F);
-			StartValue = new PointF(Single.MinValue, Single.MinValue);
+			StartValue = PointF.Empty;
 			MaxValue = new PointF(Single.MaxValue, Single.MaxValue);
 		}
 
