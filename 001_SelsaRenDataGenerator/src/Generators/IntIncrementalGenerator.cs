@@ -20,7 +20,7 @@ namespace SelsaRen.DataGenerator.Generators
 
 		protected override int Add(int a, int b)
 		{
-			return a + b;
+			return checked(a + b);
 		}
 
 		#endregion

@@ -20,7 +20,7 @@ namespace SelsaRen.DataGenerator.Generators
 
 		protected override short Add(short a, short b)
 		{
-			return (short) (a + b);
+			return checked((short) (a + b));
 		}
 
 		#endregion

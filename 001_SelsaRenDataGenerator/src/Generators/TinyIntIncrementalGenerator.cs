@@ -20,7 +20,7 @@ namespace SelsaRen.DataGenerator.Generators
 
 		protected override byte Add(byte a, byte b)
 		{
-			return (byte) (a + b);
+			return checked((byte) (a + b));
 		}
 
 		#endregion

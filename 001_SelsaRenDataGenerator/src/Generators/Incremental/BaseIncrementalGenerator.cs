@@ -123,6 +123,8 @@ namespace SelsaRen.DataGenerator.Generators.Incremental
 				}
 				catch (OverflowException)
 				{
+					// past the type's range is past MaxValue: the value starts again or the values stop
+					newWillOverflow = !willOverflow;
 					if (Loop)
 					{
 						prevValue = StartValue;
@@ -130,6 +132,7 @@ namespace SelsaRen.DataGenerator.Generators.Incremental
 				}
 				catch (ArgumentOutOfRangeException)
 				{
+					newWillOverflow = !willOverflow;
 					if (Loop)
 					{
 						prevValue = StartValue;
