@@ -57,7 +57,7 @@ namespace SelsaRen.DataGenerator.Generators
 
       for (int i = 0; i < cnt; i++)
       {
-        float rnum = (float)randomGenerator.NextDouble();
+        double rnum = randomGenerator.NextDouble();
         values[i] = Convert.ToInt64(MinValue + rnum * middle);
         if (values[i] < MinValue)
         {
@@ -67,7 +67,7 @@ namespace SelsaRen.DataGenerator.Generators
         {
           while (check.Contains(values[i]))
           {
-            values[i] = Convert.ToInt64(MinValue + (float)randomGenerator.NextDouble()*middle);
+            values[i] = Convert.ToInt64(MinValue + randomGenerator.NextDouble()*middle);
             if (values[i] < MinValue)
             {
               values[i] = minValue;
@@ -233,7 +233,7 @@ namespace SelsaRen.DataGenerator.Generators
       for (int i = 0; i < cnt; i++)
       {
         if (maxValue == Int32.MaxValue)
-          values[i] = randomGenerator.Next(minValue, maxValue);
+          values[i] = (int)(minValue + (long)(randomGenerator.NextDouble() * ((long)maxValue - minValue + 1)));
         else
           values[i] = randomGenerator.Next(minValue, maxValue + 1);
         if (Unique)
@@ -241,7 +241,7 @@ namespace SelsaRen.DataGenerator.Generators
           while (check.Contains(values[i]))
           {
             if (maxValue == Int32.MaxValue)
-              values[i] = randomGenerator.Next(minValue, maxValue);
+              values[i] = (int)(minValue + (long)(randomGenerator.NextDouble() * ((long)maxValue - minValue + 1)));
             else
               values[i] = randomGenerator.Next(minValue, maxValue + 1);
           }
