@@ -331,15 +331,8 @@ namespace SelsaRen.DataGenerator.Generators.IronPython
 
                     for (int i = 0; i < nCiklusCount; i++)
                     {                        
-                        if (srcValues.Length - 1 >= m_generatedCount + i)
-                        {
-                            values[nVal + i] = GetValue(srcValues[m_generatedCount + i]);
-                        }
-                        else
-                        {
-                            //start from begining - this is looped data
-                            values[nVal + i] = GetValue(srcValues[i]);
-                        }
+                        //start from begining - this is looped data
+                        values[nVal + i] = GetValue(srcValues[(m_generatedCount + nVal + i) % srcValues.Length]);
                     }
 
                     nVal += nCiklusCount;
