@@ -78,8 +78,13 @@ namespace SelsaRen.DataGenerator.Generators
 
                 if (Unique)
                 {
+                    int attempts = 0;
                     while (check.Contains(values[i]))
                     {
+                        if (++attempts > 10 * (check.Count + 1))
+                        {
+                            return i;
+                        }
                         values[i] = Math.Round(this.MinValue + randomGenerator.NextDouble() * diff, this.Decimals);
                     }
                     check.Add(values[i]);
