@@ -110,7 +110,7 @@ public abstract class BasePredefinedGenerator<T> :BaseDataSourceGenerator<T,stri
 			{
 				for (int i = 0; i < srcData.Length; i++)
 				{
-					IsDeprecated = Array.Exists(srcData,(string data) => data.Length > PredefinedColumnLength);
+					IsDeprecated = IsDeprecated || (srcData[i].Length > PredefinedColumnLength && PredefinedColumnLength != 0);
 					if (srcData[i].Length > PredefinedColumnLength && PredefinedColumnLength != 0)
 					{
 						var limitList = System.Linq.Enumerable.Take(srcData[i], PredefinedColumnLength);
