@@ -415,7 +415,13 @@ namespace SelsaRen.DataGenerator.Generators
         protected override int FillValuesLocal(string[] values, int cnt)
         {
             for (int i = 0; i < cnt; i++)
-                values[i] = s_strings[randomGenerator.Next(s_strings.Length)];
+            {
+                do
+                    values[i] = s_strings[randomGenerator.Next(s_strings.Length)];
+                while (Unique && check.Contains(values[i]));
+                if (Unique)
+                    check.Add(values[i]);
+            }
             return cnt;
         }
 
