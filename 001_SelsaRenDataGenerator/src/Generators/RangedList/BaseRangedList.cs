@@ -99,7 +99,7 @@ namespace SelsaRen.DataGenerator.Generators.RangedList
 
       int fillCount = Math.Min(valuesToFill.Length, realCount - generatedCount);
       int weightedIndex = 0, fillIndex = 0;
-      Random updRandom = new Random(Seed);
+      Random updRandom = new Random(unchecked(Seed + generatedCount));
       // with every weight 0, the weights count as equal
       List<int> weights = ValuesWeight.Any(weight => weight > 0) ? ValuesWeight : ValuesWeight.ConvertAll(weight => 1);
       double totalWeight = weights.Sum();
