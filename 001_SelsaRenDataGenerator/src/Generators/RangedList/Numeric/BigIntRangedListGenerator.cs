@@ -15,8 +15,8 @@ namespace SelsaRen.DataGenerator.Generators.RangedList.Numeric
         long from = long.Parse(s, CultureInfo.InvariantCulture);
         long to = long.Parse(s1, CultureInfo.InvariantCulture);
         long delta = to - from < 0 ? Int64.MaxValue : to - from;
-        float val = (float)random.NextDouble();
-        return Convert.ToInt64(from + val * delta);
+        double val = random.NextDouble();
+        return from + Convert.ToInt64(val * delta);
       }
       catch
       {
