@@ -217,7 +217,7 @@ namespace SelsaRen.DataGenerator.Generators.WeightedRegexList
 		private void Reset()
 		{
 			generatedCount = 0;
-			realCount = values.Count > count ? count : values.Count;
+			realCount = (values?.Count ?? 0) > count ? count : (values?.Count ?? 0);
 			if (realCount < count && loop)
 			{
 				realCount = count;
@@ -247,6 +247,7 @@ namespace SelsaRen.DataGenerator.Generators.WeightedRegexList
             if (idx >= 0 && values != null && idx < values.Count)
             {
                 values.RemoveAt(idx);
+                ValuesWeight.RemoveAt(idx);
             }
         }
 
