@@ -32,7 +32,7 @@ namespace SelsaRen.DataGenerator.Generators
 
         protected override int FillValuesLocal(XmlDocument[] values, int cnt)
         {
-            int srcCnt = Math.Min(cnt, SrcValues == null ? cnt : SrcValues.Length);
+            int srcCnt = SrcValues == null ? 0 : Math.Min(cnt, SrcValues.Length);
             switch (GenType)
             {
                 case XmlGenType.All:
@@ -100,6 +100,8 @@ namespace SelsaRen.DataGenerator.Generators
             {
                 if (template.NodeType != XmlNodeType.Element &&
                     template.NodeType != XmlNodeType.Document &&
+                    template.NodeType != XmlNodeType.XmlDeclaration &&
+                    template.NodeType != XmlNodeType.DocumentType &&
                     template.NodeType != XmlNodeType.Attribute)
                     template.Value = Helpers.StringHelper.RandomString(randomGenerator.Next(5, 20), randomGenerator);
             }else
@@ -151,8 +153,9 @@ namespace SelsaRen.DataGenerator.Generators
             hash.Clear();
             if (template.ChildNodes != null && template.ChildNodes.Count > 0)
             {
-                foreach (XmlNode node in template.ChildNodes)
+                for (int idx = 0; idx < template.ChildNodes.Count; ++idx)
                 {
+                    XmlNode node = template.ChildNodes[idx];
                     string newName = null;
                     do
                     {
