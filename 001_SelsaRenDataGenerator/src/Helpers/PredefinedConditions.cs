@@ -908,7 +908,7 @@ namespace SelsaRen.DataGenerator.Helpers
                         predef.Type = "Language code ISO 639 2 uc";
                     }
                 }
-                else
+                else if (!column_val.Contains("name"))
                 {
                     // geographical/language_code_iso_639_2_alpha_2_lc
                     predef.Area = Areas.Geographical;
