@@ -30,7 +30,10 @@ namespace SelsaRen.DataGenerator.Helpers
 				propertyValue = new SqlDecimal((decimal)propertyValue);
 			}
 
-			targetObjPropertyInfo.SetValue(target, Convert.ChangeType(propertyValue, conversionType), null);
+			if (conversionType.IsEnum)
+				targetObjPropertyInfo.SetValue(target, propertyValue is string ? Enum.Parse(conversionType, (string)propertyValue) : Enum.ToObject(conversionType, propertyValue), null);
+			else
+				targetObjPropertyInfo.SetValue(target, Convert.ChangeType(propertyValue, conversionType), null);
 		}
 	}
 }
