@@ -167,7 +167,7 @@ namespace SelsaRen.DataGenerator.Helpers
 
                         if (row >= delIdx && col >= delIdx)
                             graphMatrix[row, col] = graphMatrix[row + 1, col + 1];
-                        else if (row > delIdx)
+                        else if (row >= delIdx)
                             graphMatrix[row, col] = graphMatrix[row + 1, col];
                         else
                             graphMatrix[row, col] = graphMatrix[row, col + 1];
