@@ -1,10 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using ClosedXML.Excel;
 using Newtonsoft.Json.Linq;
 using SelsaRen.DataGenerator;
+using SelsaRen.DataGenerator.Generators;
 using SelsaRen.DataGenerator.Generators.DataSource.File;
 using SelsaRen.DataGenerator.OutputGenerators;
 using Xunit;
@@ -74,6 +76,15 @@ CREATE TABLE Tag (Label varchar(10) NOT NULL)";
             Assert.Equal(new[] { "Code", "Qty", "Made", "Bin", "Ok" }, ((JObject)rows[0]).Properties().Select(p => p.Name));
             Assert.All(rows, r => Assert.Equal(JTokenType.Integer, r["Qty"].Type));
             Assert.Equal(File.ReadAllText(file).Trim(), new JsonExportPreviewData(m_project.Tables[0]).GetData().Trim());
+
+            // text that reads as no JSON number (NaN) or holds a control character is still one JSON string
+            m_project.Tables[1].Generator.Columns[0].Generator = new VarCharListGenerator { Values = new List<string> { "NaN", "a\tb" } };
+            m_project.GenerateOutput(m_dir, BaseOutputGenerator.OutputGeneratorType.GT_OUTPUT_JSON);
+            string tags = File.ReadAllText(Path.Combine(m_dir, "Tag.json"));
+            Assert.DoesNotContain("\t", tags);
+            JArray labels = JArray.Parse(tags);
+            Assert.All(labels, r => Assert.Equal(JTokenType.String, r["Label"].Type));
+            Assert.Equal(new[] { "NaN", "a\tb", "NaN", "a\tb", "NaN" }, labels.Select(r => (string)r["Label"]));
 
             GlobalOptions.Instance.JsonOptions.ExportAsArray = false;
             m_project.GenerateOutput(m_dir, BaseOutputGenerator.OutputGeneratorType.GT_OUTPUT_JSON);

@@ -79,9 +79,9 @@ namespace SelsaRen.DataGenerator.OutputGenerators.Json
                 base.WriteNextRow(row);
             }
             catch (NullReferenceException)
-            { }
+            { throw; }
             catch (Exception e)
-            { }
+            { throw; }
 		}
 
 		/// <summary>
@@ -92,13 +92,14 @@ namespace SelsaRen.DataGenerator.OutputGenerators.Json
 			FormattedValue(string value)
 		{
 			// a number with a leading zero is no JSON number: it stays text
-			if (double.TryParse(value, out double double_val) && !System.Text.RegularExpressions.Regex.IsMatch(value, "^-?0[0-9]"))
+			if (double.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double double_val) && !double.IsNaN(double_val) && !double.IsInfinity(double_val) && !System.Text.RegularExpressions.Regex.IsMatch(value, "^-?0[0-9]"))
 				return value;
 
 			if (bool.TryParse(value, out bool bool_val))
 				return value.ToLower();
 
 			string escaped = value.Replace("\\", "\\\\").Replace("\"", "\\\"");
+			escaped = System.Text.RegularExpressions.Regex.Replace(escaped, "[\\x00-\\x1f]", m => "\\u" + ((int)m.Value[0]).ToString("x4"));
 			return $"\"{escaped}\"";
 		}
 
