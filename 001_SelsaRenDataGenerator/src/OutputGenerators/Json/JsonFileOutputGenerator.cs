@@ -127,7 +127,7 @@ namespace SelsaRen.DataGenerator.OutputGenerators.Json
                             {
                                 foreach (byte byteVal in wrappedBytes.Bytes)
                                 {
-                                    bytesVal += byteVal;
+                                    bytesVal += byteVal.ToString("X2");
                                 }
                             }
                             data[i] = bytesVal;
@@ -204,7 +204,7 @@ namespace SelsaRen.DataGenerator.OutputGenerators.Json
 							{
 								foreach (byte byteVal in wrappedBytes.Bytes)
 								{
-									bytesVal += byteVal;
+									bytesVal += byteVal.ToString("X2");
 								}
 							}
 							data[i] = bytesVal;
