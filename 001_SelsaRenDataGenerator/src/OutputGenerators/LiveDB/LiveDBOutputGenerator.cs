@@ -72,7 +72,7 @@ namespace SelsaRen.DataGenerator.OutputGenerators.LiveDB
 
                 if (DataChangeType == ChangeType.Update && !string.IsNullOrEmpty(UpdateCondition))
                 {
-                    cmd.CommandText = string.Format("DELETE FROM {0}WHERE {1}", m_table, UpdateCondition);
+                    cmd.CommandText = string.Format("DELETE FROM {0} WHERE {1}", m_table, UpdateCondition);
                     int affectedRows = cmd.ExecuteNonQuery();
                     foreach (Generators.IGenerator gen in m_generators)
                     {
