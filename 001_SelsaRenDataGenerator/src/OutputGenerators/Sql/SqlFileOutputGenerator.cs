@@ -140,7 +140,7 @@ namespace SelsaRen.DataGenerator.OutputGenerators.Sql
             }
 
             // Raise event for the first time only to prevent flooding form the UI thread
-            if (ProgresssListener != null &&
+            if (ProgresssListener != null && Table != null &&
                 Table.Name != OutputProgressEventArgs.CurrentTable)
             {
                 ProgresssListener(this,
@@ -208,7 +208,7 @@ namespace SelsaRen.DataGenerator.OutputGenerators.Sql
                 outputGenerator.AppendString(header.ToString().Replace("\n", Environment.NewLine));
             }
             outputGenerator.AppendString(string.Empty);
-            if (options.SetIdentityInsertOn && Table.HasIdentity)
+            if (options.SetIdentityInsertOn && Table != null && Table.HasIdentity)
             {
                 outputGenerator.AppendString(string.Format("SET IDENTITY_INSERT [{0}].[{1}] ON", Table.Owner, Table.Name));
                 outputGenerator.AppendString(string.Empty);
@@ -402,7 +402,7 @@ namespace SelsaRen.DataGenerator.OutputGenerators.Sql
                 outputGenerator.AppendString("SET NOEXEC OFF");
                 outputGenerator.AppendString("GO");
             }
-            if (options.SetIdentityInsertOn && Table.HasIdentity)
+            if (options.SetIdentityInsertOn && Table != null && Table.HasIdentity)
             {
                 outputGenerator.AppendString(string.Empty);
                 outputGenerator.AppendString(string.Format("SET IDENTITY_INSERT [{0}].[{1}] OFF", Table.Owner, Table.Name));
