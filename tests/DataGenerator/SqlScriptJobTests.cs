@@ -33,6 +33,7 @@ CREATE TABLE [dbo].[Customer] (
     [Joined] datetime2 NULL,
     [Photo] varbinary(16) NULL,
     [Token] uniqueidentifier NOT NULL,
+    [Doc] xml NULL,
     [Twice] AS ([Score] * 2)
 )
 ";
@@ -92,12 +93,14 @@ CREATE TABLE [dbo].[Customer] (
             List<Dictionary<string, string>> orders = Rows("Order");
             Assert.Equal(30, customers.Count);
             Assert.Equal(30, orders.Count);
-            Assert.Equal(new[] { "Code", "Name", "Score", "Joined", "Photo", "Token" }, customers[0].Keys);
+            Assert.Equal(new[] { "Code", "Name", "Score", "Joined", "Photo", "Token", "Doc" }, customers[0].Keys);
             Assert.All(customers, c => Assert.Matches(@"^N'\w{6}'$", c["Code"]));
             Assert.Equal(30, customers.Select(c => c["Code"]).Distinct().Count());
             Assert.All(customers, c => Assert.InRange(int.Parse(c["Score"]), 10, 20));
             Assert.All(customers, c => Assert.Matches(@"^0x([0-9A-F]{2}){1,16}$", c["Photo"]));
             Assert.All(customers, c => Assert.Matches(@"^CAST\('[0-9a-f-]{36}' AS UNIQUEIDENTIFIER\)$", c["Token"]));
+            // an XML column gets the document itself, not its text escaped
+            Assert.All(customers, c => Assert.Matches(@"^N'<\w+>.*</\w+>'$", c["Doc"]));
             Assert.All(customers, c => Assert.DoesNotContain("NULL", c.Values));
             // identity 1, 2, ... are the keys the server gives the customers
             Assert.All(orders, o => Assert.InRange(int.Parse(o["CustomerId"]), 1, 30));

@@ -118,7 +118,7 @@ namespace SelsaRen.DataGenerator.OutputGenerators.Sql
             }
             if (type == TYPE_XML)
             {
-                string temp = HttpUtility.HtmlEncode(((XmlDocument)o).InnerXml);
+                string temp = ((XmlDocument)o).InnerXml.Replace("'", "''");
                 return string.Format(CultureInfo.InvariantCulture, SqlFormatStrings.Parse(type), temp);
             }
             if (type == TYPE_WRAPPED_BYTES)
@@ -133,7 +133,7 @@ namespace SelsaRen.DataGenerator.OutputGenerators.Sql
             }
             if (type == TYPE_FLOAT)
             {
-                return string.Format(CultureInfo.InvariantCulture, SqlFormatStrings.Parse(type), ((float)o).ToString("r"));
+                return string.Format(CultureInfo.InvariantCulture, SqlFormatStrings.Parse(type), ((float)o).ToString("r", CultureInfo.InvariantCulture));
             }
             if (type == TYPE_DATETIME)
             {
