@@ -105,7 +105,7 @@ namespace SelsaRen.DataGenerator.OutputGenerators.SqlUpdate
                     }
                     else
                     {
-                        id = IDs[i];
+                        id = IDs[m_nameToIdx[i]];
                     }
                     whereSql += SqlFormatStrings.FormatFieldValue(id, DateFormat);
                     if (i != (IdNames.Length - 1))
