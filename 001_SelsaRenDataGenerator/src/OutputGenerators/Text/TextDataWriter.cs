@@ -61,9 +61,10 @@ namespace SelsaRen.DataGenerator.OutputGenerators.Text
 
         public static void MergeFiles(string file1, string file2)
         {
+            string mergedFile = file1 + "." + Path.GetRandomFileName();
             using (StreamReader r1 = new StreamReader(file1))
             using (StreamReader r2 = new StreamReader(file2))
-            using (StreamWriter w = new StreamWriter(file1 + file2))
+            using (StreamWriter w = new StreamWriter(mergedFile))
             {
                 while (!r1.EndOfStream)
                 {
@@ -79,7 +80,7 @@ namespace SelsaRen.DataGenerator.OutputGenerators.Text
                 }
             }
             File.Delete(file1);
-            File.Move(file1 + file2, file1);
+            File.Move(mergedFile, file1);
             File.Delete(file2);
         }
 
@@ -139,7 +140,7 @@ namespace SelsaRen.DataGenerator.OutputGenerators.Text
 
                     foreach(byte b in ((WrappedBytes)conv).Bytes)
                     {
-                        res += b;
+                        res += b.ToString("X2", CultureInfo.InvariantCulture);
                     }
 
                     strBuilder2.Write(res);
