@@ -76,7 +76,7 @@ namespace SelsaRen.DataGenerator.OutputGenerators.Xml
             {
                 if (nodeNewRow.ChildNodes[i] != null)
                     nodeOldRow.ChildNodes[i].Attributes.SetNamedItem(
-                        nodeNewRow.ChildNodes[i].Attributes[0]);
+                        xmlDocOne.ImportNode(nodeNewRow.ChildNodes[i].Attributes[0], true));
             }
 
             if (nodeNewRow.ChildNodes.Count > nodeOldRow.ChildNodes.Count)
@@ -261,7 +261,7 @@ namespace SelsaRen.DataGenerator.OutputGenerators.Xml
 
                     foreach(byte b in ((WrappedBytes)row[i]).Bytes)
                     {
-                        res += b;
+                        res += b.ToString("X2");
                     }
 
                     values[i] = res;
@@ -273,7 +273,7 @@ namespace SelsaRen.DataGenerator.OutputGenerators.Xml
                     {
                         // note: XML is written, each piece in one attribute
                         string xmlString = ((XmlDocument)row[i]).InnerXml;
-                        string xmlStringEncoded = HttpUtility.HtmlEncode(xmlString);
+                        string xmlStringEncoded = xmlString;
                         values[i] = xmlStringEncoded;
                     }
                     else if (row[i].GetType() == typeof(float))
@@ -331,7 +331,7 @@ namespace SelsaRen.DataGenerator.OutputGenerators.Xml
 
             columnName = columnName.Replace("$", "");
 
-            return columnName;
+            return XmlConvert.EncodeLocalName(columnName);
         }
 
        
