@@ -184,7 +184,7 @@ namespace SelsaRen.DataGenerator.OutputGenerators.Xml
                     }
                     else
                     {
-                        values[i] = row[i].ToString();
+                        values[i] = HttpUtility.HtmlAttributeEncode(row[i].ToString());
                     }
                 }
             }
