@@ -63,7 +63,7 @@ namespace SelsaRen.DataGenerator.Presets.List
             listNode.Attributes["LIST"].Value = ItemsToString();
             parsNode.AppendChild(listNode);
             
-            if (file != null)
+            if (!string.IsNullOrWhiteSpace(file))
             {
                 xdoc.Save(file);
             }
