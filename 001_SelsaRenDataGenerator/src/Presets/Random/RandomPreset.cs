@@ -147,8 +147,8 @@ namespace SelsaRen.DataGenerator.Presets.Random
                 return new DecimalRandomGenerator()
                 {
                     Count = this.Count,
-                    MinValue = Convert.ToDecimal(MinValue, CultureInfo.InvariantCulture),
-                    MaxValue = Convert.ToDecimal(MaxValue, CultureInfo.InvariantCulture)
+                    MinValue = ((SqlDecimal)(object)MinValue).Value,
+                    MaxValue = ((SqlDecimal)(object)MaxValue).Value
                 };
             }
 
@@ -157,8 +157,8 @@ namespace SelsaRen.DataGenerator.Presets.Random
                 return new MoneyRandomGenerator()
                 {
                     Count = this.Count,
-                    MinValue = Convert.ToDouble(MinValue, CultureInfo.InvariantCulture),
-                    MaxValue = Convert.ToDouble(MaxValue, CultureInfo.InvariantCulture)
+                    MinValue = ((SqlMoney)(object)MinValue).ToDouble(),
+                    MaxValue = ((SqlMoney)(object)MaxValue).ToDouble()
                 };
             }
 
