@@ -309,9 +309,15 @@ namespace SelsaRen.Generate.Core.Exporting
                     Execute();
                 }
             }
+            catch (System.Threading.ThreadAbortException)
+            {
+                // the user cancelled
+                return;
+            }
             catch (Exception ex)
             {
                 Logger.Info(ex.Message);
+                Warning(MainForm.Instance, ex.Message, MessageBoxButtons.OK);
             }
         }
 
