@@ -132,6 +132,7 @@ namespace SelsaRen.Generate.Core.Exporting
         /// </summary>
         private void DoGenerationInLoadingForm()
         {
+            m_totalRows = -1;
             cpi = new LoadingProgressInfo2();
             cpi.Steps = new List<string>() { GuiStrings.EXPORTING };
             ProgressBarFormForLoading = new ProgressForm(cpi, true);
