@@ -176,7 +176,7 @@ namespace SelsaRen.Generate.Core.GeneratingData
 				var columnName = row.Table.Columns[index].ColumnName.ToLowerInvariant();
 				if (new System.Collections.Generic.List<string> { "email", "e-mail", "mail" }.Any(m => columnName.Contains(m)))
 				{
-					if (value.IndexOf('.') > -1 && (value.IndexOf('@') < 0))
+					if (value.IndexOf('.') > -1 && (value.IndexOf('@') < 0) && value.Length >= 5)
 					{
 						var length = value.Length;
 						var min = length - 4;
@@ -211,7 +211,7 @@ namespace SelsaRen.Generate.Core.GeneratingData
 				var value = row[index].ToString();
 				if (string.IsNullOrEmpty(value))
 					continue;
-				var col = table.BaseTable.Columns[index] as SelsaRen.Common.Scripting.SqlColumn;
+				var col = table.Generator.Columns.Where(c => c.Checked && c.Generator != null).ElementAt(index).BaseColumn as SelsaRen.Common.Scripting.SqlColumn;
 
 				if (!(new string[] { "decimal", "numeric" }.Any(type => col.NativeTypeName.Equals(type))))
 					continue;
@@ -221,7 +221,10 @@ namespace SelsaRen.Generate.Core.GeneratingData
 					var scale = col.Scale;
 
 					decimal d;
-					decimal.TryParse(value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out d);
+					// SqlDecimal writes a point, decimal the user's separator; neither has group separators
+					if (!decimal.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d)
+						&& !decimal.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.CurrentCulture, out d))
+						continue;
 					// the digits are counted without the sign, which the value keeps
 					value = System.Math.Round(System.Math.Abs(d), scale).ToString();
 
@@ -422,23 +425,26 @@ namespace SelsaRen.Generate.Core.GeneratingData
 					DrawCellImage(view, e, imagesList.Images[e.RowHandle], imgRectangle, true);
 					return;
 				}
-				if (m_genTable.Generator.Columns[e.Column.AbsoluteIndex].Generator is ForeignKeyGenerator)
+				var genColumn = m_genTable.Generator.Columns.FirstOrDefault(c => c.BaseColumn.Name == e.Column.FieldName);
+				if (genColumn == null)
+					return;
+				if (genColumn.Generator is ForeignKeyGenerator)
 				{
 					DrawCellImage(view, e, columnImages.Images[0], new Rectangle());
 					return;
 				}
-				if (m_genTable.Generator.Columns[e.Column.AbsoluteIndex].BaseColumn.InPrimaryKey &&
-				    m_genTable.Generator.Columns[e.Column.AbsoluteIndex].BaseColumn.IsIdentity)
+				if (genColumn.BaseColumn.InPrimaryKey &&
+				    genColumn.BaseColumn.IsIdentity)
 				{
 					DrawCellImage(view, e, columnImages.Images[0], new Rectangle());
 					return;
 				}
-				if (m_genTable.Generator.Columns[e.Column.AbsoluteIndex].BaseColumn.IsComputed)
+				if (genColumn.BaseColumn.IsComputed)
 				{
 					DrawCellImage(view, e, columnImages.Images[1], new Rectangle());
 					return;
 				}
-				if (m_genTable.Generator.Columns[e.Column.AbsoluteIndex].BaseColumn.IsTimestamp)
+				if (genColumn.BaseColumn.IsTimestamp)
 				{
 					DrawCellImage(view, e, columnImages.Images[2], new Rectangle());
 					return;
@@ -563,7 +569,8 @@ namespace SelsaRen.Generate.Core.GeneratingData
 							 (System.Collections.Generic.IEnumerator<string>)emptyList.GetEnumerator();
 
 						var en = results as IEnumerator;
-						generatedData.Add(en);
+						if (column.Checked && column.Generator != null)
+							generatedData.Add(en);
 
 						Logger.Info(GuiStrings.REFRESHING_DATA_COLUMN_FAILED,
 								 column.BaseColumn.Name,
@@ -606,6 +613,8 @@ namespace SelsaRen.Generate.Core.GeneratingData
 									var iterator = ForeignKeyHelper.GetTopKeyData(foreignKeyGenerator, count);
 									if (iterator != null)
 										enumerator = iterator;
+									else
+										enumerator = Enumerable.Repeat(GuiStrings.EMPTY, count).GetEnumerator();
 									
 								}
 								if (column.Generator is SelsaRen.DataGenerator.Generators.IronPython.IPythonGenerator &&
@@ -710,6 +719,7 @@ namespace SelsaRen.Generate.Core.GeneratingData
 				bool incorrectColumn = false;
 				IEnumerator result = null;
 				string message = null;
+				m_tmpData = new System.Collections.Generic.List<string>();
 
 				column.Generator.SelectedColumn = column;
 				column.Generator.Count = GenerateCommon.Instance.Table.CountRows;
@@ -827,7 +837,7 @@ namespace SelsaRen.Generate.Core.GeneratingData
 
 						int index =
 							 AxPreviewDx.GrdPreviewTable.Columns.Cast<DevExpress.XtraGrid.Columns.GridColumn>().
-							 FirstOrDefault(c => c.Caption.Equals(column.ToString())).AbsoluteIndex;
+							 Where(c => c.Caption.Equals(column.ToString())).Select(c => c.AbsoluteIndex).DefaultIfEmpty(-1).First();
 
 						if (m_tmpData.Count != 0 && index != -1)
 						{
