@@ -24,6 +24,10 @@ namespace SelsaRen.Generate.Core.HelperMethods
                         MetroMessage.Warning(ConnectionFormDx.Instance.Owner,msg, MessageBoxButtons.OK);
                     }));
                 }
+                else
+                {
+                    MetroMessage.Warning(ConnectionFormDx.Instance.Owner,msg, MessageBoxButtons.OK);
+                }
         }
         public static bool CheckNumeric(TextEdit con1, TextEdit con2)
         {
@@ -39,7 +43,8 @@ namespace SelsaRen.Generate.Core.HelperMethods
             }
             else
             {
-                if (Convert.ToDecimal(con1.EditValue) < Convert.ToDecimal(con2.EditValue))
+                decimal m1, m2;
+                if (!decimal.TryParse(Convert.ToString(con1.EditValue), out m1) || !decimal.TryParse(Convert.ToString(con2.EditValue), out m2) || m1 < m2)
                 {
                     ErrorMessage(Tooltips.CheckMinMaxValue);
                     return false;
