@@ -123,6 +123,10 @@ CREATE TABLE dbo.[Order] (
             try
             {
                 Assert.True(ExceptionHelper.HasErrors());
+                Assert.True(ExceptionHelper.HasWarnings());
+                // the errors of a table left out do not hold up the export
+                customer.Checked = false;
+                Assert.False(ExceptionHelper.HasWarnings());
             }
             finally
             {

@@ -92,8 +92,8 @@ namespace SelsaRen.Generate.Core.HelperMethods
 
         internal static bool HasWarnings()
         {
-            if (GenerateCommon.Instance.Tables.Any(t => t.Checked && t.Warnings.Any(w => w.Level == LogLevel.Error)
-                || t.Generator.Columns.Any(c => c.Checked && c.Warning != null && c.Warning.Level == LogLevel.Error)))
+            if (GenerateCommon.Instance.Tables.Any(t => t.Checked && (t.Warnings.Any(w => w.Level == LogLevel.Error)
+                || t.Generator.Columns.Any(c => c.Checked && c.Warning != null && c.Warning.Level == LogLevel.Error))))
             {
                 MetroMessage.Warning(MainForm.Instance, GuiStrings.IN_ORDER_TO_PROCEED_RESOLVE_ALL_WARNINGS, MessageBoxButtons.OK);
                 return true;
