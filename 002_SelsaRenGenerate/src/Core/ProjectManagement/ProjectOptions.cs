@@ -787,7 +787,7 @@ namespace SelsaRen.Generate.Core.ProjectManagement
                             else
                             {
                                 object v = pInfo.GetValue(this, null);
-                                if(v == null)
+                                if(v == null || (pInfo.Name == nameof(Password) && !s_rememberPassword))
                                 {
                                     val = string.Empty;
                                 }
