@@ -54,7 +54,11 @@ namespace SelsaRen.Generate.UI.Controls
             Size = new Size(440, 250);
             m_useScript.CheckedChanged += (sender, e) => ShowSource();
             m_browse.Click += OnBrowse;
-            AxConnectToDb.Changed += (sender, e) => ConnectionDirty = true;
+            AxConnectToDb.Changed += (sender, e) =>
+            {
+                ConnectionDirty = true;
+                m_connectionString = null;
+            };
             m_scriptPath.TextChanged += (sender, e) => ConnectionDirty = true;
             m_useScript.Checked = GlobalOptions.Instance.DatabaseOptions.UseScriptSource;
             m_scriptPath.Text = GlobalOptions.Instance.DatabaseOptions.ScriptSourcePath;
@@ -109,9 +113,9 @@ namespace SelsaRen.Generate.UI.Controls
             set
             {
                 // an opened project's connection fills the fields
-                m_connectionString = value;
                 var builder = new SqlConnectionStringBuilder(value);
                 AxConnectToDb.Session = new CurrentSession(builder.DataSource, builder.InitialCatalog, builder.IntegratedSecurity, builder.UserID, builder.Password);
+                m_connectionString = value;
             }
         }
 
