@@ -186,8 +186,9 @@ namespace SelsaRen.Generate.UI.Controls.GeneratorsUI
 
             public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
             {
-                var items = (UITypeEditor)Activator.CreateInstance(Type.GetType("System.ComponentModel.Design.CollectionEditor, System.Design, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a"), value.GetType());
-                return items.EditValue(context, provider, Activator.CreateInstance(value.GetType(), value));
+                Type type = value != null ? value.GetType() : context.PropertyDescriptor.PropertyType;
+                var items = (UITypeEditor)Activator.CreateInstance(Type.GetType("System.ComponentModel.Design.CollectionEditor, System.Design, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a"), type);
+                return items.EditValue(context, provider, value == null ? Activator.CreateInstance(type) : Activator.CreateInstance(type, value));
             }
         }
 
