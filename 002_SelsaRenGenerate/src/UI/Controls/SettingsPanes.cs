@@ -274,6 +274,7 @@ namespace SelsaRen.Generate.UI.Controls
         /// </summary>
         public void ClearCombo(Column column)
         {
+            m_generators.SelectedIndexChanged -= OnGeneratorChosen;
             m_generators.Items.Clear();
             m_generators.Items.Add(GuiStrings.SERVER_ASSIGNED);
             m_generators.SelectedIndex = 0;
@@ -308,7 +309,8 @@ namespace SelsaRen.Generate.UI.Controls
         private void OnGeneratorSet()
         {
             ExceptionHelper.CheckAndAdd(true, $"{m_column.BaseColumn.ParentName}.{m_column.BaseColumn.Name}", null, m_column);
-            AxTableGenerationSettingsDx.ApplyToColumn(GenerateCommon.Instance.Table, m_column);
+            if (m_column.Generator != null)
+                AxTableGenerationSettingsDx.ApplyToColumn(GenerateCommon.Instance.Table, m_column);
             ShowEditor();
             foreach (GeneratorsUI.GeneratorEditorDx editor in m_editor.Controls.OfType<GeneratorsUI.GeneratorEditorDx>())
                 editor.OnGeneratorChanged(string.Empty);
