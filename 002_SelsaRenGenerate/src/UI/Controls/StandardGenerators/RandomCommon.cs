@@ -162,7 +162,7 @@ namespace SelsaRen.Generate.UI.Controls.StandardGenerators
             {
                 GenerateCommon.Instance.SelectedColumn.Warning = new LogEventArgs($"{GenerateCommon.Instance.SelectedColumn}: {message}", logLevel, null, GenerateCommon.Instance.Table, GenerateCommon.Instance.SelectedColumn);
 
-                if (logLevel != LogLevel.Warning)
+                if (logLevel == LogLevel.Warning)
                 {
                     result = true;
                 }
