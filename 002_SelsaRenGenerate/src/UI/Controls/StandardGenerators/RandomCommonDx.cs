@@ -146,7 +146,7 @@ namespace SelsaRen.Generate.UI.Controls.StandardGenerators
                     MainForm.Instance.ShowInformation(true);
                 }
 
-                if (logLevel != LogLevel.Warning)
+                if (logLevel == LogLevel.Warning)
                 {
                     ready = true;
                 }
