@@ -12,8 +12,8 @@ namespace SelsaRen.Generate.UI.Controls.StandardGenerators.RegularExpression
         private const string GUID_EXPRESSION = "([0-9]|[a-f]){8}-([0-9]|[a-f]){4}-([0-9]|[a-f]){4}-([0-9]|[a-f]){4}-([0-9]|[a-f]){12}";
         private const string HIERARCHY_ID_EXPRESSION = "/[1-9]+/";
         private const string BIT_EXPRESSION = "True|False";
-        private const string DATE_TIME_EXPRESSION = "((02-((1|2)[0-8]))|((04|06|09|11)/(0[1-9]|(1|2)[0-9]|(30)))|(01|03|05|07|08|10|12)/(0[1-9]|(1|2)[0-9]|(3)[0-1]))/((1)[0-9]{3}|2[0][0-5][0-9]) ([1-9]|1[0-2]):([0-5][0-9]):([0-5][0-9]) [AP]M";
-        private const string DATE_EXPRESSION = "((02-((1|2)[0-8]))|((04|06|09|11)/(0[1-9]|(1|2)[0-9]|(30)))|(01|03|05|07|08|10|12)/(0[1-9]|(1|2)[0-9]|(3)[0-1]))/((1)[0-9]{3}|2[0][0-5][0-9])";
+        private const string DATE_TIME_EXPRESSION = "((02/(0[1-9]|(1|2)[0-8]))|((04|06|09|11)/(0[1-9]|(1|2)[0-9]|(30)))|(01|03|05|07|08|10|12)/(0[1-9]|(1|2)[0-9]|(3)[0-1]))/((1)[0-9]{3}|2[0][0-5][0-9]) ([1-9]|1[0-2]):([0-5][0-9]):([0-5][0-9]) [AP]M";
+        private const string DATE_EXPRESSION = "((02/(0[1-9]|(1|2)[0-8]))|((04|06|09|11)/(0[1-9]|(1|2)[0-9]|(30)))|(01|03|05|07|08|10|12)/(0[1-9]|(1|2)[0-9]|(3)[0-1]))/((1)[0-9]{3}|2[0][0-5][0-9])";
         private const string RANDOM_CHARS = "[A-Z]{1,%}";
         private const string TINY_INT_EXPRESSION = "[0-9]|1[0-9]|2[0-5]{2}";
         private const string SMALL_INT_EXPRESSION = "[0-9]{1,4}|2[0-9]{1,4}|[0-3][0-2]?[0-6]?[0-7][0-6]";
