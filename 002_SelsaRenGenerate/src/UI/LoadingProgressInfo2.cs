@@ -12,6 +12,7 @@ namespace SelsaRen.Generate.UI
     internal class LoadingProgressInfo2 : IProgressInfo
     {
         private System.Threading.Thread m_worker;
+        private volatile bool m_aborted;
 
         /// <summary>
         /// Occurs when [start work internal].
@@ -41,6 +42,7 @@ namespace SelsaRen.Generate.UI
         {
             if (m_worker != null)
             {
+                m_aborted = true;
                 m_worker.Abort();
                 if (m_worker.ThreadState != ThreadState.Unstarted)
                     m_worker.Join(150);
@@ -64,6 +66,7 @@ namespace SelsaRen.Generate.UI
         /// </returns>
         public bool StartWork()
         {
+            m_aborted = false;
             m_worker = new System.Threading.Thread(OnStartWorkInternal) { Name = "LoadingThread" };
             m_worker.Start();
             while (m_worker.IsAlive)
@@ -71,7 +74,7 @@ namespace SelsaRen.Generate.UI
                 System.Threading.Thread.Sleep(500);
             }
 
-            return false;
+            return m_aborted;
         }
 
         /// <summary>
