@@ -201,6 +201,16 @@ CREATE TABLE dbo.[Order] (
 
             Assert.Equal(0, Run("/pr:" + project, "/sp:" + m_script, "/ot:sql", "/on:" + Out("q"), "/ipos", "/r:3"));
             Assert.Equal(3, Inserts(Out(@"q/Order.sql")).Length);
+
+            // /exclude leaves a table of the project out, the others keep their settings; /include cannot go with a project
+            common = GenerateCommon.Instance;
+            common.Tables.Single(t => t.ToString() == "dbo.Customer").CountRows = 4;
+            common.SerializeObject(common.Project.CreateProject(), project);
+            Assert.Equal(0, Run("/pr:" + project, "/sp:" + m_script, "/ot:sql", "/on:" + Out("e"), "/exc:dbo.Order"));
+            Assert.Equal(4, Inserts(Out(@"e/Customer.sql")).Length);
+            Assert.False(File.Exists(Out(@"e/Order.sql")));
+            Assert.Equal(2, Run("/pr:" + project, "/sp:" + m_script, "/ot:sql", "/on:" + Out("i"), "/inc:dbo.Order"));
+            Assert.Contains("Cannot use project file and include switch", m_output);
         }
 
         [Fact]

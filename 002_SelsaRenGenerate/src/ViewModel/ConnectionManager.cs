@@ -224,6 +224,7 @@ namespace SelsaRen.Generate.ViewModel
         {
             if (GenerateCommon.Instance.ConnectionFormType == ConnectionFormType.Edit)
             {
+                m_oldTables.Clear();
                 for (int i = 0; i < MainForm.Instance.Grid.GridView.RowCount; i++)
                 {
                     if (!MainForm.Instance.Grid.GridView.IsGroupRow(i))
@@ -514,33 +515,38 @@ namespace SelsaRen.Generate.ViewModel
                     {
                         for (int i = 0; i < gc.Tables.Count; i++)
                         {
+                            Table projTable = GenerateProject.SerProject.Db.Tables.FirstOrDefault(tbl => tbl.Generator.TableName == gc.Tables[i].BaseTable.Name);
                             foreach (string str in exArray)
                             {
                                 if (!gc.Tables[i].ToString().Equals(str))
                                 {
-                                    gc.Tables[i].Checked = tables[i].Checked;
+                                    if (projTable == null)
+                                    {
+                                        continue;
+                                    }
+                                    gc.Tables[i].Checked = projTable.Checked;
                                 }
                                 else
                                 {
                                     gc.Tables[i].Checked = false;
-                                    continue;
+                                    break;
                                 }
-                                gc.Tables[i].Generator.GenerationCountType = tables[i].Generator.GenerationCountType;
-                                gc.Tables[i].Generator.CountTime = TimeSpan.Parse(tables[i].Generator.GenerationTime);
-                                gc.Tables[i].InvalidData = tables[i].InvalidData;
-                                gc.Tables[i].Loop = tables[i].Loop;
-                                gc.Tables[i].Seed = tables[i].Seed;
-                                gc.Tables[i].AllowNull = GenerateProcessor.AllowNullApplied ? GenerateProcessor.AllowNullApplied : tables[i].AllowNull;
-                                gc.Tables[i].PercentageOfNull = GenerateProcessor.AllowNullApplied ? GenerateProcessor.AllowNull : tables[i].PercentageOfNull;
+                                gc.Tables[i].Generator.GenerationCountType = projTable.Generator.GenerationCountType;
+                                gc.Tables[i].Generator.CountTime = TimeSpan.Parse(projTable.Generator.GenerationTime);
+                                gc.Tables[i].InvalidData = projTable.InvalidData;
+                                gc.Tables[i].Loop = projTable.Loop;
+                                gc.Tables[i].Seed = projTable.Seed;
+                                gc.Tables[i].AllowNull = GenerateProcessor.AllowNullApplied ? GenerateProcessor.AllowNullApplied : projTable.AllowNull;
+                                gc.Tables[i].PercentageOfNull = GenerateProcessor.AllowNullApplied ? GenerateProcessor.AllowNull : projTable.PercentageOfNull;
                                 foreach (Column column in gc.Tables[i].Generator.Columns)
                                 {
                                     bool isXmlNullable = column.BaseColumn.TypeStatement.ToLower().Contains("xml") && column.BaseColumn.TypeStatement.ToLower().Contains("content"); // Text types should not be checked for is nullable. It's always false.
                                     column.Generator.SetValuesFromParent(column.Generator, gc.Tables[i], column.BaseColumn.IsNullable && !isXmlNullable, column.IsUnique || column.BaseColumn.InPrimaryKey);
                                 }
-                                gc.Tables[i].ClearData = GenerateProcessor.ClearData ? GenerateProcessor.ClearData : tables[i].ClearData;
-                                gc.Tables[i].CountRows = GenerateProcessor.RowCountApplied ? GenerateProcessor.TotalRows : tables[i].CountRows;
-                                gc.Tables[i].Shuffle = GenerateProcessor.ShuffleApplied ? GenerateProcessor.ShuffleApplied : tables[i].Shuffle;
-                                gc.Tables[i].Unique = GenerateProcessor.UniqueApplied ? GenerateProcessor.UniqueApplied : tables[i].Unique;
+                                gc.Tables[i].ClearData = GenerateProcessor.ClearData ? GenerateProcessor.ClearData : projTable.ClearData;
+                                gc.Tables[i].CountRows = GenerateProcessor.RowCountApplied ? GenerateProcessor.TotalRows : projTable.CountRows;
+                                gc.Tables[i].Shuffle = GenerateProcessor.ShuffleApplied ? GenerateProcessor.ShuffleApplied : projTable.Shuffle;
+                                gc.Tables[i].Unique = GenerateProcessor.UniqueApplied ? GenerateProcessor.UniqueApplied : projTable.Unique;
                             }
                         }
                     }
@@ -552,7 +558,7 @@ namespace SelsaRen.Generate.ViewModel
                 }
 
                 // cli logic for incompatible switches (--include+--projectfile)
-                if (GenerateCommon.Instance.IsProject == true && GenerateProcessor.IncludeApplied == true && GenerateProcessor.ExcludeApplied == true)
+                if (GenerateCommon.Instance.IsProject == true && GenerateProcessor.IncludeApplied == true)
                 {
                     throw new CliException(2, "Cannot use project file and include switch");
                 }
@@ -575,7 +581,7 @@ namespace SelsaRen.Generate.ViewModel
                                 else
                                 {
                                     gc.Tables[i].Checked = false;
-                                    continue;
+                                    break;
                                 }
 
                                 if (GenerateProcessor.ErrorHandlingApplied == true)
