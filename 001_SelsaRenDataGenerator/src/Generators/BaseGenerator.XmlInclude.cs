@@ -31,7 +31,7 @@ namespace SelsaRen.DataGenerator.Generators
     [XmlInclude(typeof(BitTextFileGenerator))]
     [XmlInclude(typeof(BitXmlGenerator))]
     [XmlInclude(typeof(CrossColumnGenerator))]
-    [XmlInclude(typeof(global::SelsaRen.DataGenerator.Generators.DataSource.Сomposite.BaseCompositeGenerator))]
+    [XmlInclude(typeof(global::SelsaRen.DataGenerator.Generators.DataSource.Composite.BaseCompositeGenerator))]
     [XmlInclude(typeof(DateIncrementalGenerator))]
     [XmlInclude(typeof(DateRandomGenerator))]
     [XmlInclude(typeof(DateTime2IncrementalGenerator))]

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 
-namespace SelsaRen.DataGenerator.Generators.DataSource.Сomposite
+namespace SelsaRen.DataGenerator.Generators.DataSource.Composite
 {
     [Serializable]
     public class BaseCompositeGenerator : BaseGenerator
