@@ -1225,7 +1225,7 @@ namespace SelsaRen.DataGenerator
         {
             this.Progress += 1;
             if (this.progresssListener != null)
-                progresssListener(this, new OutputProgressEventArgs(0, "SkriptFajlNejm" + scriptFileName, actionType));
+                progresssListener(this, new OutputProgressEventArgs(0, "ScriptFileName" + scriptFileName, actionType));
 
             SqlConnection connection = new SqlConnection(connectionString);
             connection.Open();
