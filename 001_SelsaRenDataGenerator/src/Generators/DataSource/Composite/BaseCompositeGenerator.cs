@@ -25,15 +25,6 @@ namespace SelsaRen.DataGenerator.Generators.DataSource.Composite
             {
                 if (m_sources != value)
                 {
-                    if (m_sources == null)
-                    {
-                        foreach (var _ in value)
-                        {
-                            m_sourcesData.Add(null);
-                            m_data.Add(new List<object>());
-                            m_sourcesCount.Add(Int32.MaxValue);
-                        }
-                    }
                     if (m_sources != null)
                     {
                         bool[] dataChanged = new bool[m_sources.Count];
@@ -51,18 +42,19 @@ namespace SelsaRen.DataGenerator.Generators.DataSource.Composite
                                 m_sourcesCount[i] = Int32.MaxValue;
                             }
                         }
-                        while (m_sourcesData.Count < value.Count)
-                        {
-                            m_sourcesData.Add(null);
-                            m_data.Add(new List<object>());
-                            m_sourcesCount.Add(Int32.MaxValue);
-                        }
-                        if (m_sourcesData.Count > value.Count)
-                        {
-                            m_sourcesData.RemoveRange(value.Count, m_sourcesData.Count - value.Count);
-                            m_data.RemoveRange(value.Count, m_data.Count - value.Count);
-                            m_sourcesCount.RemoveRange(value.Count, m_sourcesCount.Count - value.Count);
-                        }
+                    }
+                    // one entry a source: new sources start empty, those gone are dropped
+                    while (m_sourcesData.Count < value.Count)
+                    {
+                        m_sourcesData.Add(null);
+                        m_data.Add(new List<object>());
+                        m_sourcesCount.Add(Int32.MaxValue);
+                    }
+                    if (m_sourcesData.Count > value.Count)
+                    {
+                        m_sourcesData.RemoveRange(value.Count, m_sourcesData.Count - value.Count);
+                        m_data.RemoveRange(value.Count, m_data.Count - value.Count);
+                        m_sourcesCount.RemoveRange(value.Count, m_sourcesCount.Count - value.Count);
                     }
                     m_sources = value;
                     foreach (var source in m_sources)
