@@ -206,12 +206,14 @@ namespace SelsaRen.Generate.Core.GeneratingData
 		}
 		private void CorrectFormatForDecimalValues(System.Data.DataRow row, SelsaRen.DataGenerator.Objects.Table table)
 		{
+			// the preview's columns: the checked columns that have a generator
+			var columns = table.Generator.Columns.Where(c => c.Checked && c.Generator != null).ToList();
 			for (int index = 0; index < row.ItemArray.Length; index++)
 			{
 				var value = row[index].ToString();
 				if (string.IsNullOrEmpty(value))
 					continue;
-				var col = table.Generator.Columns.Where(c => c.Checked && c.Generator != null).ElementAt(index).BaseColumn as SelsaRen.Common.Scripting.SqlColumn;
+				var col = columns[index].BaseColumn as SelsaRen.Common.Scripting.SqlColumn;
 
 				if (!(new string[] { "decimal", "numeric" }.Any(type => col.NativeTypeName.Equals(type))))
 					continue;
