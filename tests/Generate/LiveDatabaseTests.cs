@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using SelsaRen.DataGenerator;
+using SelsaRen.Generate.ViewModel;
 using SelsaRen.Generate.ViewModel.Common;
 using SelsaRen.Generate.Console;
 using SelsaRen.Generate.UI.Cli;
@@ -184,6 +185,16 @@ CREATE TRIGGER sales.trTag ON sales.Tag AFTER INSERT AS SELECT 1
 
             Assert.Equal(0, Run("/pr:" + project, "/u:tester", "/p:Secret#1", "/ot:sql", "/on:" + Path.Combine(m_dir, "p"), "/r:2"));
             Assert.Equal("127.0.0.1," + m_server.Port, GenerateCommon.Instance.Data.ServerName);
+
+            // /s names another server also when the run gives no login
+            var store = new Store();
+            store.Load(Path.Combine(m_dir, "Shop.sql"));
+            using (var other = new TdsServer(0, "tester", "Secret#1", store))
+            {
+                other.Start();
+                Assert.Equal(0, Run("/pr:" + project, "/s:127.0.0.1," + other.Port, "/ot:sql", "/on:" + Path.Combine(m_dir, "o"), "/r:2"));
+                Assert.Contains("127.0.0.1," + other.Port, ConnectionManager.Instance.ConnectionString);
+            }
         }
 
         [Fact]

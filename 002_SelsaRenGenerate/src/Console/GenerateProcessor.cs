@@ -475,9 +475,9 @@ namespace SelsaRen.Generate.Console
             var builder = new SqlConnectionStringBuilder(connectionString);
             if (!string.IsNullOrEmpty(ProjectOptions.Database))
                 builder.InitialCatalog = ProjectOptions.Database;
+            builder.DataSource = ProjectOptions.ServerName ?? builder.DataSource;
             if (!ProjectOptions.TrustedConnection)
             {
-                builder.DataSource = ProjectOptions.ServerName ?? builder.DataSource;
                 builder.IntegratedSecurity = false;
                 builder.UserID = ProjectOptions.Username;
                 builder.Password = ProjectOptions.Password;
