@@ -155,7 +155,7 @@ CREATE TABLE [dbo].[Customer] (
         public void ACheckBetweenTwoColumnsFlagsTheValuesThatBreakIt()
         {
             string file = Path.Combine(m_dir, "stock.sql");
-            File.WriteAllText(file, "CREATE TABLE Stock (Low int NOT NULL, High int NOT NULL CHECK (High >= Low), Cap smallint NOT NULL, Fill smallint NOT NULL CHECK (Fill <= Cap))");
+            File.WriteAllText(file, "CREATE TABLE Stock (Low int NOT NULL, High int NOT NULL CHECK (High >= Low), Cap smallint NOT NULL, Fill smallint NOT NULL CHECK (Fill <= Cap), Code varchar(5) NOT NULL CHECK (Code IN ('A', 'B')))");
             Table stock = DataGeneratorProject.GetDataFromScript(file).Tables[0];
             Func<string, Column> column = name => stock.Generator.Columns.Single(c => c.BaseColumn.Name == name);
 
@@ -166,6 +166,9 @@ CREATE TABLE [dbo].[Customer] (
             ((IntRandomGenerator)column("Low").Generator).MaxValue = 10;
             ((IntRandomGenerator)column("High").Generator).MinValue = 11;
             Assert.Equal(string.Empty, GeneratorFactory.CheckSqlConstraint(column("High"), null, stock));
+            // a generator the check cannot be held to reaches the caller, which logs it
+            column("Code").Generator = new VarCharRandomGenerator();
+            Assert.Throws<NotSupportedException>(() => GeneratorFactory.CheckSqlConstraint(column("Code"), null, stock));
         }
 
         [Fact]

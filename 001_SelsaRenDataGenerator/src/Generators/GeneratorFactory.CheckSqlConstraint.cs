@@ -1982,6 +1982,10 @@ namespace SelsaRen.DataGenerator.Generators
                     #endregion
                 }
             }
+            catch (NotSupportedException)
+            {
+                throw;
+            }
             catch
             {
                 // Constraint is not successfully analysed
