@@ -382,7 +382,7 @@ namespace SelsaRen.DataGenerator.Generators
             string pattern1 = @"[A-Za-z]$";
             string pattern2 = @"[A-Z]$";
             string pattern3 = @"[a-z]$";
-            string pattern4 = @"[A-Za-z]\{\\d+\}$";
+            string pattern4 = @"[A-Za-z]\{\d+\}$";
             Regex reg1 = new Regex(pattern1);
             Regex reg2 = new Regex(pattern2);
             Regex reg3 = new Regex(pattern3);
