@@ -111,19 +111,19 @@ namespace SelsaRen.DataGenerator.Presets.List
 
             if (typeof(T) == typeof(float))
             {
-                return new FloatListGenerator()
+                return new RealListGenerator()
                 {
                     Count = this.Count,
-                    Values = this.m_items.Select(i => Convert.ToDouble(i, CultureInfo.InvariantCulture)).ToList()
+                    Values = this.m_items.Select(i => Convert.ToSingle(i, CultureInfo.InvariantCulture)).ToList()
                 };
             }
 
             if (typeof(T) == typeof(double))
             {
-                return new RealListGenerator()
+                return new FloatListGenerator()
                 {
                     Count = this.Count,
-                    Values = this.m_items.Select(i => Convert.ToSingle(i, CultureInfo.InvariantCulture)).ToList()
+                    Values = this.m_items.Select(i => Convert.ToDouble(i, CultureInfo.InvariantCulture)).ToList()
                 };
             }
 

@@ -114,11 +114,11 @@ namespace SelsaRen.DataGenerator.Presets.Random
 
             if (typeof(T) == typeof(double))
             {
-                return new RealRandomGenerator()
+                return new FloatRandomGenerator()
                 {
                     Count = this.Count,
-                    MinValue = Convert.ToSingle(MinValue, CultureInfo.InvariantCulture),
-                    MaxValue = Convert.ToSingle(MaxValue, CultureInfo.InvariantCulture)
+                    MinValue = Convert.ToDouble(MinValue, CultureInfo.InvariantCulture),
+                    MaxValue = Convert.ToDouble(MaxValue, CultureInfo.InvariantCulture)
                 };
             }
 
