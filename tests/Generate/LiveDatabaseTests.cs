@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using SelsaRen.DataGenerator;
-using SelsaRen.Generate.ViewModel;
 using SelsaRen.Generate.ViewModel.Common;
 using SelsaRen.Generate.Console;
 using SelsaRen.Generate.UI.Cli;
@@ -193,7 +192,7 @@ CREATE TRIGGER sales.trTag ON sales.Tag AFTER INSERT AS SELECT 1
             {
                 other.Start();
                 Assert.Equal(0, Run("/pr:" + project, "/s:127.0.0.1," + other.Port, "/ot:sql", "/on:" + Path.Combine(m_dir, "o"), "/r:2"));
-                Assert.Contains("127.0.0.1," + other.Port, ConnectionManager.Instance.ConnectionString);
+                Assert.Equal("127.0.0.1," + other.Port, GenerateCommon.Instance.Data.ServerName);
             }
         }
 
